@@ -1,0 +1,10 @@
+namespace EvneRex
+{
+    public interface IAboutView
+    {
+        void OnPrivacyPolicyClicked();
+
+        void OnTermsOfUsageClicked();
+
+    }
+}

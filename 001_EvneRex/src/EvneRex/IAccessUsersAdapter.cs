@@ -1,0 +1,9 @@
+namespace EvneRex
+{
+    public interface IAccessUsersAdapter
+    {
+        void OnUserSelected(int position);
+
+        void OnUserLongClick(int position);
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvneRex
+{
+    public interface IAccessView
+    {
+        void OnUserDetailsClicked(UserAccessControl role);
+
+        void OnUserInviteClicked();
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface ICalendarView
+    {
+        void OnCalendarExpandClick(Veltelio.GoogleTimer googleTimer);
+    }
+}

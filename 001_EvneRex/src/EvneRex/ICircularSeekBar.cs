@@ -1,0 +1,9 @@
+namespace EvneRex
+{
+    public interface ICircularSeekBar
+    {
+        void OnProgressChanged(int progress);
+
+        void OnProgressEnded();
+    }
+}

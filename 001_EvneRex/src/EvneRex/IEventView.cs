@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IEventView
+    {
+        void OnEventExpandClick();
+    }
+}

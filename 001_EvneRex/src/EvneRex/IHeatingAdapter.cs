@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingAdapter
+    {
+        void OnHeatingClick(string title);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingModalMenuAdapter
+    {
+        void OnMenuItemClicked(int position);
+    }
+}

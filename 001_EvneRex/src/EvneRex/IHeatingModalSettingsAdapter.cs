@@ -1,0 +1,9 @@
+namespace EvneRex
+{
+    public interface IHeatingModalSettingsAdapter
+    {
+        void StopTrackingTouch(int position, double value);
+
+        void StartTrackingTouch();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace EvneRex
+{
+    public interface IHeatingModalView
+    {
+        void OnTimelineClick(Scheduler scheduler, EventHandler onSaveClick, Rule ActiveRule = null, EventHandler onDeleteClick = null, EventHandler onEditClick = null);
+    }
+}

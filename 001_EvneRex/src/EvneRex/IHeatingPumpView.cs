@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingPumpView
+    {
+        void OnHeatingPumpExpandClick(Veltelio.HeatingPump heatingPump);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingView
+    {
+        void OnHeatingSettingsClick(Veltelio.HeatingHouseGroup heatingHouseGroup);
+    }
+}

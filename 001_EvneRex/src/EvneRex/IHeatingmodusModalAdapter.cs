@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingmodusModalAdapter
+    {
+        void ExpandHeatingModalFromHeatingmodus(Veltelio.HeatingHouseGroup heatingHouseGroup);
+    }
+}

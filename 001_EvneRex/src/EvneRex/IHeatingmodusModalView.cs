@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingmodusModalView
+    {
+        void ExpandHeatingModalFromHeatingmodus(Veltelio.HeatingHouseGroup heatingHouseGroup);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHeatingmodusView
+    {
+        void OnHeatingmodusExpandClick(Veltelio.HeatingHouseModus heatingHouseModus);
+    }
+}

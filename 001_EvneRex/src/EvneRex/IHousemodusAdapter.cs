@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHousemodusAdapter
+    {
+        void OnHousemodusClick(string title);
+    }
+}

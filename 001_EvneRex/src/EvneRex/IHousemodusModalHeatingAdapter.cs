@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHousemodusModalHeatingAdapter
+    {
+        void OnHeatingItemClicked(int zonePosition, Veltelio.HeatModusSettingStatus immediateValue);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHousemodusModalLightAdapter
+    {
+        void OnLightItemClicked(int zonePosition, Veltelio.LightModusSettingStatus immediateValue);
+    }
+}

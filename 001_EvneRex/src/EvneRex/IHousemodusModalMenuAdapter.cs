@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHousemodusModalMenuAdapter
+    {
+        void OnMenuItemClicked(int position);
+    }
+}

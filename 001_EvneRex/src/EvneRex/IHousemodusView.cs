@@ -1,0 +1,7 @@
+namespace EvneRex
+{
+    public interface IHousemodusView
+    {
+        void OnHousemodusSettingsClick(Veltelio.HouseModus houseModus);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace EvneRex
+{
+    public interface ILightsAdapter
+    {
+        void OnLightClick(String actionTitle);
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvneRex
+{
+    public interface IProfileView
+    {
+        void OnChangePasswordClicked();
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvneRex
+{
+    public interface IUpdatesView
+    {
+        void StartFirmwareUpdating(bool sendUpdatingToServer = true);
+
+        void FirmwareUpdateFailed(Veltelio.ControllerFirmware FailedController);
+    }
+}

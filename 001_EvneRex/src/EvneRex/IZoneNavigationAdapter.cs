@@ -1,0 +1,11 @@
+using Android.Runtime;
+
+namespace EvneRex
+{
+    public interface IZoneNavigationAdapter
+    {
+        void OnZoneSelected(Veltelio.Zone zone, int depth, bool closeModals = true);
+
+        bool IsModalViewOpened();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace EvneRex.Interfaces
+{
+    public interface IDoubleSliderView
+    {
+        void OnSliderSlided(Boolean isItMin, Double temp);
+
+        void OnDown();
+
+        void OnUp(Boolean isItMin, Double temp);
+    }
+}

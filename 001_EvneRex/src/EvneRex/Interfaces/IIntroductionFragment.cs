@@ -1,0 +1,9 @@
+using Android.Views;
+
+namespace EvneRex.Interfaces
+{
+    public interface IIntroductionFragment
+    {
+        void ShowingFragmentPosition(int position);
+    }
+}

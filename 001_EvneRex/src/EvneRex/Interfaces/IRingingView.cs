@@ -1,0 +1,9 @@
+namespace EvneRex.Interfaces
+{
+    public interface IRingingView
+    {
+        void OnAnswerClick();
+
+        void OnRejectClick();
+    }
+}

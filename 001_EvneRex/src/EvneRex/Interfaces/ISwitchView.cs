@@ -1,0 +1,10 @@
+using Android.Views;
+using System;
+
+namespace EvneRex.Interfaces
+{
+    public interface ISwitchView
+    {
+        void SwitchClicked(Object sender, bool on);
+    }
+}

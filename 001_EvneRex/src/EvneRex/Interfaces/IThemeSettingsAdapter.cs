@@ -1,0 +1,9 @@
+using Android.Runtime;
+
+namespace EvneRex.Interfaces
+{
+    public interface IThemeSettingsAdapter
+    {
+        void OnThemeSelected(int position);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace EvneRex.Interfaces
+{
+    public interface IVerticalButtonView
+    {
+        void SelectedFeedback(Boolean selected);
+    }
+}

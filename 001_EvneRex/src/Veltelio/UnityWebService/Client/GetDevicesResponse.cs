@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace Veltelio.UnityWebService.Client
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "10.1.24.0 (Newtonsoft.Json v11.0.0.0)")] 
+    public class GetDevicesResponse 
+    {
+        
+        [Newtonsoft.Json.JsonPropertyAttribute("Devices", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.Collections.Generic.List<DeviceEntry> Devices { get; set; }
+                        
+        public string ToJson() {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(this);
+        }
+
+        public static GetDevicesResponse FromJson(string data) {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<GetDevicesResponse>(data);
+        }
+    }
+}
