@@ -8,7 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
 using Veltelio;
-using Veltelio.ControllerClient;
+using static Veltelio.ControllerClient;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -10,7 +10,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Veltelio;
-using Veltelio.ControllerClient;
+using static Veltelio.ControllerClient;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Com.Syncfusion.Charts;
 using Veltelio;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using Veltelio.UnityWebService.Client;
 
 namespace EvneRex

@@ -10,7 +10,7 @@ using Android.Util;
 using AndroidX.Core.App;
 using Firebase.Messaging;
 using Veltelio;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using EvneRex.Activities;
 using EvneRex.PortSip;
 

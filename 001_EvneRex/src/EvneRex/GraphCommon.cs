@@ -2,7 +2,7 @@ using Android.Graphics;
 using Microsoft.AppCenter.Crashes;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
-using Veltelio.WebClient;
+using static Veltelio.WebClient;
 using System;
 using System.Collections;
 using System.Collections.Generic;

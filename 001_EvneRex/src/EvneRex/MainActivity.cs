@@ -7,7 +7,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Veltelio;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using Veltelio.UnityWebService.Client;
 
 namespace EvneRex

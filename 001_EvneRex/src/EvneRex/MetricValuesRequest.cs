@@ -1,4 +1,4 @@
-using Veltelio.WebClient;
+using static Veltelio.WebClient;
 
 namespace EvneRex
 {

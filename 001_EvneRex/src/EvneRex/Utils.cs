@@ -16,7 +16,7 @@ using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using AndroidX.Core.Content.Resources;
 using Veltelio;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using Veltelio.UnityWebService.Client;
 using Activity = Android.App.Activity;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;

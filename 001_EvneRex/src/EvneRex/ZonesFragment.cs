@@ -14,7 +14,7 @@ using Android.Content;
 using Android.Graphics;
 using AndroidX.AppCompat.App;
 using Veltelio;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using Veltelio.Tablet;
 using EvneRex.Views;
 using ChartsView = Veltelio.ChartsView;

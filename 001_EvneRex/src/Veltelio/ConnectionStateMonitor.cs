@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Realms;
 using Veltelio.Model;
 using Veltelio.UnityWebService.Client;
-using static ControllerClient;
+using static Veltelio.ControllerClient;
 
 namespace Veltelio
 {

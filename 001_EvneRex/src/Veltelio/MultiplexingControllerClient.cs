@@ -377,7 +377,7 @@ namespace Veltelio
                 ? ProjectData.Global.Project.Controller.LocalIp
                 : ProjectData.Global.Project.Controller.PublicIp,
             new[] { 10023 },
-            System.Text.Encoding.GetEncoding(1252),
+            System.Text.CodePagesEncodingProvider.Instance.GetEncoding(1252),
             false,
             ControllerLogger);
         }

@@ -1,29 +1,4 @@
 namespace Veltelio {
-	public enum PanelState
-	{
-		Unknown,
-		
-		/// <summary>
-		/// Guest is visting
-		/// </summary>
-		Visit,
-		
-		/// <summary>
-		/// Do not disturb!
-		/// </summary>
-		DoNotDisturb,
-		
-		/// <summary>
-		/// Cleaning in progress
-		/// </summary>
-		Cleaning,
-		
-		/// <summary>
-		/// Do not open door because of contagious disease
-		/// </summary>
-		Contagion
-	}
-	
 	public class RoomState : ControllerObject {
 		public RoomState (long id, string name = null, string friendlyName = null) : base (id, name, friendlyName) {
 		}

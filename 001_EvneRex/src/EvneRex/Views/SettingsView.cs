@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Veltelio.ProjectData;
+using static Veltelio.ProjectData;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;

@@ -6,9 +6,9 @@ namespace Veltelio.Util
     public static class Translation
     {
         /// <summary>
-        /// Code page 1252 is not built in on every runtime, and GetEncoding can throw there.
+        /// Code page 1252 comes from the code-pages provider, as it is not built in on every runtime.
         /// </summary>
-        public static Encoding VeltelioEncoding = Encoding.GetEncoding(1252);
+        public static Encoding VeltelioEncoding = CodePagesEncodingProvider.Instance.GetEncoding(1252);
 
         public static CultureInfo VeltelioCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
 

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting.Messaging;
 
 namespace Veltelio.Util.OperationContext
 {
@@ -14,9 +13,9 @@ namespace Veltelio.Util.OperationContext
     public sealed class AsyncLocal<T>
     {
         /// <summary>
-        /// A unique slot name per instance keeps instances from sharing a CallContext slot.
+        /// One slot per instance keeps instances from sharing a value.
         /// </summary>
-        private readonly string _slotName = Guid.NewGuid().ToString("N");
+        private readonly System.Threading.AsyncLocal<object> _slot = new System.Threading.AsyncLocal<object>();
         private readonly T _defaultValue;
 
         public AsyncLocal() : this(default(T))
@@ -28,20 +27,19 @@ namespace Veltelio.Util.OperationContext
         /// Setting null or default is the same as unset, because a null slot falls back to the
         /// default value.
         /// </summary>
-        public bool IsValueSet => CallContext.LogicalGetData(_slotName) != null;
+        public bool IsValueSet => _slot.Value != null;
 
         public T Value
         {
             get
             {
-                var value = CallContext.LogicalGetData(_slotName);
+                var value = _slot.Value;
                 return value != null ? (T)value : _defaultValue;
             }
-            // Logical call-context data flows into async continuations and child threads started
-            // from this context.
-            set => CallContext.LogicalSetData(_slotName, value);
+            // The value flows into async continuations and child threads started from this context.
+            set => _slot.Value = value;
         }
 
-        public void ClearValue() => CallContext.FreeNamedDataSlot(_slotName);
+        public void ClearValue() => _slot.Value = null;
     }
 }
