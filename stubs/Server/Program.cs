@@ -1,0 +1,22 @@
+// Stand-in server: one program that serves one home on this machine, the vendor web service
+// (HTTPS, WebService.cs) and the traffic server / home controller line protocol (TCP,
+// ControllerServer.cs), from the data files in Data/.
+using System;
+using System.IO;
+using System.Threading;
+
+namespace StandIn.Server
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var host = args.Length > 0 ? args[0] : "localhost";
+            var dataDir = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "Data");
+            var web = WebService.Start(host, dataDir);
+            var controller = ControllerServer.Start(host, dataDir);
+            Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}
