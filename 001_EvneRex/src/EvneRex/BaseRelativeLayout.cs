@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Widget;
+using Android.Views;
 
 namespace EvneRex
 {

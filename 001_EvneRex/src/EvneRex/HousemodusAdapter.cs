@@ -17,7 +17,6 @@ namespace EvneRex
 {
     using Veltelio.Common.Screen;
     using Veltelio.Common.UI;
-    using Google.Android.Material.ImageView;
 
     /// <summary>
     /// House-mode button row. It works like the heating adapter, but the icons come from the caller

@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Android.Content;
-using Java.Security;
 using Xamarin.Essentials;
 using static Android.Provider.Settings;
 

@@ -85,7 +85,7 @@ namespace EvneRex
             var isTablet = ScreenHelper.IsTablet;
             // Tablets get a grid with 3 columns in landscape and 2 in portrait; phones get a
             // single-column list.
-            var numOfItems = Resources.Configuration.Orientation == Orientation.Landscape ? 3 : 2;
+            var numOfItems = Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape ? 3 : 2;
             // The cast gives both branches a common type; GridLayoutManager derives from
             // LinearLayoutManager.
             var layoutManager = isTablet ? (LinearLayoutManager) new GridLayoutManager(context, numOfItems) : new LinearLayoutManager(context);

@@ -1,0 +1,24 @@
+// Stand-in for Android.Provider.Settings (Mono.Android): the device settings the app reads.
+using Android.Content;
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+            public static string GetString(ContentResolver resolver, string name) => name == AndroidId ? "0000000000000000" : null;
+        }
+
+        public static class System
+        {
+            public const string ScreenBrightness = "screen_brightness";
+            public static bool CanWrite(Context context) => false;
+            public static string GetString(ContentResolver resolver, string name) => null;
+        }
+
+        public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS";
+        public const string ActionSettings = "android.settings.SETTINGS";
+    }
+}
