@@ -26,6 +26,7 @@ namespace Android.Content
         public virtual PackageManager PackageManager { get; } = new PackageManager();
         public virtual Context ApplicationContext => Android.App.Application.Context ?? this;
         public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
+        public virtual AssetManager Assets { get; } = new AssetManager();
         public virtual Java.IO.File FilesDir => new Java.IO.File(HostEnvironment.DataDirectory);
         public virtual Java.IO.File CacheDir => new Java.IO.File(Directory.CreateDirectory(Path.Combine(HostEnvironment.DataDirectory, "cache")).FullName);
         public virtual Java.IO.File GetExternalFilesDir(string type)
