@@ -10,6 +10,7 @@ delegate bool _JniMarshal_PPF_Z (IntPtr jnienv, IntPtr klass, float p0);
 delegate void _JniMarshal_PPIIII_V (IntPtr jnienv, IntPtr klass, int p0, int p1, int p2, int p3);
 delegate void _JniMarshal_PPII_V (IntPtr jnienv, IntPtr klass, int p0, int p1);
 delegate bool _JniMarshal_PPII_Z (IntPtr jnienv, IntPtr klass, int p0, int p1);
+delegate IntPtr _JniMarshal_PPIJJF_L (IntPtr jnienv, IntPtr klass, int p0, long p1, long p2, float p3);
 delegate void _JniMarshal_PPIL_V (IntPtr jnienv, IntPtr klass, int p0, IntPtr p1);
 delegate float _JniMarshal_PPI_F (IntPtr jnienv, IntPtr klass, int p0);
 delegate int _JniMarshal_PPI_I (IntPtr jnienv, IntPtr klass, int p0);
