@@ -102,7 +102,7 @@ namespace Android.OS
         S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34,
     }
 
-    public static class Build
+    public static partial class Build
     {
         public static string Model => "EvneRex host";
         public static string Manufacturer => "stand-in";
@@ -111,10 +111,9 @@ namespace Android.OS
         public static string Product => "host";
         public static string Serial => "unknown";
         public static string Hardware => "host";
-        public static class VERSION
+        public static partial class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
-            public static string Release => "10";
         }
     }
 
