@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 
 namespace Veltelio
@@ -17,17 +16,71 @@ namespace Veltelio
         Motorized
     }
 
+    public enum ActionState
+    {
+        Deactivate = 0,
+        Activate = 1
+    }
+
+    /// <summary>
+    /// The blinds of a zone, worked all at once; its value is its BlindsModusType number.
+    /// </summary>
     public class Blinds : ControllerObject
     {
         public Blinds(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
         {
         }
+
+        public BlindsType BlindsType { get; set; }
+        public ControllerAction UpAction { get; set; }
+        public ControllerAction DownAction { get; set; }
+        public ControllerAction StopAction { get; set; }
+        public ControllerAction OpenAction { get; set; }
+        public ControllerAction CloseAction { get; set; }
+
+        public BlindsModusType Status => GetDouble(0) is double d ? BlindsModus.GetBlindsModusTypeFromRawValue(d) : BlindsModusType.Unknown;
+
+        public Task UpAsync() => RunAsync(UpAction);
+        public Task DownAsync() => RunAsync(DownAction);
+        public Task StopAsync() => RunAsync(StopAction);
+        public Task OpenAsync() => RunAsync(OpenAction);
+        public Task CloseAsync() => RunAsync(CloseAction);
     }
 
+    /// <summary>One blind of a zone.</summary>
+    public class IndividualBlinds : Blinds
+    {
+        public IndividualBlinds(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The light sensor that closes blinds: its value is the light measured (lux); the limit and
+    /// the switch that puts it in force are objects of their own.
+    /// </summary>
     public class BlindsLightSensor : ControllerObject
     {
         public BlindsLightSensor(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
         {
         }
+
+        public ControllerValue LightLimit { get; set; }
+        public ControllerValue EnableSensor { get; set; }
+        public SetControllerAction SetLightLimitAction { get; set; }
+        /// <summary>Takes the ActionState number.</summary>
+        public ControllerAction EnableSensorAction { get; set; }
+
+        public int? Value => GetDouble(0) is double d ? (int)d : (int?)null;
+
+        public int? LightLimitValue => LightLimit == null || double.IsNaN(LightLimit.Value) ? (int?)null : (int)LightLimit.Value;
+
+        public LightSensorState EnableSensorStatus => EnableSensor == null || double.IsNaN(EnableSensor.Value)
+            ? LightSensorState.Unknown
+            : EnableSensor.Value != 0 ? LightSensorState.On : LightSensorState.Off;
+
+        public Task EnableSensorActionAsync(ActionState state) => RunAsync(EnableSensorAction, (int)state);
+
+        public Task ChangeLightLimitTo(int limit) => RunAsync(SetLightLimitAction, limit);
     }
 }

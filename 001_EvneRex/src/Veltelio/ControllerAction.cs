@@ -16,6 +16,8 @@ namespace Veltelio
 
         public int Id { get; protected set; }
         public string Name { get; set; }
+        public string FriendlyName { get; set; }
+        public string Image { get; set; }
         public IObjects Client { get; set; }
 
         public virtual async Task InvokeAsync(params object[] arguments)

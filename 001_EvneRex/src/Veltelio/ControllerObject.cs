@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Veltelio
 {
@@ -54,6 +55,8 @@ namespace Veltelio
         public int State { get; protected set; }
         public ControllerObjectDataState DataState { get; set; }
         public object[] Values { get; protected set; }
+        /// <summary>Place in its zone's lists, from the project data.</summary>
+        public int DisplayOrder { get; set; }
 
         public event UpdateEventHandler Update;
 
@@ -79,8 +82,35 @@ namespace Veltelio
             Set(name, type, enabled, state, dataState, new[] { value });
         }
 
+        /// <summary>
+        /// Hands the repository to every ControllerAction property that is set.
+        /// </summary>
         public virtual void SetObjectRepository(IObjects objects)
         {
+            foreach (var property in GetType().GetProperties().Where(p => typeof(ControllerAction).IsAssignableFrom(p.PropertyType) && p.CanRead))
+            {
+                if (property.GetValue(this) is ControllerAction action)
+                    action.Client = objects;
+            }
+        }
+
+        /// <summary>
+        /// Runs the action, marking the object as changing until its new state arrives; a missing action does nothing.
+        /// </summary>
+        protected async Task RunAsync(ControllerAction action, params object[] arguments)
+        {
+            if (action == null)
+                return;
+            DataState |= ControllerObjectDataState.Changing;
+            try
+            {
+                await action.InvokeAsync(arguments).ConfigureAwait(false);
+            }
+            catch
+            {
+                DataState &= ~ControllerObjectDataState.Changing;
+                throw;
+            }
         }
 
         protected void OnUpdate()
@@ -105,5 +135,17 @@ namespace Veltelio
                     return null;
             }
         }
+    }
+
+    /// <summary>
+    /// A controller object read as one number, e.g. a memory holding a temperature; NaN until received.
+    /// </summary>
+    public class ControllerValue : ControllerObject
+    {
+        public ControllerValue(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
+        {
+        }
+
+        public double Value => GetDouble(0) ?? double.NaN;
     }
 }

@@ -39,7 +39,7 @@ namespace Veltelio
     }
 
     /// <summary>
-    /// A calendar entry of a GoogleTimer.
+    /// A calendar entry of a GoogleTimer, read from the timer's value at Index.
     /// </summary>
     public class GoogleTimerSlot
     {
@@ -51,6 +51,19 @@ namespace Veltelio
 
         public GoogleTimer Timer { get; protected set; }
         public int Index { get; protected set; }
+
+        public string Description => Field(0)?.Replace('~', ' ');
+        public string LongStartDate => Field(1);
+        public string ShortStartDate => Field(2);
+        public string ShortStartTime => Field(3);
+        public string ShortEndTime => Field(4);
+        public string StartDayOfWeek => Field(5);
+
+        string Field(int field)
+        {
+            var fields = (Timer.Values != null && Index < Timer.Values.Length ? Timer.Values[Index] as string : null)?.Split(' ');
+            return fields != null && field < fields.Length ? fields[field] : null;
+        }
     }
 
     public class SipDevice
