@@ -11,11 +11,13 @@ namespace StandIn.Server
     {
         public static void Main(string[] args)
         {
+            // "name[:port]": the web service listens on the port (443 when none is given).
             var host = args.Length > 0 ? args[0] : "localhost";
             var dataDir = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "Data");
             var web = WebService.Start(host, dataDir);
-            var controller = ControllerServer.Start(host, dataDir);
+            var controller = ControllerServer.Start(host.Split(':')[0], dataDir);
             Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
+            Console.WriteLine($"Log in with host {web.Host}; trust its certificate with SSL_CERT_FILE={web.CertificateFile}");
             Thread.Sleep(Timeout.Infinite);
         }
     }

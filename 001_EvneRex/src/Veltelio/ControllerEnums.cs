@@ -288,6 +288,7 @@ namespace Veltelio
     {
         SubZone = 0,
         Residence = 1,
-        Area = 2
+        Area = 2,
+        Root = 3
     }
 }

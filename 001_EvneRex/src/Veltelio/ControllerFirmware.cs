@@ -1,3 +1,6 @@
+using System;
+using Veltelio.UnityWebService.Client;
+
 namespace Veltelio
 {
     /// <summary>
@@ -5,5 +8,21 @@ namespace Veltelio
     /// </summary>
     public class ControllerFirmware
     {
+        public ControllerFirmware(ProjectController controller, GetControllerFirmwareResponse firmware)
+        {
+            Controller = controller;
+            Firmware = firmware;
+        }
+
+        public ProjectController Controller { get; }
+
+        public GetControllerFirmwareResponse Firmware { get; set; }
+
+        /// <summary>The upload progress in percent, 0..100.</summary>
+        public int FriendlyUploadProgress => Math.Max(0, Math.Min(100, Firmware?.UploadProgress ?? 0));
+
+        public string GetControllerName() => string.IsNullOrWhiteSpace(Controller.Name) ? Controller.SerialNumber : Controller.Name;
+
+        public ControllerModel GetControllerType() => Controller.Model ?? ControllerModel.Unknown;
     }
 }

@@ -247,7 +247,7 @@ namespace Veltelio
         /// </summary>
         protected override async Task ParseMessageAsync(ControllerMessage message)
         {
-            using var op = new OperationContext.DisposableOperationId(message.Header.OperationId);
+            using var op = new Util.OperationContext.DisposableOperationId(message.Header.OperationId);
 
             if (message.Type == ControllerMessage.RecordType.ReceivedValue)
             {
@@ -611,6 +611,15 @@ namespace Veltelio
             }
 
             ResetPingTimer(TimeSpan.Zero);
+        }
+
+        /// <summary>
+        /// Re-arms the ping timeout (on start and on every reply): a connection problem is reported
+        /// when no reply comes within two ping periods.
+        /// </summary>
+        private void ResetPingTimer(TimeSpan latency)
+        {
+            _pingTimeout?.Change(PingPeriod + PingPeriod, Timeout.InfiniteTimeSpan);
         }
 
         public override void Disconnect()

@@ -5,7 +5,7 @@ using Veltelio.UnityWebService.Client;
 namespace Veltelio
 {
     /// <summary>
-    /// The members have no explicit values, so they number 0..9 in declaration order; reordering
+    /// The members have no explicit values, so they number 0..11 in declaration order; reordering
     /// them changes stored or compared values.
     /// </summary>
     public enum UpdateStatus
@@ -19,7 +19,9 @@ namespace Veltelio
         RebuildingProject,
         RebuildingProjectFailure,
         Updated,
-        Error
+        Error,
+        None,
+        FirmwareUpToDate
     };
 
 

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Veltelio.UnityWebService.Client
 {
-    public class ClientBase
+    public partial class ClientBase
     {
         private HttpClient _client;
         public ClientBase()

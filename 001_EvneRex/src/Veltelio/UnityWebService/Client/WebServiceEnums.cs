@@ -149,6 +149,7 @@ namespace Veltelio.UnityWebService.Client
     {
         Available = 0,
         Vacation = 1,
+        Unavailable = 2,
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "10.1.24.0 (Newtonsoft.Json v11.0.0.0)")]
@@ -283,6 +284,7 @@ namespace Veltelio.UnityWebService.Client
         Lutron = 56,
         Vayyar = 57,
         Grandstream = 58,
+        Lux = 59,
         Virtual = 1000,
         Unknown = 1001,
     }

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Veltelio.UnityWebService.Client;
+
+namespace Veltelio
+{
+    /// <summary>
+    /// The controller objects, actions and custom tiles of a project, made from its functions,
+    /// devices and tiles: each function names the class of its object (or "ControllerAction" /
+    /// "SetControllerAction" for an action), its short id and its zone.
+    /// </summary>
+    public partial class Project
+    {
+        /// <summary>The controller objects by their short id.</summary>
+        public Dictionary<int, ControllerObject> ControllerObjects { get; set; } = new Dictionary<int, ControllerObject>();
+
+        /// <summary>The controller's actions (macros, set-memory actions) by their short id.</summary>
+        public Dictionary<int, ControllerAction> ControllerActions { get; set; } = new Dictionary<int, ControllerAction>();
+
+        public List<DeviceEntry> Devices { get; set; } = new List<DeviceEntry>();
+
+        public static void InitializeFunctions(Project project, List<ProjectFunction> functions)
+        {
+            project.ControllerObjects = new Dictionary<int, ControllerObject>();
+            project.ControllerActions = new Dictionary<int, ControllerAction>();
+            foreach (var zone in project.Zones.Values)
+                zone.ControllerObjects.Clear();
+
+            foreach (var function in functions ?? new List<ProjectFunction>())
+            {
+                if (function.Type == nameof(SetControllerAction))
+                {
+                    project.ControllerActions[function.ShortId] = new SetControllerAction(function.ShortId,
+                        function.ShortIds?.ElementAtOrDefault(0) ?? 0, function.ShortIds?.ElementAtOrDefault(1) ?? 0, function.Name);
+                    continue;
+                }
+                if (function.Type == nameof(ControllerAction))
+                {
+                    project.ControllerActions[function.ShortId] = new ControllerAction(function.ShortId, function.Name);
+                    continue;
+                }
+
+                var type = typeof(ControllerObject).Assembly.GetType(typeof(ControllerObject).Namespace + "." + function.Type);
+                if (type == null || !typeof(ControllerObject).IsAssignableFrom(type))
+                    continue;
+                var controllerObject = (ControllerObject)Activator.CreateInstance(type, (long)function.ShortId, function.Name, function.FriendlyName ?? function.Name);
+                project.ControllerObjects[function.ShortId] = controllerObject;
+                if (function.ZoneId.HasValue && project.Zones.TryGetValue(function.ZoneId.Value, out var zone))
+                    zone.ControllerObjects.Add(controllerObject);
+            }
+        }
+
+        public static void InitializeDevices(Project project, List<DeviceEntry> devices, Token token)
+        {
+            project.Devices = devices ?? new List<DeviceEntry>();
+        }
+
+        public static void InitializeTiles(Project project, List<CustomTileDto> tiles)
+        {
+            foreach (var zone in project.Zones.Values)
+                zone.CustomTiles.Clear();
+            foreach (var tile in tiles ?? new List<CustomTileDto>())
+            {
+                if (!tile.ZoneId.HasValue || !project.Zones.TryGetValue(tile.ZoneId.Value, out var zone))
+                    continue;
+                zone.CustomTiles.Add(new CustomTile
+                {
+                    TileId = tile.TileId,
+                    Name = tile.Name,
+                    Elements = (tile.Elements ?? new List<TileElementDto>()).Select(e => new TileElementSetup
+                    {
+                        Type = Enum.TryParse<TileElementSetup.ElementType>(e.Type, out var elementType) ? elementType : TileElementSetup.ElementType.StaticText,
+                        Name = e.Name,
+                        Option = e.Option,
+                        Image = e.Image,
+                        GridPos = e.GridPos,
+                        HAlignment = e.HAlignment,
+                        VAlignment = e.VAlignment,
+                        ShortIds = e.ShortIds
+                    }).ToList()
+                });
+            }
+            project.CustomTilesSerialization = Newtonsoft.Json.JsonConvert.SerializeObject(tiles);
+        }
+    }
+
+    public partial class Zone
+    {
+        /// <summary>The controller objects of the zone's functions.</summary>
+        public List<ControllerObject> ControllerObjects { get; } = new List<ControllerObject>();
+
+        public List<CustomTile> CustomTiles { get; } = new List<CustomTile>();
+    }
+}
