@@ -57,6 +57,10 @@ namespace StandIn.Server
                 if (controller["LocalIp"] == null || controller["LocalIp"].Type == JTokenType.Null)
                     controller["LocalIp"] = loopback.ToString();
             service.Run(name, loopback, port);
+            // The weather of the projects is asked from this service's own weather page.
+            foreach (var project in service._data["projects"].OfType<JObject>())
+                if (project["YrWeatherUrl"] == null || project["YrWeatherUrl"].Type == JTokenType.Null)
+                    project["YrWeatherUrl"] = "https://" + service.Host + "/api/v1/server/weather";
             return service;
         }
 
@@ -94,6 +98,8 @@ namespace StandIn.Server
             {
                 var route = path.Substring("/api/v1/".Length).Split('/');
                 var user = Authenticate(request.Headers.Authorization.ToString(), route[0] == "tokens" && request.Method == "POST");
+                if (user == null && route[0] == "server")
+                    user = new JObject(); // the service's own documents and directories are public
                 if (user == null)
                     answer = (401, new { Message = "Authorization has been denied for this request." });
                 else
@@ -105,6 +111,11 @@ namespace StandIn.Server
             {
                 context.Response.ContentType = "image/png";
                 await context.Response.Body.WriteAsync(bytes);
+            }
+            else if (answer.Body is string text)
+            {
+                context.Response.ContentType = text.StartsWith("<?xml") ? "text/xml" : "text/html";
+                await context.Response.WriteAsync(text);
             }
             else if (answer.Body != null)
             {
@@ -247,6 +258,42 @@ namespace StandIn.Server
                     return imageFile == null ? (404, null) : (200, Convert.FromBase64String((string)imageFile));
                 case "GET zones/*":
                     return (200, zone);
+                case "POST projects/*/rebuild":
+                    Modified(project);
+                    project["RebuildAdvice"] = 0;
+                    return (204, null);
+                case "GET projects/*/metrics":
+                    return (200, new JArray(project["Metrics"].Select(m => Without((JObject)m, "Samples"))));
+                case "GET projects/*/metrics/values":
+                    return (200, MetricValues(project, query));
+                case "POST controllers/*/firmware/update":
+                    var updated = Projects(user).SelectMany(p => p["Controllers"]).FirstOrDefault(c => (string)c["ControllerId"] == route[1]);
+                    if (updated == null)
+                        return (404, null);
+                    // The new firmware is installed at once: the next poll finds the update done.
+                    updated["Firmware"]["InstalledVersion"] = updated["Firmware"]["AvailableVersion"];
+                    updated["Firmware"]["UpdateAdvice"] = 0;
+                    updated["Firmware"]["UpdateState"] = 2;
+                    updated["Firmware"]["UploadProgress"] = 100;
+                    return (204, null);
+                case "GET support/ticketfields":
+                    return (200, _data["support"]["TicketFields"]);
+                case "POST support/tickets":
+                    var tickets = (JArray)(_data["support"]["Tickets"] ?? (_data["support"]["Tickets"] = new JArray()));
+                    body["id"] = tickets.Count + 1;
+                    body["spam"] = false;
+                    tickets.Add(body);
+                    return (201, body);
+                case "GET server/documentation/privacypolicy":
+                case "GET server/documentation/termsofuse":
+                    return (200, (string)_data["documents"][route[2].ToLowerInvariant()]);
+                case "GET server/weather":
+                    return (200, _data["weather"]);
+                case "GET server/radiochannels":
+                    var search = (string)query["search"];
+                    var outlines = _data["radioChannels"].Where(c => search == null || ((string)c["text"]).Contains(search, StringComparison.OrdinalIgnoreCase))
+                        .Select(c => $"<outline text=\"{WebUtility.HtmlEncode((string)c["text"])}\" guide_id=\"{c["guide_id"]}\" image=\"{c["image"]}\" />");
+                    return (200, "<?xml version=\"1.0\" encoding=\"UTF-8\"?><opml version=\"1\"><body>" + string.Concat(outlines) + "</body></opml>");
                 case "GET controllers/*":
                 case "GET controllers/*/firmware":
                     var controller = Projects(user).SelectMany(p => p["Controllers"]).FirstOrDefault(c => (string)c["ControllerId"] == route[1] || (string)c["MacAddress"] == route[1]);
@@ -254,6 +301,29 @@ namespace StandIn.Server
                 default:
                     return (404, new { Message = "No such resource: " + key });
             }
+        }
+
+        /// <summary>The samples of the asked metrics between from and to, averaged per bucket of the resolution.</summary>
+        private static JArray MetricValues(JObject project, IQueryCollection query)
+        {
+            var ids = ((string)query["metricIds"] ?? "").Split(',');
+            var (from, to) = (DateTime.Parse(query["from"]), DateTime.Parse(query["to"]));
+            Func<DateTime, DateTime> bucket;
+            switch ((string)query["resolution"])
+            {
+                case "Minute": bucket = t => new DateTime(t.Year, t.Month, t.Day, t.Hour, t.Minute, 0); break;
+                case "Hour": bucket = t => new DateTime(t.Year, t.Month, t.Day, t.Hour, 0, 0); break;
+                case "Month": bucket = t => new DateTime(t.Year, t.Month, 1); break;
+                case "Year": bucket = t => new DateTime(t.Year, 1, 1); break;
+                default: bucket = t => t.Date; break;
+            }
+            return new JArray(project["Metrics"].Where(m => ids.Contains((string)m["MetricId"])).Select(m => new JObject
+            {
+                ["MetricId"] = m["MetricId"],
+                ["Values"] = new JArray(m["Samples"].Select(v => ((DateTime)v["TimestampLocal"], (double)v["AverageValue"]))
+                    .Where(v => v.Item1 >= from && v.Item1 <= to).GroupBy(v => bucket(v.Item1)).OrderBy(g => g.Key)
+                    .Select(g => new JObject { ["TimestampLocal"] = g.Key, ["AverageValue"] = g.Average(v => v.Item2) }))
+            }));
         }
 
         private static string Include(string name)
@@ -281,7 +351,7 @@ namespace StandIn.Server
         }
 
         private JToken[] Projects(JObject user) =>
-            _data["projects"].Where(p => user["Projects"].Any(id => (Guid)id == (Guid)p["ProjectId"])).ToArray();
+            _data["projects"].Where(p => user["Projects"]?.Any(id => (Guid)id == (Guid)p["ProjectId"]) == true).ToArray();
 
         private JObject Project(JObject user, Guid id) => (JObject)Projects(user).FirstOrDefault(p => (Guid)p["ProjectId"] == id);
 

@@ -185,6 +185,12 @@ namespace Veltelio
         public Task<GetControllerDetailsResponse> GetControllerDetailsAsync(Token token, string controllerIdentifier) =>
             CallAsync(token, nameof(GetControllerDetailsAsync), () => ControllersClient.GetControllerDetailsAsync(controllerIdentifier, _cancellation.Token));
 
+        public Task StartFirmwareUpdateAsync(Token token, string controllerIdentifier) =>
+            CallAsync(token, nameof(StartFirmwareUpdateAsync), () => ControllersClient.StartFirmwareUpdateAsync(controllerIdentifier, _cancellation.Token));
+
+        public Task RebuildProjectAsync(Token token, Guid projectId) =>
+            CallAsync(token, nameof(RebuildProjectAsync), () => ProjectsClient.RebuildAsync(projectId, _cancellation.Token));
+
         public Task<Dictionary<string, string>> GetUserDetailsAsync(Token token) =>
             CallAsync(token, nameof(GetUserDetailsAsync), () => AppUsersClient.GetUserDetailsAsync());
 

@@ -111,6 +111,9 @@ namespace Veltelio.UnityWebService.Client
         public Task<List<ProjectMetricValueSet>> GetMetricValuesAsync(Guid projectId, IEnumerable<Guid> metricIds, DateTime fromLocal, DateTime toLocal, ProjectMetricTimeResolution resolution, CancellationToken cancellationToken = default) =>
             SendAsync<List<ProjectMetricValueSet>>(HttpMethod.Get, Url("projects/" + projectId + "/metrics/values", ("metricIds", metricIds), ("from", fromLocal.ToString("s")), ("to", toLocal.ToString("s")), ("resolution", resolution)), null, cancellationToken);
 
+        public Task RebuildAsync(Guid projectId, CancellationToken cancellationToken = default) =>
+            SendAsync(HttpMethod.Post, Url("projects/" + projectId + "/rebuild"), new { }, cancellationToken);
+
         public Task UpdateUserRolesAsync(Guid projectId, Guid userId, object roles, CancellationToken cancellationToken = default) =>
             SendAsync(HttpMethod.Put, Url("projects/" + projectId + "/users/" + userId + "/roles"), roles, cancellationToken);
     }
@@ -245,6 +248,9 @@ namespace Veltelio.UnityWebService.Client
 
         public Task<GetControllerFirmwareResponse> GetFirmwareAsync(string controllerId, CancellationToken cancellationToken = default) =>
             SendAsync<GetControllerFirmwareResponse>(HttpMethod.Get, Url("controllers/" + controllerId + "/firmware"), null, cancellationToken);
+
+        public Task StartFirmwareUpdateAsync(string controllerId, CancellationToken cancellationToken = default) =>
+            SendAsync(HttpMethod.Post, Url("controllers/" + controllerId + "/firmware/update"), new { }, cancellationToken);
     }
 
     public class ServerClient : ClientBase
