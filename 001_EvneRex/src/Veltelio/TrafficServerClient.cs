@@ -613,6 +613,15 @@ namespace Veltelio
             ResetPingTimer(TimeSpan.Zero);
         }
 
+        /// <summary>
+        /// Arms the ping timeout: with no pong within two ping periods (plus the last latency) the
+        /// connection counts as lost.
+        /// </summary>
+        private void ResetPingTimer(TimeSpan latency)
+        {
+            _pingTimeout?.Change(PingPeriod + PingPeriod + latency, Timeout.InfiniteTimeSpan);
+        }
+
         public override void Disconnect()
         {
             base.Disconnect();
