@@ -184,7 +184,7 @@ namespace StandIn.Server
                     // A TLS client hello starts with 0x16; a plain frame with a control byte.
                     if (await reader.PeekAsync() == 0x16 && _certificate != null)
                     {
-                        var ssl = new SslStream(connection.Stream, false);
+                        var ssl = new SslStream(new ReplayStream(connection.Stream, 0x16), false);
                         await ssl.AuthenticateAsServerAsync(_certificate, false, false);
                         connection.Stream = ssl;
                         reader = new FrameReader(ssl);
@@ -429,6 +429,54 @@ namespace StandIn.Server
             {
                 connection.Lock.Release();
             }
+        }
+
+        /// <summary>A stream that gives one byte already read before the rest of the inner stream.</summary>
+        class ReplayStream : Stream
+        {
+            readonly Stream _inner;
+            int _first;
+
+            public ReplayStream(Stream inner, byte first)
+            {
+                _inner = inner;
+                _first = first;
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (_first < 0 || count == 0)
+                    return _inner.Read(buffer, offset, count);
+                buffer[offset] = (byte)_first;
+                _first = -1;
+                return 1;
+            }
+
+            public override Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken) =>
+                _first < 0 ? _inner.ReadAsync(buffer, offset, count, cancellationToken) : Task.FromResult(Read(buffer, offset, count));
+
+            public override ValueTask<int> ReadAsync(Memory<byte> buffer, CancellationToken cancellationToken = default)
+            {
+                if (_first < 0 || buffer.Length == 0)
+                    return _inner.ReadAsync(buffer, cancellationToken);
+                buffer.Span[0] = (byte)_first;
+                _first = -1;
+                return new ValueTask<int>(1);
+            }
+
+            public override void Write(byte[] buffer, int offset, int count) => _inner.Write(buffer, offset, count);
+            public override Task WriteAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken) => _inner.WriteAsync(buffer, offset, count, cancellationToken);
+            public override ValueTask WriteAsync(ReadOnlyMemory<byte> buffer, CancellationToken cancellationToken = default) => _inner.WriteAsync(buffer, cancellationToken);
+            public override void Flush() => _inner.Flush();
+            public override Task FlushAsync(CancellationToken cancellationToken) => _inner.FlushAsync(cancellationToken);
+            public override bool CanRead => true;
+            public override bool CanSeek => false;
+            public override bool CanWrite => true;
+            public override long Length => throw new NotSupportedException();
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
+            protected override void Dispose(bool disposing) => _inner.Dispose();
         }
 
         /// <summary>Reads [07]header, then [01|05|06]body[02]; returns the body of type 1 frames.</summary>

@@ -11,6 +11,8 @@ namespace Veltelio
     {
         public Guid TileId { get; set; }
         public string Name { get; set; }
+        /// <summary>The name of the tile's background image in the project's files.</summary>
+        public string Image { get; set; }
         public List<TileElementSetup> Elements { get; set; } = new List<TileElementSetup>();
     }
 
