@@ -205,6 +205,10 @@ namespace StandIn.Server
                     return (403, new { Message = "Calling over the internet is not enabled." });
                 case "GET devices":
                     return (200, new { Devices = project["Devices"] });
+                case "GET devices/*/images/latest":
+                    var camera = Projects(user).SelectMany(p => p["Devices"]).FirstOrDefault(d => (Guid)d["DeviceId"] == id);
+                    var snapshot = camera == null ? null : camera.Parent.Parent.Parent["Files"]?[(string)camera["Image"] ?? ""];
+                    return snapshot == null ? (404, null) : (200, Convert.FromBase64String((string)snapshot));
                 case "GET projects/*":
                     return (200, Project(project, ((string)query["include"] ?? "").Split(',').Select(Include).Where(i => i != null).ToArray()));
                 case "GET projects/*/functions":

@@ -614,12 +614,12 @@ namespace Veltelio
         }
 
         /// <summary>
-        /// Re-arms the ping timeout (on start and on every reply): a connection problem is reported
-        /// when no reply comes within two ping periods.
+        /// Arms the ping timeout: with no pong within two ping periods (plus the last latency) the
+        /// connection counts as lost.
         /// </summary>
         private void ResetPingTimer(TimeSpan latency)
         {
-            _pingTimeout?.Change(PingPeriod + PingPeriod, Timeout.InfiniteTimeSpan);
+            _pingTimeout?.Change(PingPeriod + PingPeriod + latency, Timeout.InfiniteTimeSpan);
         }
 
         public override void Disconnect()

@@ -43,7 +43,7 @@ namespace Veltelio.UnityWebService.Client
         public ZoneType Type { get; set; }
         public ZoneSubType? SubType { get; set; }
         public string DisplayImage { get; set; }
-        public int DisplaySortOrder { get; set; }
+        public int? DisplaySortOrder { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool HasControlPermission { get; set; } = true;
         public string Information { get; set; }
