@@ -895,7 +895,11 @@ namespace EvneRex
 			if (requestCode == ZoneFragment.PERMISSIONS_REQUEST_EXTERNAL_STORAGE && granted)
 				SetBackgroundImage(ApplicationPreferences.GetBackgroundImage());
 			else if (requestCode == SettingsView.PERMISSIONS_REQUEST_EXTERNAL_STORAGE && !granted)
-				_navigationViews.OfType<SettingsView>().FirstOrDefault()?.SetSwitchCheckedValue(_navigationViews.OfType<SettingsView>().First().BackgroundSwitch, false);
+			{
+				// Without the permission no image can be picked, so the background switch goes back off.
+				var settingsView = _navigationViews.OfType<SettingsView>().FirstOrDefault();
+				settingsView?.SetSwitchCheckedValue(settingsView.BackgroundSwitch, false);
+			}
 		}
 
 		#endregion
