@@ -14,7 +14,6 @@ using Realms.Sync.Exceptions;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 using EvneRex.Managers;
-using EvneRex.UnityNative;
 using Xamarin.Essentials;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 

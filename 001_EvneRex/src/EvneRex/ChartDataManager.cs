@@ -14,18 +14,6 @@ using Veltelio.UnityWebService.Client;
 
 namespace EvneRex
 {
-    public enum ChartMetricsGroup
-    {
-        LiveConsumption,
-        OutsideTemperatureAndMainMeter,
-        RoomTemperatureAndHeatPower,
-        HeatPowerOnlyAVG,
-        HeatPowerOnlyGRP,
-        EnergyDistributionGRP,
-        EnergyDistribution,
-        HeatPowerOnly
-    }
-
     public class ChartDataManager
     {
         public static double GroupToPercent { get; private set; } = 4;

@@ -40,7 +40,11 @@ namespace EvneRex
         /// <summary>
         /// NotApplicable comes after Custom, so the members are not ordered by period length.
         /// </summary>
-        NotApplicable
+        NotApplicable,
+        Daily = Last24HoursWith1HourStep,
+        Weekly = LastWeekWith1DayStep,
+        Monthly = LastMonthWith1DayStep,
+        Yearly = LastYearWith1MonthStep
     }
 
     public enum DayType
@@ -122,7 +126,8 @@ namespace EvneRex
     public enum TimelineType
     {
         Orange,
-        Green
+        Green,
+        Work
     }
 
     public enum UserRole

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using EvneRex.Adapters;
-using EvneRex.Communication;
 using EvneRex.Interfaces;
 using EvneRex.Views;
 using Veltelio;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Java.Lang;
-using EvneRex.Common;
 using EvneRex.Interfaces;
 using EvneRex.Views;
 

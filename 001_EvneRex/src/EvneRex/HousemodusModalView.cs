@@ -196,8 +196,8 @@ namespace EvneRex
             _housemodusAdapter = new HousemodusModalMenuAdapter(activity, ThemeHelper);
             // The mode shown as selected comes from the house modus's current status, mapped to a
             // menu position.
-            var modusSettingsType = Veltelio.HousemodusHelper.ConvertToSettingsType(housemodus.ImmediateStatus);
-            _housemodusAdapter.SetSelectedIndex(Veltelio.HousemodusHelper.GetSettingsTypePosition(modusSettingsType));
+            var modusSettingsType = HousemodusHelper.ConvertToSettingsType(housemodus.ImmediateStatus);
+            _housemodusAdapter.SetSelectedIndex(HousemodusHelper.GetSettingsTypePosition(modusSettingsType));
             _housemodusAdapter.parentDelegate = this;
             MenuList.SetAdapter(_housemodusAdapter);
 
@@ -235,13 +235,13 @@ namespace EvneRex
             Subscribe();
             // CurrentMenuValue decides which per-mode setting the light and heat taps change. It
             // has to match the menu's selected index.
-            CurrentMenuValue = Veltelio.HousemodusHelper.ConvertToSettingsType(_housemodus.ImmediateStatus);
+            CurrentMenuValue = HousemodusHelper.ConvertToSettingsType(_housemodus.ImmediateStatus);
 
             // This runs after the adapters are attached, so all three lists show the mode taken
             // from the house modus's current ImmediateStatus.
             _context.RunOnUiThread(() =>
             {
-                _housemodusAdapter.SetSelectedIndex(Veltelio.HousemodusHelper.GetSettingsTypePosition(CurrentMenuValue));
+                _housemodusAdapter.SetSelectedIndex(HousemodusHelper.GetSettingsTypePosition(CurrentMenuValue));
                 _housemodusLightsAdapter.SetSelectedMenuValue(CurrentMenuValue);
                 _housemodusHeatingAdapter.SetSelectedMenuValue(CurrentMenuValue);
             });
@@ -255,7 +255,7 @@ namespace EvneRex
         /// </summary>
         public void OnMenuItemClicked(int position)
         {
-            this.CurrentMenuValue = Veltelio.HousemodusHelper.GetHouseModusSettingsType(position);
+            this.CurrentMenuValue = HousemodusHelper.GetHouseModusSettingsType(position);
             _housemodusLightsAdapter.SetSelectedMenuValue(CurrentMenuValue);
             _housemodusHeatingAdapter.SetSelectedMenuValue(CurrentMenuValue);
         }

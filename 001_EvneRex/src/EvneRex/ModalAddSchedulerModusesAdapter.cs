@@ -8,7 +8,6 @@ using AndroidX.RecyclerView.Widget;
 using EvneRex.Interfaces;
 using EvneRex.Views;
 
-using static EvneRex.App;
 
 
 namespace EvneRex

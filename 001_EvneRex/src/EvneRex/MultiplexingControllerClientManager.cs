@@ -68,7 +68,7 @@ namespace EvneRex
             {
                 // The local IP is preferred, and a blank one falls back to the public IP. Port
                 // 10023 is the only port passed.
-                primaryControllerClient = new ControllerClient(string.IsNullOrWhiteSpace(project.Controller.LocalIp) ? project.Controller.PublicIp : project.Controller.LocalIp, new[] {10023});
+                primaryControllerClient = new ControllerClient(string.IsNullOrWhiteSpace(project.Controller.LocalIp) ? project.Controller.PublicIp : project.Controller.LocalIp, new[] {10023}, Veltelio.Util.Translation.VeltelioEncoding, false);
             }
 
             // A traffic server client is always created. The primary client exists only when the

@@ -51,6 +51,20 @@ namespace EvneRex
 			"UserNameKey"
 		};
 
+		/// <summary>
+		/// The indexes of _profileKeys that the subscription screen reads; Count is their number.
+		/// </summary>
+		public enum UserInfoOrder
+		{
+			Name = 0,
+			Email = 1,
+			Address = 3,
+			Zip = 4,
+			City = 5,
+			Country = 6,
+			Count = 9
+		}
+
 		public string SchemaVersion = "SchemaVersion";
 		public string ThemeVersion = "ThemeVersion";
 		public string LastServer = "LastServer";

@@ -17,7 +17,6 @@ using Google.Android.Material.TextField;
 using Newtonsoft.Json.Linq;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
-using EvneRex.Abstract.Themes;
 
 namespace EvneRex
 {

@@ -9,8 +9,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Veltelio;
-using Org.Json;
-using Veltelio.Dto;
 using static Veltelio.BinaryInput;
 using static EvneRex.ThemeHelper;
 

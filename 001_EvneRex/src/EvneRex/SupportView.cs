@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using WebClient = Veltelio.WebClient;
 
 namespace EvneRex
 {

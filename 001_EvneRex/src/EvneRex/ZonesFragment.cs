@@ -15,9 +15,7 @@ using Android.Graphics;
 using AndroidX.AppCompat.App;
 using Veltelio;
 using static Veltelio.ProjectData;
-using Veltelio.Tablet;
 using EvneRex.Views;
-using ChartsView = Veltelio.ChartsView;
 using Exception = System.Exception;
 using String = System.String;
 
@@ -42,7 +40,7 @@ namespace EvneRex
         private BlindsModalView _blindsModalContainer;
         private WeatherModalView _weatherContainer;
         private MacroModalView _macroContainer;
-        private Veltelio.ChartsView _chartsViewModal;
+        private ChartsView _chartsViewModal;
 
         private ZoneNavigationAdapter _zoneNavigationAdapter;
         private ZoneListParentItemView _zoneListParentView;

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Net;
 using Android.Content.PM;
 using Veltelio;
-using FendaVo.Helpers;
 
 namespace EvneRex.Activities
 {

@@ -6,7 +6,6 @@ using EvneRex;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using static EvneRex.Views.PreferenceView;
 using Veltelio;
 using System;
 using System.Threading.Tasks;

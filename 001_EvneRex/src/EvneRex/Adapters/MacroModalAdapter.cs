@@ -17,21 +17,21 @@ namespace EvneRex.Adapters
     {
         private List<MacroControllerObjectAction> _macros;
         private Context _context;
-        private EvneRex.Helpers.ThemeHelper ThemeHelper;
+        private ThemeHelper ThemeHelper;
         private ZoneImageManager _zoneImageManager;
         private int buttonSize;
 
-        public MacroModalAdapter(Activity context, EvneRex.Helpers.ThemeHelper ThemeHelper, List<MacroControllerObjectAction> macros)
+        public MacroModalAdapter(Activity context, ThemeHelper ThemeHelper, List<MacroControllerObjectAction> macros)
         {
             this.ThemeHelper = ThemeHelper;
             _macros = macros;
             _context = context;
             _zoneImageManager = new ZoneImageManager();
 
-            CellConfig cellConfig = Helpers.ScreenHelper.PopulateCellConfig(context);
+            CellConfig cellConfig = ScreenHelper.PopulateCellConfig(context);
             // The button size is worked out once per adapter from the cell config and applied on
             // every bind.
-            buttonSize = Helpers.ScreenHelper.GetNamedButtonSize(cellConfig, _context);
+            buttonSize = ScreenHelper.GetNamedButtonSize(cellConfig, _context);
         }
 
         public override int ItemCount => _macros.Count;
@@ -82,7 +82,7 @@ namespace EvneRex.Adapters
 
         private void OnButtonCloseClick(object sender, EventArgs e)
         {
-            int pos = (int)((sender as EvneRex.Views.VerticalButtonView).Tag);
+            int pos = (int)((sender as VerticalButtonView).Tag);
             // The call is not awaited, so the tap returns at once and any failure in the invoke is
             // not seen here.
             _macros[pos].InvokeAsync().ConfigureAwait(false);

@@ -9,7 +9,6 @@ using Bumptech.Glide;
 using Android.OS;
 using Bumptech.Glide.Request;
 using Bumptech.Glide.Load.Engine;
-using static EvneRex.Views.PreferenceView;
 
 namespace EvneRex.Adapters
 {

@@ -30,8 +30,8 @@ namespace EvneRex.Adapters
         private Android.Graphics.Color textColor;
         private Android.Graphics.Color themeColor;
 
-        private EvneRex.Helpers.ThemeHelper ThemeHelper;
-        public WeatherModalAdapter(Activity context, EvneRex.Helpers.ThemeHelper ThemeHelper)
+        private ThemeHelper ThemeHelper;
+        public WeatherModalAdapter(Activity context, ThemeHelper ThemeHelper)
         {
             this._context = context;
             this.ThemeHelper = ThemeHelper;

@@ -1,7 +1,6 @@
 using Android.Views;
 using System;
 using EvneRex.PortSip;
-using static EvneRex.Fragments.OpenDoorHistoryFragment;
 
 namespace EvneRex.Interfaces
 {

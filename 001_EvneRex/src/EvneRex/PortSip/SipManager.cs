@@ -71,7 +71,7 @@ namespace EvneRex.PortSip
 		/// <param name="statusCode"></param>
 		void Unregister(int statusCode)
 		{
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(Unregister)}: statusCode = {statusCode}, {nameof(IsRegistered)} = {IsRegistered}, {nameof(RegistrationState)} = {RegistrationState}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(Unregister)}: statusCode = {statusCode}, {nameof(IsRegistered)} = {IsRegistered}, {nameof(RegistrationState)} = {RegistrationState}", Veltelio.DebugOptions.Sip);
 
 			// The library is only shut down when a registration was started, so calling this twice
 			// or before Register just updates the state.
@@ -142,7 +142,7 @@ namespace EvneRex.PortSip
 		#region Methods (public)
 		public void Destroy()
 		{
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(Destroy)}: this = {this}, {nameof(Instance)} = {Instance}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(Destroy)}: this = {this}, {nameof(Instance)} = {Instance}", Veltelio.DebugOptions.Sip);
 			
 			// Checked again inside the gate so two concurrent Destroy calls tear down only once.
 			if (_portSipLib == null)
@@ -176,7 +176,7 @@ namespace EvneRex.PortSip
 
 		public static void Initialize()
 		{
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(Initialize)}: {nameof(Instance)} = {Instance}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(Initialize)}: {nameof(Instance)} = {Instance}", Veltelio.DebugOptions.Sip);
 
 			// Double-checked: the cheap test skips the gate once the instance exists, the inner
 			// test stops two racing callers from each creating one.
@@ -212,7 +212,7 @@ namespace EvneRex.PortSip
 
 		public void Register(SipDevice sipDevice)
 		{
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(Register)}: {nameof(IsRegistered)} = {IsRegistered}, {nameof(RegistrationState)} = {RegistrationState}, _sipDevice = {SipDeviceToString(sipDevice)}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(Register)}: {nameof(IsRegistered)} = {IsRegistered}, {nameof(RegistrationState)} = {RegistrationState}, _sipDevice = {SipDeviceToString(sipDevice)}", Veltelio.DebugOptions.Sip);
 
 			// Tested outside and again inside the gate; only a Disconnected manager with a device
 			// and a live library may start registering.
@@ -273,7 +273,7 @@ namespace EvneRex.PortSip
 				// non-zero codes abort.
 				if (initializeStatusCode == -60087)
 				{
-					Veltelio.Logger.Debug("SipManager Register: This trial version SDK just allows short conversation, you can't heairng anyting after 2-3 minutes.", Veltelio.DebugOptions.Sip);
+					Logger.Debug("SipManager Register: This trial version SDK just allows short conversation, you can't heairng anyting after 2-3 minutes.", Veltelio.DebugOptions.Sip);
 				}
 				else if (initializeStatusCode == -60086)
 				{
@@ -336,7 +336,7 @@ namespace EvneRex.PortSip
 		public void AnswerCall(long sessionId)
 		{
 			Session session = CallManager.Instance.FindSessionBySessionID(sessionId);
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(AnswerCall)}: {nameof(sessionId)} = {sessionId}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(AnswerCall)}: {nameof(sessionId)} = {sessionId}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
 			if (session != null)
 			{
 				// The state is set to Connected before answerCall, and stays so even if answering
@@ -366,7 +366,7 @@ namespace EvneRex.PortSip
 		public void Mute(long sessionId, bool muteIncomingAudio, bool muteOutgoingAudio, bool muteIncomingVideo, bool muteOutgoingVideo)
 		{
 			Session session = CallManager.Instance.FindSessionBySessionID(sessionId);
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(Mute)}: {nameof(sessionId)} = {sessionId}, {nameof(muteIncomingAudio)} = {muteIncomingAudio}, {nameof(muteOutgoingAudio)} = {muteOutgoingAudio}, {nameof(muteIncomingVideo)} = {muteIncomingVideo}, {nameof(muteOutgoingVideo)} = {muteOutgoingVideo}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(Mute)}: {nameof(sessionId)} = {sessionId}, {nameof(muteIncomingAudio)} = {muteIncomingAudio}, {nameof(muteOutgoingAudio)} = {muteOutgoingAudio}, {nameof(muteIncomingVideo)} = {muteIncomingVideo}, {nameof(muteOutgoingVideo)} = {muteOutgoingVideo}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
 
 			if (session != null)
 				_portSipLib.muteSession(session.SessionID, muteIncomingAudio, muteOutgoingAudio, muteIncomingVideo, muteOutgoingVideo);
@@ -389,7 +389,7 @@ namespace EvneRex.PortSip
 			if (string.IsNullOrEmpty(reason))
 				reason = "User action";
 			
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(RejectCall)}: {nameof(sessionId)} = {sessionId}, {nameof(reason)} = {reason}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(RejectCall)}: {nameof(sessionId)} = {sessionId}, {nameof(reason)} = {reason}, session = {Session.ToString(session)}", Veltelio.DebugOptions.Sip);
 
 			var result = -1L;
 			if (session != null && session.SessionID > -1)
@@ -456,7 +456,7 @@ namespace EvneRex.PortSip
 				if (!string.IsNullOrWhiteSpace(debugInfo))
 					debugInfo = $", {debugInfo}";
 				var str = $"log_gui sip {operation} {status}{debugInfo}";
-				Veltelio.Logger.Debug(str, Veltelio.DebugOptions.Sip);
+				Logger.Debug(str, Veltelio.DebugOptions.Sip);
 				AppData.Global?.Client?.WriteMessageTSAsync(str).ConfigureAwait(false);
 			}).ConfigureAwait(false);
 		}
@@ -483,7 +483,7 @@ namespace EvneRex.PortSip
 			}
 			finally
 			{
-				Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(CheckRegistrationAsync)}: {nameof(statusCode)} = {statusCode}, _sipDevice = {SipDeviceToString(SipDevice)}", Veltelio.DebugOptions.Sip);
+				Logger.Debug($"{nameof(SipManager)} {nameof(CheckRegistrationAsync)}: {nameof(statusCode)} = {statusCode}, _sipDevice = {SipDeviceToString(SipDevice)}", Veltelio.DebugOptions.Sip);
 			}
 
 			return statusCode == (int)HttpStatusCode.OK;
@@ -502,27 +502,27 @@ namespace EvneRex.PortSip
 		public void onInviteAnswered(long sessionId, string callerDisplayName, string caller, string calleeDisplayName, string callee, string audioCodecNames, string videoCodecNames, bool existsAudio, bool existsVideo, string sipMessage)
 		{
 			// Callback: an ongoing call was answered
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteAnswered)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteAnswered)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 			InviteAnswered?.Invoke(this, sessionId);
 		}
 
 		public void onInviteBeginingForward(string forwardTo) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteBeginingForward)}: {nameof(forwardTo)} = {forwardTo}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteBeginingForward)}: {nameof(forwardTo)} = {forwardTo}", Veltelio.DebugOptions.Sip);
 
 		public void onInviteClosed(long sessionId)
 		{
 			// Callback: a call was ended
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteClosed)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteClosed)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 			CloseCall(sessionId, "Invite closed");
 		}
 
 		public void onInviteConnected(long sessionId) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteConnected)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteConnected)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 
 		public void onInviteFailure(long sessionId, string reason, int code, string sipMessage)
 		{
 			// Callback: call was failed
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteFailure)}: {nameof(sessionId)} = {sessionId}, status = {code} {reason}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteFailure)}: {nameof(sessionId)} = {sessionId}, status = {code} {reason}", Veltelio.DebugOptions.Sip);
 
 			var session = CallManager.Instance.FindSessionBySessionID(sessionId);
 			if (session != null && session.State == CALL_STATE_FLAG.TRYING) // User rejected call
@@ -587,7 +587,7 @@ namespace EvneRex.PortSip
 
 			var isValid = hashedSipIdIsValid && sipServerAddressIsValid && sipServerPortIsValid;
 			
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteIncoming)}: {nameof(sessionId)} = {sessionId}, {nameof(callerDisplayName)} = {callerDisplayName}, {nameof(caller)} = {caller}, {nameof(calleeDisplayName)} = {calleeDisplayName}, {nameof(callee)} = {callee}, {nameof(audioCodecNames)} = {audioCodecNames}, {nameof(videoCodecNames)} = {videoCodecNames}, {nameof(existsAudio)} = {existsAudio}, {nameof(existsVideo)} = {existsVideo}, {nameof(isValid)} = {isValid}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteIncoming)}: {nameof(sessionId)} = {sessionId}, {nameof(callerDisplayName)} = {callerDisplayName}, {nameof(caller)} = {caller}, {nameof(calleeDisplayName)} = {calleeDisplayName}, {nameof(callee)} = {callee}, {nameof(audioCodecNames)} = {audioCodecNames}, {nameof(videoCodecNames)} = {videoCodecNames}, {nameof(existsAudio)} = {existsAudio}, {nameof(existsVideo)} = {existsVideo}, {nameof(isValid)} = {isValid}", Veltelio.DebugOptions.Sip);
 
 			if (!isValid)
 			{
@@ -610,16 +610,16 @@ namespace EvneRex.PortSip
 		}
 
 		public void onInviteRinging(long sessionId, string statusText, int statusCode, string sipMessage) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteRinging)}: {nameof(sessionId)} = {sessionId}, status = {statusCode}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteRinging)}: {nameof(sessionId)} = {sessionId}, status = {statusCode}", Veltelio.DebugOptions.Sip);
 
 		public void onInviteSessionProgress(long sessionId, string audioCodecNames, string videoCodecNames, bool existsEarlyMedia, bool existsAudio, bool existsVideo, string sipMessage) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteSessionProgress)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteSessionProgress)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 
 		public void onInviteTrying(long sessionId) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteTrying)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteTrying)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 
 		public void onInviteUpdated(long sessionId, string audioCodecNames, string videoCodecNames, bool existsAudio, bool existsVideo, string sipMessage) =>
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onInviteUpdated)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onInviteUpdated)}: {nameof(sessionId)} = {sessionId}", Veltelio.DebugOptions.Sip);
 
 		public void onPlayAudioFileFinished(long sessionId, string fileName) { }
 
@@ -656,7 +656,7 @@ namespace EvneRex.PortSip
 		public void onRegisterFailure(string statusText, int statusCode, string sipMessage)
 		{
 			// Callback: registered failed
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onRegisterFailure)}: status = {statusCode} {statusText}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onRegisterFailure)}: status = {statusCode} {statusText}", Veltelio.DebugOptions.Sip);
 			LogGui("CONNECTING", "Error", $"status = {statusCode} {statusText}");
 			// Passing -1 lets RejectCall fall back to any incoming or current call, which is
 			// closed when registration fails.
@@ -667,7 +667,7 @@ namespace EvneRex.PortSip
 		public void onRegisterSuccess(string statusText, int statusCode, string sipMessage)
 		{
 			// Callback: registered successful
-			Veltelio.Logger.Debug($"{nameof(SipManager)} {nameof(onRegisterSuccess)}: status = {statusCode} {statusText}", Veltelio.DebugOptions.Sip);
+			Logger.Debug($"{nameof(SipManager)} {nameof(onRegisterSuccess)}: status = {statusCode} {statusText}", Veltelio.DebugOptions.Sip);
 			LogGui("CONNECTED", "OK", null);
 
 			CallManager.Instance.regist = true;

@@ -8,8 +8,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using FendaVo.Extensions;
-using FendaVo.Views;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 

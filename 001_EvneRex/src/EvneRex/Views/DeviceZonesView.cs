@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using ButterKnife;
 using Veltelio;
 using Android.Graphics;
 using Actions = System.Action;

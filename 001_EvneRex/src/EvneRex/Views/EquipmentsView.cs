@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
-using FendaVo.Views;
 using Veltelio;
 
 namespace EvneRex.Views

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using ButterKnife;
 using Veltelio;
-using Veltelio.ControllerObjects;
 using Android.Graphics;
 using Actions = System.Action;
 
@@ -201,7 +199,7 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.HouseModes
+                        ItemType = (int)TileType.HouseModus
                     });
                 }
 
@@ -217,7 +215,7 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.LightMode
+                        ItemType = (int)TileType.Lighting
                     });
                 }
                 // Both dimmers and on/off switches of the light-bulb type count as lights.
@@ -225,7 +223,7 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.AllLights
+                        ItemType = (int)TileType.LightingSrc
                     });
                 }
                 var roomLightModus = allObjects.OfType<RoomLightModus>().FirstOrDefault();
@@ -234,21 +232,21 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.CustomLightScenes
+                        ItemType = (int)TileType.Scenarios
                     });
                 }
                 if (ZonesHelper.HasTileMacro(zone))
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.Scene
+                        ItemType = (int)TileType.Macro
                     });
                 }
                 if (ZonesHelper.HasTileHeatingHouse(zone))
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.AllHeating
+                        ItemType = (int)TileType.HeatingHouse
                     });
                 }
                 if (allObjects.OfType<Thermostat>().Any())
@@ -262,28 +260,28 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.PumpSwitch
+                        ItemType = (int)TileType.HeatingPump
                     });
                 }
                 if (allObjects.OfType<Blinds>().Any(b => b.BlindsType == BlindsType.Simple))
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.AllBlinds
+                        ItemType = (int)TileType.Blinds
                     });
                 }
                 if (allObjects.OfType<Blinds>().Any(b => b.BlindsType == BlindsType.Motorized))
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.AllPercentBlinds
+                        ItemType = (int)TileType.MotorizedBlinds
                     });
                 }
                 if (allObjects.OfType<BinaryInput>().Any(b => b.BinaryInputType == BinaryInputType.OutputStatus && !b.IsNotShow))
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.OnOffOutputStatus
+                        ItemType = (int)TileType.Control
                     });
                 }
                 var customTiles = zone.CustomTiles;
@@ -324,7 +322,7 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.GoogleTimer
+                        ItemType = (int)TileType.GoogleCalendar
                     });
                 }
                 // Output-status and watt inputs are left out; output status has its own tile
@@ -333,7 +331,7 @@ namespace EvneRex.Views
                 {
                     items.Add(new ListItem
                     {
-                        ItemType = (int)TileType.BinaryInputState
+                        ItemType = (int)TileType.Status
                     });
                 }
                 if (ZonesHelper.HasTileEvents(zone))

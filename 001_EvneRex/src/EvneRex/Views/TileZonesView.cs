@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using ButterKnife;
 using Veltelio;
-using Veltelio.ControllerObjects;
 using Android.Graphics;
 using Actions = System.Action;
 

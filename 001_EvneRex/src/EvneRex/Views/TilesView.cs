@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using ButterKnife;
 using Veltelio;
 using Android.Content;
-using Veltelio.ControllerObjects;
 using Android.Graphics;
 using Actions = System.Action;
 

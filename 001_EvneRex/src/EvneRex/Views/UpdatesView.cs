@@ -96,7 +96,7 @@ namespace EvneRex.Views
 				var lastUpdate = updateInfos.LastOrDefault();
 				// The last entry holds the project step, so an error there means the rebuild
 				// failed even if the controllers updated.
-				if (lastUpdate?.UpdateStatus == UpdateStatus.Error)
+				if (lastUpdate?.UpdateStatus == (int)UpdateStatus.Error)
 				{
 					//project update error before
 					UpdatesPendingText.Text = Context.GetString(Resource.String.UpdateProjectIsNotUpdate);

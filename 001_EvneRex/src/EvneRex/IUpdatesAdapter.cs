@@ -1,0 +1,6 @@
+namespace EvneRex
+{
+    public interface IUpdatesAdapter
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace EvneRex
+{
+    /// <summary>
+    /// What the running debug log was started for.
+    /// </summary>
+    public enum LoggingType
+    {
+        None,
+        Support,
+        Console
+    }
+}
