@@ -253,6 +253,24 @@ namespace StandIn.Server
                         return (404, null);
                     invitation.Remove();
                     return (204, null);
+                case "GET projects/*/users":
+                    // Every user with the project; the project's roles (owner when none is set).
+                    return (200, new JArray(_data["users"].Where(u => u["Projects"].Any(p => (Guid)p == id)).Select(u => new JObject
+                    {
+                        ["UserId"] = u["UserId"],
+                        ["Name"] = u["Name"],
+                        ["ProjectRole"] = project["Roles"]?[(string)u["UserId"]]?["Roles"]?.First?["Role"] ?? (JToken)u["ProjectRole"] ?? 10,
+                        ["Permissions"] = project["Permissions"]
+                    })));
+                case "GET zones/*/residents":
+                    return (200, new JArray(_data["users"].Where(u => u["Residences"]?.Any(r => (Guid)r["ZoneId"] == id) == true)
+                        .Select(u => new JObject { ["UserId"] = u["UserId"], ["Name"] = u["Name"], ["ResidenceRole"] = u["Residences"].First(r => (Guid)r["ZoneId"] == id)["Role"] ?? 2 })));
+                case "DELETE zones/*/residents/*":
+                    var residence = _data["users"].FirstOrDefault(u => (string)u["UserId"] == route[3])?["Residences"]?.FirstOrDefault(r => (Guid)r["ZoneId"] == id);
+                    if (residence == null)
+                        return (404, null);
+                    residence.Remove();
+                    return (204, null);
                 case "PUT projects/*/users/*/roles":
                     project["Roles"] = project["Roles"] ?? new JObject();
                     project["Roles"][route[3]] = body;

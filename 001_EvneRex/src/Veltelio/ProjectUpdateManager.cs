@@ -18,18 +18,21 @@ namespace Veltelio
         private readonly Token _token;
         private readonly Project _project;
         private readonly WebClient _webClient;
+        private readonly MultiplexingControllerClient _client;
 
-        public ProjectUpdateManager(Token token, Project project, WebClient webClient)
+        /// <summary>The client's connection tells when an updated controller is online again.</summary>
+        public ProjectUpdateManager(Token token, Project project, MultiplexingControllerClient client)
         {
             _token = token;
             _project = project;
-            _webClient = webClient;
+            _client = client;
+            _webClient = new WebClient(token.Hostname, null, false, null, ProjectData.Logger);
         }
 
         /// <summary>A WeakReference to the IPollCompleted that is told about the progress.</summary>
         public WeakReference Delegate { get; set; }
 
-        /// <summary>The controllers with their firmware; null until LoadAsync has run.</summary>
+        /// <summary>The controllers with their firmware; null until CheckForUpdatesAsync has run.</summary>
         public List<ControllerFirmware> ControllersFirmwares { get; private set; }
 
         /// <summary>The status of each controller, in the same order, and last the project's rebuild.</summary>
@@ -41,7 +44,7 @@ namespace Veltelio
 
         private IPollCompleted Listener => Delegate?.Target as IPollCompleted;
 
-        public async Task LoadAsync()
+        public async Task CheckForUpdatesAsync()
         {
             var firmwares = new List<ControllerFirmware>();
             foreach (var controller in _project.ProjectControllers ?? new List<ProjectController>())
@@ -62,7 +65,7 @@ namespace Veltelio
         /// Starts the update of every controller that needs one and polls them until all are done;
         /// then AllControllersUpdated is called (UpdateFailed for each one that failed).
         /// </summary>
-        public async Task UpdateFirmwareAsync(CancellationToken cancellationToken = default)
+        public async Task StartUpdatingAsync(CancellationToken cancellationToken = default)
         {
             IsFirmwareUpdating = true;
             try
@@ -76,7 +79,8 @@ namespace Veltelio
                     foreach (var firmware in pending.ToList())
                     {
                         firmware.Firmware = await _webClient.GetFirmwareAsync(_token, firmware.Controller.ControllerId.ToString()).ConfigureAwait(false);
-                        FriendlyStatus[ControllersFirmwares.IndexOf(firmware)] = Status(firmware);
+                        FriendlyStatus[ControllersFirmwares.IndexOf(firmware)] = Status(firmware) == UpdateStatus.UpdatingFirmwareSuccess && IsControllerOnline
+                            ? UpdateStatus.ControllerOnline : Status(firmware);
                         if (firmware.Firmware.UpdateState == FirmwareUpdateState.CompleteFailure)
                             Listener?.UpdateFailed(firmware);
                         if (firmware.Firmware.UpdateState == FirmwareUpdateState.CompleteSuccess || firmware.Firmware.UpdateState == FirmwareUpdateState.CompleteFailure)
@@ -107,6 +111,9 @@ namespace Veltelio
                 throw;
             }
         }
+
+        private bool IsControllerOnline =>
+            _client?.ConnectionLastState == MultiplexingClientConnectionState.ConnectedLocal || _client?.ConnectionLastState == MultiplexingClientConnectionState.ConnectedRemote;
 
         private static bool NeedsUpdate(ControllerFirmware firmware) =>
             firmware.Firmware != null && firmware.Firmware.UpdateAdvice != FirmwareUpdateAdvice.NotNeeded;

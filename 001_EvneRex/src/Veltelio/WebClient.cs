@@ -261,6 +261,16 @@ namespace Veltelio
         public Task DeleteUserInvitationZonesAsync(Token token, Guid zoneId, long invitationId) =>
             CallAsync(token, nameof(DeleteUserInvitationZonesAsync), () => ZonesClient.DeleteInvitationAsync(zoneId, invitationId, _cancellation.Token));
 
+        public Task<ICollection<GetZoneResidentItem>> GetZoneResidentsAsync(Token token, Guid zoneId) =>
+            CallAsync(token, nameof(GetZoneResidentsAsync), () => ZonesClient.GetResidentsAsync(zoneId, _cancellation.Token));
+
+        public Task<List<ProjectUserAccessItem>> GetProjectUsersAsync(Token token, Guid projectId) =>
+            CallAsync(token, nameof(GetProjectUsersAsync), () => ProjectsClient.GetUsersAsync(projectId, _cancellation.Token));
+
+        public Task UpdateProjectPreferencesAsync(Token token, Guid projectId, bool loggingEnabled, bool adaptiveHeatingEnabled) =>
+            CallAsync(token, nameof(UpdateProjectPreferencesAsync), () => ProjectsClient.UpdateProjectPreferencesAsync(projectId,
+                new ProjectPreferences { LoggingEnabled = loggingEnabled, AdaptiveHeatingEnabled = adaptiveHeatingEnabled }, _cancellation.Token));
+
         public Task DeleteResidentUserAsync(Token token, Guid zoneId, Guid userId) =>
             CallAsync(token, nameof(DeleteResidentUserAsync), () => ZonesClient.DeleteResidentAsync(zoneId, userId, _cancellation.Token));
 
@@ -272,16 +282,15 @@ namespace Veltelio
         {
             public Guid ProjectId { get; set; }
             public List<Guid> MetricIds { get; set; }
-            public DateTime FromLocal { get; set; }
-            public DateTime ToLocal { get; set; }
-            public ProjectMetricTimeResolution Resolution { get; set; }
+            public DateTime From { get; set; }
+            public DateTime To { get; set; }
+            public ProjectMetricTimeResolution TimeResolution { get; set; }
         }
 
         public enum RequestStatus
         {
-            NotStarted,
-            InProgress,
-            Completed,
+            Pending,
+            Success,
             Failed
         }
 
@@ -289,7 +298,7 @@ namespace Veltelio
             CallAsync(token, nameof(GetProjectMetricsAsync), () => ProjectsClient.GetMetricsAsync(projectId, _cancellation.Token));
 
         public Task<List<ProjectMetricValueSet>> GetMetricsValuesAsync(Token token, GetMetricsValuesRequest request) =>
-            CallAsync(token, nameof(GetMetricsValuesAsync), () => ProjectsClient.GetMetricValuesAsync(request.ProjectId, request.MetricIds, request.FromLocal, request.ToLocal, request.Resolution, _cancellation.Token));
+            CallAsync(token, nameof(GetMetricsValuesAsync), () => ProjectsClient.GetMetricValuesAsync(request.ProjectId, request.MetricIds, request.From, request.To, request.TimeResolution, _cancellation.Token));
 
         /// <summary>A document of the service (e.g. "PrivacyPolicy") as HTML; url names the page it stands for.</summary>
         public Task<string> DocumentationAsync(string name, string url) =>

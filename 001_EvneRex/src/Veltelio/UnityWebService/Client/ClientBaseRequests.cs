@@ -104,7 +104,7 @@ namespace Veltelio.UnityWebService.Client
 
     public class ApiException : Exception
     {
-        public ApiException(string message, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, Exception innerException)
+        public ApiException(string message, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, Exception innerException = null)
             : base(message + "\n\nStatus: " + statusCode + "\nResponse: \n" + response, innerException)
         {
             StatusCode = statusCode;
