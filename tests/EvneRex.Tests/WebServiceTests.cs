@@ -14,8 +14,10 @@ namespace EvneRex.Tests
     /// </summary>
     public static class StandInServer
     {
-        private static readonly Lazy<WebService> Service = new Lazy<WebService>(() =>
-            WebService.Start("localhost:0", Path.Combine(AppContext.BaseDirectory, "Data")));
+        private static readonly Lazy<WebService> Service = new Lazy<WebService>(StartOwn);
+
+        /// <summary>A service of its own (with its own state), for a test that changes the data.</summary>
+        public static WebService StartOwn() => WebService.Start("localhost:0", Path.Combine(AppContext.BaseDirectory, "Data"));
 
         public static string Host => Service.Value.Host;
 
@@ -24,9 +26,9 @@ namespace EvneRex.Tests
         public const string Password = "Velkommen-2024";
 
         /// <summary>Logs in as the login screen does.</summary>
-        public static Task<Token> LoginAsync(string password = Password) =>
-            new WebClient(Host, null, true, null, null).AppTokensClient.GetToken(
-                Host, Username, password, "", "1.0", null, "test-device", null, null, "VeltelioHaPanelApp", null, null);
+        public static Task<Token> LoginAsync(string password = Password, string host = null) =>
+            new WebClient(host ?? Host, null, true, null, null).AppTokensClient.GetToken(
+                host ?? Host, Username, password, "", "1.0", null, "test-device", null, null, "VeltelioHaPanelApp", null, null);
     }
 
     // Logging in and out against the web service (https://{host}/api/v1/, certificate trusted
@@ -59,6 +61,21 @@ namespace EvneRex.Tests
             var details = await token.GetUserInfoAsync();
 
             Assert.Equal("Anna Berg", details["NameKey"]);
+        }
+
+        [Fact]
+        public async Task ChangedPasswordIsTheOneThatLogsInAfterwards()
+        {
+            using (var service = StandInServer.StartOwn())
+            {
+                var token = await StandInServer.LoginAsync(host: service.Host);
+
+                await token.ChangePasswordAsync(StandInServer.Password, "New-password-1");
+
+                await StandInServer.LoginAsync("New-password-1", service.Host);
+                var exception = await Assert.ThrowsAsync<ApiException>(() => StandInServer.LoginAsync(host: service.Host));
+                Assert.Equal(401, exception.StatusCode);
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Veltelio.UnityWebService.Client;
 
 namespace Veltelio
@@ -47,6 +48,8 @@ namespace Veltelio
         public Zone Parent { get; set; }
 
         public List<Zone> Children { get; } = new List<Zone>();
+
+        public IEnumerable<Zone> GetVisibleChildren() => Children.Where(c => c.IsVisible);
 
         public override string ToString() => Name;
     }
