@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Realms;
 using Veltelio.Model;
 using Veltelio.UnityWebService.Client;
 using static Veltelio.ControllerClient;
