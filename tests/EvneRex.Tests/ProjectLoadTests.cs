@@ -31,9 +31,10 @@ namespace EvneRex.Tests
             Assert.True(System.Net.IPAddress.IsLoopback(System.Net.IPAddress.Parse(project.Controller.LocalIp)));
             var livingRoom = project.Zones.Values.Single(z => z.Name == "Living room");
             Assert.Same(project.Zone, livingRoom.Parent);
-            Assert.IsType<RoomLightModus>(project.ControllerObjects[101]);
-            Assert.Contains(project.ControllerObjects[101], livingRoom.ControllerObjects);
-            Assert.Equal(3, project.ControllerActions.Count);
+            var lights = Assert.IsType<RoomLightModus>(project.ControllerObjects[101]);
+            Assert.Contains(lights, livingRoom.ControllerObjects);
+            Assert.Same(project.ControllerActions[2001], lights.AllOnAction);
+            Assert.Same(project.ControllerObjects[212], ((Thermostat)project.ControllerObjects[201]).LastHourHeating);
             Assert.Equal("Outdoor", project.Zone.CustomTiles.Single().Name);
         }
 

@@ -49,6 +49,42 @@ namespace Veltelio
                 if (function.ZoneId.HasValue && project.Zones.TryGetValue(function.ZoneId.Value, out var zone))
                     zone.ControllerObjects.Add(controllerObject);
             }
+
+            foreach (var function in functions ?? new List<ProjectFunction>())
+                if (project.ControllerObjects.TryGetValue(function.ShortId, out var controllerObject))
+                    Link(project, controllerObject, function);
+        }
+
+        /// <summary>
+        /// Sets the object's parts (actions, objects, lists of them) from the function's links and
+        /// its other properties from its settings.
+        /// </summary>
+        private static void Link(Project project, ControllerObject controllerObject, ProjectFunction function)
+        {
+            foreach (var link in function.Links ?? new Dictionary<string, List<int>>())
+            {
+                var property = controllerObject.GetType().GetProperty(link.Key);
+                if (property == null)
+                    continue;
+                var parts = link.Value.Select(id => project.ControllerActions.TryGetValue(id, out var action) ? action
+                    : project.ControllerObjects.TryGetValue(id, out var part) ? (object)part : null).Where(p => p != null).ToList();
+                var listType = property.PropertyType.IsGenericType ? property.PropertyType.GetGenericArguments()[0] : null;
+                if (listType != null && typeof(System.Collections.IList).IsAssignableFrom(property.PropertyType))
+                {
+                    var list = (System.Collections.IList)Activator.CreateInstance(property.PropertyType);
+                    foreach (var part in parts.Where(listType.IsInstanceOfType))
+                        list.Add(part);
+                    property.SetValue(controllerObject, list);
+                }
+                else if (parts.FirstOrDefault(property.PropertyType.IsInstanceOfType) is object part)
+                    property.SetValue(controllerObject, part);
+            }
+            foreach (var setting in function.Settings ?? new Dictionary<string, Newtonsoft.Json.Linq.JToken>())
+            {
+                var property = controllerObject.GetType().GetProperty(setting.Key);
+                if (property?.CanWrite == true)
+                    property.SetValue(controllerObject, setting.Value.ToObject(property.PropertyType));
+            }
         }
 
         /// <summary>Keeps the devices; those with camera streams become the cameras of their zones.</summary>

@@ -59,7 +59,12 @@ namespace Veltelio.UnityWebService.Client
         public string Type { get; set; }
         public int? SubType { get; set; }
         public List<int> ShortIds { get; set; }
-        public Dictionary<string, string> Parameters { get; set; }
+
+        /// <summary>The object's parts by property name: the short ids of its actions and objects.</summary>
+        public Dictionary<string, List<int>> Links { get; set; }
+
+        /// <summary>The object's other properties by name (e.g. a type, a unit, a limit).</summary>
+        public Dictionary<string, Newtonsoft.Json.Linq.JToken> Settings { get; set; }
     }
 
     public class ProjectDevice
