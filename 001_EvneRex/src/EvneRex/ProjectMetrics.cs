@@ -129,9 +129,9 @@ namespace EvneRex
                         Request = new GetMetricsValuesRequest
                         {
                             ProjectId = ProjectData.Global.Project.Id,
-                            From = range.Item1,
-                            To = range.Item2,
-                            TimeResolution = GetTimeResolution(period)
+                            FromLocal = range.Item1,
+                            ToLocal = range.Item2,
+                            Resolution = GetTimeResolution(period)
                         }
                     };
                     _requests[key] = request;
@@ -152,7 +152,7 @@ namespace EvneRex
                     {
                         _cache[key] = new SmartMetrics
                         {
-                            CreatedAt = DateTime.Now, FromDate = request.Request.From, ToDate = request.Request.To, Zone = zone,
+                            CreatedAt = DateTime.Now, FromDate = request.Request.FromLocal, ToDate = request.Request.ToLocal, Zone = zone,
                             ChartPeriodType = period, ChartMetricsGroups = new List<ChartMetricsGroup> { group },
                             MetricItems = items, MetricValues = values.ToList()
                         };
@@ -162,7 +162,7 @@ namespace EvneRex
                 catch (Exception ex)
                 {
                     // A failed request is tried again on the next call.
-                    error = ex as ApiException ?? new ApiException(ex.Message, 0, ex.ToString(), null);
+                    error = ex as ApiException ?? new ApiException(ex.Message, 0, ex.ToString(), null, ex);
                     request.Status = RequestStatus.Failed;
                 }
             }
@@ -289,7 +289,7 @@ namespace EvneRex
 
         private static async Task<List<ProjectMetricItem>> LoadMetricItemsAsync(Project project)
         {
-            return (await ProjectData.WebClient.GetProjectMetricsAsync(ProjectData.Global.Token, project.Id).ConfigureAwait(false)).ToList();
+            return await ProjectData.WebClient.GetProjectMetricsAsync(ProjectData.Global.Token, project.Id).ConfigureAwait(false);
         }
 
         private List<ProjectMetricItem> GetMetricItems()
