@@ -205,6 +205,10 @@ namespace StandIn.Server
                     return (403, new { Message = "Calling over the internet is not enabled." });
                 case "GET devices":
                     return (200, new { Devices = project["Devices"] });
+                case "GET devices/*/images/latest":
+                    var camera = Projects(user).SelectMany(p => p["Devices"]).FirstOrDefault(d => (Guid)d["DeviceId"] == id);
+                    var snapshot = camera == null ? null : camera.Parent.Parent.Parent["Files"]?[(string)camera["Image"] ?? ""];
+                    return snapshot == null ? (404, null) : (200, Convert.FromBase64String((string)snapshot));
                 case "GET projects/*":
                     return (200, Project(project, ((string)query["include"] ?? "").Split(',').Select(Include).Where(i => i != null).ToArray()));
                 case "GET projects/*/functions":
@@ -248,6 +252,24 @@ namespace StandIn.Server
                     if (invitation == null)
                         return (404, null);
                     invitation.Remove();
+                    return (204, null);
+                case "GET projects/*/users":
+                    // Every user with the project; the project's roles (owner when none is set).
+                    return (200, new JArray(_data["users"].Where(u => u["Projects"].Any(p => (Guid)p == id)).Select(u => new JObject
+                    {
+                        ["UserId"] = u["UserId"],
+                        ["Name"] = u["Name"],
+                        ["ProjectRole"] = project["Roles"]?[(string)u["UserId"]]?["Roles"]?.First?["Role"] ?? (JToken)u["ProjectRole"] ?? 10,
+                        ["Permissions"] = project["Permissions"]
+                    })));
+                case "GET zones/*/residents":
+                    return (200, new JArray(_data["users"].Where(u => u["Residences"]?.Any(r => (Guid)r["ZoneId"] == id) == true)
+                        .Select(u => new JObject { ["UserId"] = u["UserId"], ["Name"] = u["Name"], ["ResidenceRole"] = u["Residences"].First(r => (Guid)r["ZoneId"] == id)["Role"] ?? 2 })));
+                case "DELETE zones/*/residents/*":
+                    var residence = _data["users"].FirstOrDefault(u => (string)u["UserId"] == route[3])?["Residences"]?.FirstOrDefault(r => (Guid)r["ZoneId"] == id);
+                    if (residence == null)
+                        return (404, null);
+                    residence.Remove();
                     return (204, null);
                 case "PUT projects/*/users/*/roles":
                     project["Roles"] = project["Roles"] ?? new JObject();

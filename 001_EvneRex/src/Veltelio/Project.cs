@@ -112,7 +112,7 @@ namespace Veltelio
                 }
             }
             foreach (var zone in project.Zones.Values)
-                zone.Children.Sort((a, b) => a.DisplaySortOrder.CompareTo(b.DisplaySortOrder));
+                zone.Children.Sort((a, b) => Nullable.Compare(a.DisplaySortOrder, b.DisplaySortOrder));
 
             project.Zone = project.ZoneId.HasValue && project.Zones.TryGetValue(project.ZoneId.Value, out var own)
                 ? own

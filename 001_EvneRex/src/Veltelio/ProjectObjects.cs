@@ -51,9 +51,18 @@ namespace Veltelio
             }
         }
 
+        /// <summary>Keeps the devices; those with camera streams become the cameras of their zones.</summary>
         public static void InitializeDevices(Project project, List<DeviceEntry> devices, Token token)
         {
             project.Devices = devices ?? new List<DeviceEntry>();
+            foreach (var zone in project.Zones.Values)
+                zone.Cameras = project.Devices.Where(d => d.ZoneId == zone.Id && d.CameraStreams?.Any() == true).Select(d => new Camera
+                {
+                    Id = d.DeviceId,
+                    Name = d.Name,
+                    VideoStreams = d.CameraStreams.Select(c => c.Url).Where(u => !string.IsNullOrEmpty(u)).ToList(),
+                    ImageStreams = d.CameraStreams.Select(c => c.ImageUrl).Where(u => !string.IsNullOrEmpty(u)).ToList()
+                }).ToList();
         }
 
         public static void InitializeTiles(Project project, List<CustomTileDto> tiles)
@@ -68,6 +77,7 @@ namespace Veltelio
                 {
                     TileId = tile.TileId,
                     Name = tile.Name,
+                    Image = tile.Image,
                     Elements = (tile.Elements ?? new List<TileElementDto>()).Select(e => new TileElementSetup
                     {
                         Type = Enum.TryParse<TileElementSetup.ElementType>(e.Type, out var elementType) ? elementType : TileElementSetup.ElementType.StaticText,
@@ -91,5 +101,7 @@ namespace Veltelio
         public List<ControllerObject> ControllerObjects { get; } = new List<ControllerObject>();
 
         public List<CustomTile> CustomTiles { get; } = new List<CustomTile>();
+
+        public List<Camera> Cameras { get; set; } = new List<Camera>();
     }
 }

@@ -36,7 +36,7 @@ namespace Veltelio
 
         public string DisplayImage { get; set; }
 
-        public int DisplaySortOrder { get; set; }
+        public int? DisplaySortOrder { get; set; }
 
         public bool IsVisible { get; set; }
 
