@@ -129,9 +129,9 @@ namespace EvneRex
                         Request = new GetMetricsValuesRequest
                         {
                             ProjectId = ProjectData.Global.Project.Id,
-                            FromLocal = range.Item1,
-                            ToLocal = range.Item2,
-                            Resolution = GetTimeResolution(period)
+                            From = range.Item1,
+                            To = range.Item2,
+                            TimeResolution = GetTimeResolution(period)
                         }
                     };
                     _requests[key] = request;
@@ -152,7 +152,7 @@ namespace EvneRex
                     {
                         _cache[key] = new SmartMetrics
                         {
-                            CreatedAt = DateTime.Now, FromDate = request.Request.FromLocal, ToDate = request.Request.ToLocal, Zone = zone,
+                            CreatedAt = DateTime.Now, FromDate = request.Request.From, ToDate = request.Request.To, Zone = zone,
                             ChartPeriodType = period, ChartMetricsGroups = new List<ChartMetricsGroup> { group },
                             MetricItems = items, MetricValues = values.ToList()
                         };
