@@ -92,7 +92,7 @@ namespace EvneRex.Managers
                     Version = "",
                     UpdateStatus = (int)UpdateStatus.None,
                     Progress = 0,
-                    ControllerType = (int)ControllerType.Unknown,
+                    ControllerType = (int)Veltelio.UnityWebService.Client.ControllerModel.Unknown,
                     IsProjectUpdate = true
                 });
             }

@@ -382,6 +382,7 @@ namespace Veltelio.UnityWebService.Client
         public ProjectMetricType Type { get; set; }
         public ProjectMetricUnit Unit { get; set; }
         public Guid? ZoneId { get; set; }
+        public ProjectMetricEnergyGroup Group { get; set; }
     }
 
     public class ProjectMetricBucketValue
