@@ -162,7 +162,7 @@ namespace EvneRex
                 catch (Exception ex)
                 {
                     // A failed request is tried again on the next call.
-                    error = ex as ApiException ?? new ApiException(ex.Message, 0, ex.ToString(), null);
+                    error = ex as ApiException ?? new ApiException(ex.Message, 0, ex.ToString(), null, ex);
                     request.Status = RequestStatus.Failed;
                 }
             }
@@ -289,7 +289,7 @@ namespace EvneRex
 
         private static async Task<List<ProjectMetricItem>> LoadMetricItemsAsync(Project project)
         {
-            return (await ProjectData.WebClient.GetProjectMetricsAsync(ProjectData.Global.Token, project.Id).ConfigureAwait(false)).ToList();
+            return await ProjectData.WebClient.GetProjectMetricsAsync(ProjectData.Global.Token, project.Id).ConfigureAwait(false);
         }
 
         private List<ProjectMetricItem> GetMetricItems()

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net;
 using WebClient = Veltelio.WebClient;
 using System.Threading.Tasks;
-using WebClient = Veltelio.WebClient;
 
 namespace EvneRex
 {
