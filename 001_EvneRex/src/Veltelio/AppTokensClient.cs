@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
+using Environment = System.Environment;
 using Veltelio.UnityWebService.Client;
 
 namespace Veltelio

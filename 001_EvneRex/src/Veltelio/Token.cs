@@ -1,4 +1,5 @@
 using Android.OS;
+using Environment = System.Environment;
 using JsonSubTypes;
 using Newtonsoft.Json;
 using Veltelio.UnityWebService.Client;
