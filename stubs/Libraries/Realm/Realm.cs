@@ -26,7 +26,7 @@ namespace Realms
         /// <summary>The file, resolved when a Realm is opened: relative paths lie in the app's data folder.</summary>
         internal string DatabasePath => Path.Combine(DataFolder, _path ?? "default.realm");
 
-        internal static string DataFolder => Path.Combine(AppContext.BaseDirectory, "data");
+        internal static string DataFolder => Android.App.HostEnvironment.DataDirectory;
     }
 
     public class Realm
