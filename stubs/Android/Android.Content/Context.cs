@@ -125,6 +125,7 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) { Extras.Put(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { Extras.Put(name, value); return this; }
         public Intent PutExtras(Bundle extras) { Extras.PutAll(extras); return this; }
+        public Intent PutExtras(Intent src) { Extras.PutAll(src.Extras); return this; }
 
         public bool HasExtra(string name) => Extras.ContainsKey(name);
         public string GetStringExtra(string name) => Extras.GetString(name);

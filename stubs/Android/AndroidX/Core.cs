@@ -276,19 +276,23 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
 namespace AndroidX.DrawerLayout.Widget
 {
+    // One drawer per layout here: opening by gravity or by view opens it.
     public class DrawerLayout : ViewGroup
     {
-        readonly HashSet<int> _open = new HashSet<int>();
+        bool _open;
         public DrawerLayout(Context context) : base(context) { }
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public const int LockModeUnlocked = 0, LockModeLockedClosed = 1, LockModeLockedOpen = 2;
-        public void OpenDrawer(int gravity) { if (_open.Add(gravity)) DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs()); }
+        public void OpenDrawer(int gravity) { if (_open) return; _open = true; DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs()); }
         public void OpenDrawer(GravityFlags gravity) => OpenDrawer((int)gravity);
-        public void CloseDrawer(int gravity) { if (_open.Remove(gravity)) DrawerClosed?.Invoke(this, new DrawerClosedEventArgs()); }
-        public void CloseDrawer(GravityFlags gravity) => CloseDrawer((int)gravity);
-        public void CloseDrawers() { foreach (var g in new List<int>(_open)) CloseDrawer(g); }
-        public bool IsDrawerOpen(int gravity) => _open.Contains(gravity);
-        public bool IsDrawerOpen(GravityFlags gravity) => IsDrawerOpen((int)gravity);
+        public void OpenDrawer(View drawerView) => OpenDrawer(0);
+        public void CloseDrawer(int gravity) { if (!_open) return; _open = false; DrawerClosed?.Invoke(this, new DrawerClosedEventArgs()); }
+        public void CloseDrawer(GravityFlags gravity) => CloseDrawer(0);
+        public void CloseDrawer(View drawerView) => CloseDrawer(0);
+        public void CloseDrawers() => CloseDrawer(0);
+        public bool IsDrawerOpen(int gravity) => _open;
+        public bool IsDrawerOpen(GravityFlags gravity) => _open;
+        public bool IsDrawerOpen(View drawerView) => _open;
         public void SetDrawerLockMode(int lockMode) { }
         public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
         public event EventHandler<DrawerClosedEventArgs> DrawerClosed;

@@ -21,6 +21,11 @@ namespace Java.Lang
         public static explicit operator bool(Object o) => Convert.ToBoolean(Unwrap(o));
         public static explicit operator string(Object o) => o?.ToString();
         public static implicit operator Object(long value) => new Boxed(value);
+        public static implicit operator Object(int[] value) => value == null ? null : new Boxed(value);
+        public static explicit operator int[](Object o) => (int[])Unwrap(o);
+
+        // The identity hash code of the peer (here: of the managed object).
+        public int JniIdentityHashCode => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public static implicit operator Object(float value) => new Boxed(value);
         public static implicit operator Object(double value) => new Boxed(value);
 
