@@ -123,23 +123,30 @@ namespace Android.Views
                 {
                     foreach (var ns in new[] { "Android.Widget.", "Android.Views.", "Android.Webkit." })
                         found ??= stub.GetType(ns + tag, false, true);
+                    found ??= FindLoaded(t => t.Name == tag);
                 }
                 else
                 {
                     var name = tag.StartsWith("com.", StringComparison.OrdinalIgnoreCase) ? tag.Substring(4) : tag;
                     var java = tag.Replace('.', '/');
-                    foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                    {
-                        Type[] types;
-                        try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                        found = types.FirstOrDefault(t => typeof(View).IsAssignableFrom(t) &&
-                            (string.Equals(t.FullName, tag, StringComparison.OrdinalIgnoreCase) || string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) ||
-                             string.Equals(t.GetCustomAttribute<RegisterAttribute>(false)?.Name, java, StringComparison.OrdinalIgnoreCase)));
-                        if (found != null) break;
-                    }
+                    found = FindLoaded(t => string.Equals(t.FullName, tag, StringComparison.OrdinalIgnoreCase) || string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) ||
+                        string.Equals(t.GetCustomAttribute<RegisterAttribute>(false)?.Name, java, StringComparison.OrdinalIgnoreCase));
                 }
                 return _types[tag] = found;
             }
+        }
+
+        // A view type of any loaded assembly (a bare tag that is no framework class names a library view).
+        static Type FindLoaded(Func<Type, bool> match)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                var found = types.FirstOrDefault(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract && match(t));
+                if (found != null) return found;
+            }
+            return null;
         }
     }
 
