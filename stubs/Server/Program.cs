@@ -18,7 +18,7 @@ namespace StandIn.Server
             var controller = ControllerServer.Start(host.Split(':')[0], dataDir);
             Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
             Console.WriteLine($"Log in with host {web.Host}; trust its certificate with SSL_CERT_FILE={web.CertificateFile}");
-            Thread.Sleep(Timeout.Infinite);
+            web.WaitForShutdown();
         }
     }
 }

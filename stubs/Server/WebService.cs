@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -69,6 +70,9 @@ namespace StandIn.Server
         public void SetTrialAllowed(bool allowed) => _trialAllowed = allowed;
 
         public void Dispose() => _app?.StopAsync().GetAwaiter().GetResult();
+
+        /// <summary>Blocks until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+        public void WaitForShutdown() => _app.WaitForShutdown();
 
         private void Run(string name, IPAddress address, int port)
         {
