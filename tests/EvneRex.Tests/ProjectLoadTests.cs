@@ -61,5 +61,30 @@ namespace EvneRex.Tests
                 project.Zones.Values.SelectMany(z => z.ControllerObjects).Select(o => o.GetType().Name + o.Id).OrderBy(n => n));
             Assert.Equal(loaded.Zone.CustomTiles.Single().Elements.Count, project.Zone.CustomTiles.Single().Elements.Count);
         }
+
+        [Fact]
+        public async Task RehashLoadsTheProjectAgainAndKeepsItWhenTheServiceRefuses()
+        {
+            var token = await StandInServer.LoginAsync();
+            var listed = (await new WebClient(token.Hostname).GetProjectsAsync(token, "self")).Single();
+            var data = new ProjectData { Token = token, Project = listed };
+            var completed = false;
+            Exception failure = null;
+            data.RehashingCompleted += (s, e) => completed = true;
+            data.RehashingFailed += (s, e) => failure = e.Exception;
+
+            await data.RehashAsync(new ProjectModifiedEventArgs(listed.ProjectModifiedTimestamp));
+
+            Assert.True(completed);
+            Assert.NotSame(listed, data.Project);
+            Assert.NotEmpty(data.Project.ControllerObjects);
+
+            var loaded = data.Project;
+            await token.RevokeAsync();
+            await data.RehashAsync(new ProjectModifiedEventArgs(loaded.ProjectModifiedTimestamp));
+
+            Assert.NotNull(failure);
+            Assert.Same(loaded, data.Project);
+        }
     }
 }
