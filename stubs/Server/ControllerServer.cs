@@ -17,7 +17,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace StandIn.Server
 {
@@ -81,23 +80,19 @@ namespace StandIn.Server
         readonly List<TcpListener> _listeners = new List<TcpListener>();
         readonly List<Connection> _connections = new List<Connection>();
         readonly X509Certificate2 _certificate;
-        readonly string _dataDir;
 
         public ControllerData Data { get; }
 
         /// <summary>Checks a handshake's token id and secret; null lets every token in.</summary>
         public Func<string, string, bool> IsValidToken { get; set; }
 
-        /// <summary>Whether the home's subscription is paid; by default read from the billing of Data/home.json.</summary>
-        public Func<bool> IsBillingPaid { get; set; }
+        /// <summary>Whether the home's subscription is paid (the web service's billing); unpaid by default.</summary>
+        public Func<bool> IsBillingPaid { get; set; } = () => false;
 
         /// <summary>Every line a client sent, for tests to look at.</summary>
         public List<string> Received { get; } = new List<string>();
 
         public int[] Ports => _listeners.Select(l => ((IPEndPoint)l.LocalEndpoint).Port).ToArray();
-
-        public static ControllerServer Start(string host, string dataDir) =>
-            Start(host, dataDir, null, new[] { ControllerPort }, TrafficPorts);
 
         /// <summary>Listens on the host's addresses; a port 0 takes a free port (see Ports). Ports that
         /// cannot be had (81, 82 and 110 need rights) are left out.</summary>
@@ -127,19 +122,8 @@ namespace StandIn.Server
 
         ControllerServer(string dataDir, X509Certificate2 certificate)
         {
-            _dataDir = dataDir;
             _certificate = certificate;
             Data = JsonConvert.DeserializeObject<ControllerData>(File.ReadAllText(Path.Combine(dataDir, "controller.json")));
-            IsBillingPaid = ReadBillingPaid;
-        }
-
-        bool ReadBillingPaid()
-        {
-            var path = Path.Combine(_dataDir, "home.json");
-            if (!File.Exists(path))
-                return false;
-            var billing = JObject.Parse(File.ReadAllText(path))["billing"] ?? JObject.Parse(File.ReadAllText(path))["Billing"];
-            return (billing?["paid"] ?? billing?["Paid"])?.Value<bool>() ?? false;
         }
 
         public void Dispose()

@@ -15,7 +15,11 @@ namespace StandIn.Server
             var host = args.Length > 0 ? args[0] : "localhost";
             var dataDir = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "Data");
             var web = WebService.Start(host, dataDir);
-            var controller = ControllerServer.Start(host.Split(':')[0], dataDir);
+            var name = host.Split(':')[0];
+            var controller = ControllerServer.Start(name, dataDir, CertificateStore.GetOrCreate(name).Certificate,
+                new[] { ControllerServer.ControllerPort }, ControllerServer.TrafficPorts);
+            controller.IsBillingPaid = () => web.BillingPaid;
+            controller.IsValidToken = web.IsValidToken;
             Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
             Console.WriteLine($"Log in with host {web.Host}; trust its certificate with SSL_CERT_FILE={web.CertificateFile}");
             Thread.Sleep(Timeout.Infinite);

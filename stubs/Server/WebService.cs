@@ -64,6 +64,13 @@ namespace StandIn.Server
 
         public void SetTrialAllowed(bool allowed) => _trialAllowed = allowed;
 
+        /// <summary>Whether billing is paid (the traffic server stand-in refuses logins while it is not).</summary>
+        public bool BillingPaid => _billingPaid;
+
+        /// <summary>Whether the id and secret are those of a token the service gave out.</summary>
+        public bool IsValidToken(string id, string secret) =>
+            Guid.TryParse(id, out var tokenId) && _tokens.TryGetValue(tokenId, out var token) && token.Secret == secret;
+
         public void Dispose() => _app?.StopAsync().GetAwaiter().GetResult();
 
         private void Run(string name, IPAddress address, int port)
