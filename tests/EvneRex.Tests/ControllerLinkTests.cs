@@ -169,7 +169,7 @@ namespace EvneRex.Tests
             modus.NightAsync().Wait();
 
             ControllerLink.Until(() => modus.ImmediateStatus == RoomLightModusType.Night);
-            Assert.Contains("x_act 214", link.Server.Received);
+            Assert.Contains("x_act 2005", link.Server.Received);
         }
 
         /// <summary>

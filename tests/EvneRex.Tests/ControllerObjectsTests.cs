@@ -19,7 +19,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Light_dimmer_takes_its_new_level()
         {
-            var dimmer = _link.Subscribe<Dimmer>(110);
+            var dimmer = _link.Subscribe<Dimmer>(102);
             Assert.Equal(40, dimmer.Value);
 
             dimmer.SetAsync(75).Wait();
@@ -31,7 +31,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Light_schedule_slot_is_written()
         {
-            var scheduler = _link.Subscribe<LightScheduler>(113);
+            var scheduler = _link.Subscribe<LightScheduler>(105);
             var slot = scheduler.Slots[0];
             Assert.Equal(TimeSpan.FromHours(7), slot.TimeOfDay);
             Assert.Equal(RoomLightModusType.Normal, slot.RoomLightModusType);
@@ -46,7 +46,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Heating_settings_take_a_new_comfort_temperature()
         {
-            var settings = _link.Subscribe<ThermostatModusSettings>(115);
+            var settings = _link.Subscribe<ThermostatModusSettings>(203);
             Assert.Equal(22, settings.ComfortTemperature);
 
             settings.SetComfortTemperatureAsync(23.5).Wait();
@@ -58,7 +58,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Heat_pump_preset_takes_its_fan_setting()
         {
-            var pump = (HeatingPump)_link.Project.ControllerObjects[126];
+            var pump = (HeatingPump)_link.Project.ControllerObjects[301];
             _link.Client.RegisterObject(pump);
             _link.Subscribe(pump.HpFanScMemory);
 
@@ -70,7 +70,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Blinds_close()
         {
-            var blinds = _link.Subscribe<Blinds>(103);
+            var blinds = _link.Subscribe<Blinds>(401);
             Assert.Equal(BlindsModusType.Open, blinds.Status);
 
             blinds.CloseAsync().Wait();
@@ -81,7 +81,7 @@ namespace EvneRex.Tests
         [Fact]
         public void House_modus_goes_to_vacation()
         {
-            var house = _link.Subscribe<HouseModus>(100);
+            var house = _link.Subscribe<HouseModus>(601);
             Assert.Equal(HouseModusType.In, house.ImmediateStatus);
 
             house.VacationAsync().Wait();
@@ -92,9 +92,9 @@ namespace EvneRex.Tests
         [Fact]
         public void Macro_sets_the_rooms_it_names()
         {
-            var macro = (MacroControllerObjectAction)_link.Project.ControllerObjects[107];
+            var macro = (MacroControllerObjectAction)_link.Project.ControllerObjects[701];
             _link.Client.RegisterObject(macro);
-            var house = _link.Subscribe<HouseModus>(100);
+            var house = _link.Subscribe<HouseModus>(601);
             var light = _link.Subscribe<RoomLightModus>(101);
 
             macro.InvokeAsync().Wait();
@@ -105,7 +105,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Status_output_turns_on_with_its_delay_running()
         {
-            var output = _link.Subscribe<BinaryInput>(140);
+            var output = _link.Subscribe<BinaryInput>(802);
             _link.Subscribe(output.Delay);
             Assert.Equal(BinaryInputType.OutputStatus, output.BinaryInputType);
             Assert.False(output.Value);
@@ -120,7 +120,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Car_charger_starts_charging()
         {
-            var charger = _link.Subscribe<CarCharger>(108);
+            var charger = _link.Subscribe<CarCharger>(901);
             _link.Subscribe(charger.ChargePower);
             Assert.Equal(CarChargerType.Ready, charger.ChargeStateStatus);
 
@@ -132,7 +132,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Radio_tuner_changes_channel_and_volume()
         {
-            var tuner = (Tuner)_link.Project.ControllerObjects[147];
+            var tuner = (Tuner)_link.Project.ControllerObjects[1001];
             var updates = 0;
             tuner.Update += (s, e) => updates++;
             _link.Client.RegisterObject(tuner);
@@ -148,7 +148,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Sonos_switches_to_aux()
         {
-            var sonos = _link.Subscribe<SonosAux>(150);
+            var sonos = _link.Subscribe<SonosAux>(1004);
 
             sonos.AuxAsync().Wait();
 
@@ -158,7 +158,7 @@ namespace EvneRex.Tests
         [Fact]
         public void Calendar_timer_is_read_and_can_be_disabled()
         {
-            var timer = _link.Subscribe<GoogleTimer>(151);
+            var timer = _link.Subscribe<GoogleTimer>(1101);
             var slot = Assert.Single(timer.Slots, s => s != null);
             Assert.Equal("\"Dentist visit\"", slot.Description);
             Assert.Equal("2026-12-14", slot.LongStartDate);
