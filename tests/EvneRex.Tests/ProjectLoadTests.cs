@@ -33,7 +33,8 @@ namespace EvneRex.Tests
             Assert.Same(project.Zone, livingRoom.Parent);
             var lights = Assert.IsType<RoomLightModus>(project.ControllerObjects[101]);
             Assert.Contains(lights, livingRoom.ControllerObjects);
-            Assert.Contains(lights.AllOnAction, project.ControllerActions.Values);
+            Assert.Same(project.ControllerActions[2001], lights.AllOnAction);
+            Assert.Same(project.ControllerObjects[212], ((Thermostat)project.ControllerObjects[201]).LastHourHeating);
             Assert.Equal("Outdoor", project.Zone.CustomTiles.Single().Name);
         }
 
