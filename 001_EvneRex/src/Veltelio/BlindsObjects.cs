@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Veltelio
@@ -39,6 +41,27 @@ namespace Veltelio
         public ControllerAction CloseAction { get; set; }
 
         public BlindsModusType Status => GetDouble(0) is double d ? BlindsModus.GetBlindsModusTypeFromRawValue(d) : BlindsModusType.Unknown;
+
+        /// <summary>
+        /// The blinds of this type below the zone: a child zone's own blinds group where there is
+        /// one and houseMode asks for groups, else its single blinds and those further down.
+        /// </summary>
+        public static List<Blinds> FindChildBlinds(Zone zone, Guid zoneId, bool houseMode, int level, BlindsType blindsType)
+        {
+            var result = new List<Blinds>();
+            foreach (var child in zone.Children)
+            {
+                var group = child.ControllerObjects.OfType<Blinds>().FirstOrDefault(b => !(b is IndividualBlinds) && b.BlindsType == blindsType);
+                if (houseMode && group != null)
+                {
+                    result.Add(group);
+                    continue;
+                }
+                result.AddRange(child.ControllerObjects.OfType<IndividualBlinds>().Where(b => b.BlindsType == blindsType));
+                result.AddRange(FindChildBlinds(child, zoneId, houseMode, level + 1, blindsType));
+            }
+            return result;
+        }
 
         public Task UpAsync() => RunAsync(UpAction);
         public Task DownAsync() => RunAsync(DownAction);

@@ -11,9 +11,20 @@ using System.Threading.Tasks;
 namespace Veltelio
 {
     /// <summary>
+    /// The time of a camera's last snapshot (its value); its action has the controller take one.
+    /// </summary>
+    public class CameraTimestamp : ControllerObject
+    {
+        public CameraTimestamp(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
+        {
+        }
+
+        public ControllerAction SnapShotAction { get; set; }
+    }
+
+    /// <summary>
     /// A camera of a zone (a device of the project, with its streams). A camera whose snapshots the
-    /// controller takes has MakeSnapShot and MakeTimeStampAction, whose value is the time of the
-    /// last snapshot.
+    /// controller takes has MakeTimeStampAction.
     /// </summary>
     public class Camera
     {
@@ -23,10 +34,12 @@ namespace Veltelio
         public string Name { get; set; }
         public List<string> VideoStreams { get; set; } = new List<string>();
         public List<string> ImageStreams { get; set; } = new List<string>();
-        public ControllerAction MakeSnapShot { get; set; }
-        public ControllerObject MakeTimeStampAction { get; set; }
+        public CameraTimestamp MakeTimeStampAction { get; set; }
 
         public bool IsSnapShotAvailable => MakeTimeStampAction != null;
+
+        /// <summary>Has the controller take a snapshot; its time comes back in MakeTimeStampAction.</summary>
+        public Task MakeSnapShot() => MakeTimeStampAction?.SnapShotAction?.InvokeAsync() ?? Task.CompletedTask;
 
         public string Timestamp => MakeTimeStampAction?.Values?.FirstOrDefault()?.ToString();
 

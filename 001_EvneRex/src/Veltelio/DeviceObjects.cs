@@ -24,6 +24,16 @@ namespace Veltelio
         Interrupted = 6
     }
 
+    /// <summary>A memory a tile sets through its SetAction (e.g. with a slider).</summary>
+    public class ControllerObjectAction : ControllerObject
+    {
+        public ControllerObjectAction(long id, string name = null, string friendlyName = null) : base(id, name, friendlyName)
+        {
+        }
+
+        public SetControllerAction SetAction { get; set; }
+    }
+
     /// <summary>A macro the user starts from a tile.</summary>
     public class MacroControllerObjectAction : ControllerObject
     {
@@ -31,8 +41,15 @@ namespace Veltelio
         {
         }
 
+        public MacroControllerObjectAction(long id, string name, string friendlyName, string imageName, string properties) : base(id, name, friendlyName)
+        {
+            ImageName = imageName;
+            Properties = properties;
+        }
+
         public ControllerAction Action { get; set; }
         public string ImageName { get; set; }
+        public string Properties { get; set; }
 
         public Task InvokeAsync() => RunAsync(Action);
     }

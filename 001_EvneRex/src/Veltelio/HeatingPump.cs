@@ -48,6 +48,8 @@ namespace Veltelio
         public Task SetHpFanScActionAsync(HeatingPumpSettingsSceneType scene, int value) => RunAsync(SetHpFanScAction, (int)scene, value);
         public Task SetHpCoolHeatScActionAsync(HeatingPumpSettingsSceneType scene, int value) => RunAsync(SetHpCoolHeatScAction, (int)scene, value);
 
+        /// <summary>The index of a preset in the Hp*ScMemory values.</summary>
+        public static int GetRawValueFromHeatingPumpSettingsSceneType(HeatingPumpSettingsSceneType type) => (int)type;
         public static int GetRawValueFromHeatingPumpFanType(HeatingPumpFanType type) => (int)type;
         public static int GetRawValueFromHeatingPumpCoolHeatType(HeatingPumpCoolHeatType type) => (int)type;
     }

@@ -83,7 +83,7 @@ namespace EvneRex.Views
             // them finish, and a null client skips them all.
             _macros.ForEach(obj =>
             {
-                client?.RegisterAndSubscribeToObjectAsync(obj, withUpdate: false).ConfigureAwait(false);
+                client?.RegisterAndSubscribeToObjectAsync(obj, false).ConfigureAwait(false);
             });
 
             _macroAdapter = new MacroModalAdapter(_context, _themeHelper, _macros);
