@@ -172,6 +172,27 @@ namespace EvneRex.Tests
             Assert.Contains("x_act 2005", link.Server.Received);
         }
 
+        [Fact]
+        public void An_alarm_going_off_and_back_raises_triggered_and_cancelled()
+        {
+            using var link = new ControllerLink();
+            AlarmEventArgs triggered = null, cancelled = null;
+            link.Client.AlarmTriggered += (s, e) => triggered = e;
+            link.Client.AlarmCancelled += (s, e) => cancelled = e;
+            var alarm = link.Subscribe<Alarm>(1501);
+            var data = link.Server.Data.Objects.Single(o => o.Id == 1501);
+
+            data.Values[0] = "7";
+            link.Server.PushAsync(data).Wait();
+            ControllerLink.Until(() => triggered != null);
+            data.Values[0] = "0";
+            link.Server.PushAsync(data).Wait();
+
+            ControllerLink.Until(() => cancelled != null);
+            Assert.Same(alarm, triggered.Alarm);
+            Assert.Equal(AlarmStateCodes.Inactive, alarm.Status);
+        }
+
         /// <summary>
         /// The traffic server ports are fixed in TrafficServerClient, so runs on this machine take
         /// them one at a time.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Veltelio.UnityWebService.Client;
 using Veltelio.Util;
 
 namespace Veltelio
@@ -40,13 +41,50 @@ namespace Veltelio
 
         public void RegisterObject(ControllerObject obj)
         {
+            bool added;
             lock (Data)
             {
                 if (!Data.TryGetValue((int)obj.Id, out var set))
                     Data[(int)obj.Id] = set = new HashSet<ControllerObject>();
-                set.Add(obj);
+                added = set.Add(obj);
             }
             obj.SetObjectRepository(this);
+            if (added && obj is Alarm alarm)
+                alarm.Update += (sender, e) => OnAlarmUpdate(alarm);
+            else if (added && obj is AlarmCountdown countdown)
+                countdown.Update += (sender, e) => OnAlarmCountdownUpdate(countdown);
+        }
+
+        readonly Dictionary<Alarm, AlarmStateCodes?> _alarmStatuses = new Dictionary<Alarm, AlarmStateCodes?>();
+
+        /// <summary>
+        /// A change of an alarm's status to a positive one raises AlarmTriggered, a change to
+        /// Inactive from a known status AlarmCancelled; repeated states raise nothing.
+        /// </summary>
+        void OnAlarmUpdate(Alarm alarm)
+        {
+            AlarmStateCodes? oldStatus;
+            var newStatus = alarm.Status;
+            lock (_alarmStatuses)
+            {
+                _alarmStatuses.TryGetValue(alarm, out oldStatus);
+                _alarmStatuses[alarm] = newStatus;
+            }
+            if (oldStatus == newStatus)
+                return;
+            if ((int?)newStatus > 0)
+                AlarmTriggered?.Invoke(this, new AlarmEventArgs(alarm));
+            else if (newStatus == AlarmStateCodes.Inactive && oldStatus != null)
+                AlarmCancelled?.Invoke(this, new AlarmEventArgs(alarm));
+        }
+
+        /// <summary>A positive interval is a tick of the countdown, -1 an aborted one.</summary>
+        void OnAlarmCountdownUpdate(AlarmCountdown countdown)
+        {
+            if (0 < countdown.Interval)
+                AlarmCountdown?.Invoke(this, new AlarmEventArgs(countdown.Alarm));
+            else if (countdown.Interval == -1)
+                AlarmCountdownAborted?.Invoke(this, new AlarmEventArgs(countdown.Alarm));
         }
 
         public async Task RegisterAndSubscribeToObjectAsync(ControllerObject obj, bool isUseStatus = false)

@@ -201,6 +201,10 @@ namespace Veltelio
             {
                 await WriteMessageAsync(s);
             }, IsReadOnly);
+            _objectsRepository.AlarmTriggered += (sender, e) => AlarmTriggered?.Invoke(this, e);
+            _objectsRepository.AlarmCancelled += (sender, e) => AlarmCancelled?.Invoke(this, e);
+            _objectsRepository.AlarmCountdown += (sender, e) => AlarmCountdown?.Invoke(this, e);
+            _objectsRepository.AlarmCountdownAborted += (sender, e) => AlarmCountdownAborted?.Invoke(this, e);
 
             // This handler is on a global event and is never removed, so the global keeps this
             // instance alive and unsubscribes its objects on every rehash.
