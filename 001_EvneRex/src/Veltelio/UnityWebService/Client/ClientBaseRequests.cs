@@ -86,8 +86,9 @@ namespace Veltelio.UnityWebService.Client
             {
                 var text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 var status = (int)response.StatusCode;
+                var headers = Headers(response);
                 response.Dispose();
-                throw new ApiException("The HTTP status code of the response was not expected (" + status + ").", status, text, Headers(response), null);
+                throw new ApiException("The HTTP status code of the response was not expected (" + status + ").", status, text, headers, null);
             }
             return response;
         }
