@@ -87,5 +87,18 @@ namespace EvneRex.Tests
             Assert.NotNull(failure);
             Assert.Same(loaded, data.Project);
         }
+
+        [Fact]
+        public async Task ZoneImageIsTheProjectsFile()
+        {
+            var (token, project) = await LoadAsync();
+
+            using (var image = await token.GetZoneImageAsync(project.Id, project.Zone.DisplayImage))
+            using (var bytes = new System.IO.MemoryStream())
+            {
+                await image.Stream.CopyToAsync(bytes);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, bytes.ToArray().Take(4));
+            }
+        }
     }
 }
