@@ -42,7 +42,7 @@ namespace Veltelio
                 {
                     ZoneId = zone.Id,
                     Name = zone.Name,
-                    Position = zone.DisplaySortOrder ?? default(int),
+                    Position = (int?)zone.DisplaySortOrder ?? 0,
                     Thermostat = thermostat,
                     ThermostatModus = objects.OfType<ThermostatModus>().LastOrDefault(m => !m.IsSavingFunction) ?? objects.OfType<ThermostatModus>().LastOrDefault(),
                     ThermostatScheduler = objects.OfType<ThermostatScheduler>().LastOrDefault(),
