@@ -22,7 +22,7 @@ namespace StandIn.Server
             controller.IsValidToken = web.IsValidToken;
             Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
             Console.WriteLine($"Log in with host {web.Host}; trust its certificate with SSL_CERT_FILE={web.CertificateFile}");
-            Thread.Sleep(Timeout.Infinite);
+            web.WaitForShutdown();
         }
     }
 }

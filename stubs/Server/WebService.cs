@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -76,6 +77,9 @@ namespace StandIn.Server
             Guid.TryParse(id, out var tokenId) && _tokens.TryGetValue(tokenId, out var token) && token.Secret == secret;
 
         public void Dispose() => _app?.StopAsync().GetAwaiter().GetResult();
+
+        /// <summary>Blocks until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+        public void WaitForShutdown() => _app.WaitForShutdown();
 
         private void Run(string name, IPAddress address, int port)
         {
