@@ -14,8 +14,6 @@ using EvneRex.Views;
 
 namespace EvneRex
 {
-    using Veltelio.Common.Screen;
-    using Veltelio.Common.UI;
 
     /// <summary>
     /// Horizontal row of heating-mode buttons. Icons are matched by position to only three entries,

@@ -16,10 +16,6 @@ using Bumptech.Glide;
 
 namespace EvneRex
 {
-    using Veltelio.Common.Screen;
-    using Veltelio.Common.UI;
-    using Veltelio.Core.Lib.Interface;
-    using Veltelio.Net;
 
     /// <summary>
     /// Dashboard tile for one heating zone: shows measured and wished temperature, offers the mode

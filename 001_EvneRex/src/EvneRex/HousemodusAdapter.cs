@@ -14,8 +14,6 @@ using EvneRex.Views;
 
 namespace EvneRex
 {
-    using Veltelio.Common.Screen;
-    using Veltelio.Common.UI;
 
     /// <summary>
     /// House-mode button row. It works like the heating adapter, but the icons come from the caller

@@ -12,9 +12,6 @@ using A = Android;
 namespace EvneRex
 {
     using Veltelio;
-    using Veltelio.Common.Screen;
-    using Veltelio.Common.UI;
-    using Veltelio.Net;
 
     /// <summary>
     /// House-mode tile. On tablets it also shows an icon and text for the current mode.
