@@ -254,7 +254,7 @@ namespace EvneRex
 			else if (itemId == Resource.Id.nav_equipments)
 				ShowNavigationView(new EquipmentsView(this)).LoadData();
 			else if (itemId == Resource.Id.nav_updates)
-				ShowUpdatesView(false);
+				CheckSoftwareUpdateAsync(true).ConfigureAwait(false);
 			else if (itemId == Resource.Id.nav_settings)
 				ShowNavigationView(new SettingsView(this)).SetParams(ThemeHelper);
 			else if (itemId == Resource.Id.nav_theme)
@@ -412,9 +412,13 @@ namespace EvneRex
 
 		void ShowUpdatesView(bool isModal)
 		{
-			_projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 			var view = ShowNavigationView(new UpdatesView(this) { parentDelegate = this });
-			view.SetParams((sender, e) => OnBackPressed(), _client, _projectUpdateManager, new UpdateInfoManager(), isModal);
+			view.SetParams((sender, e) => OnBackPressed(), _client, GetProjectUpdateManager(), new UpdateInfoManager(), isModal);
+		}
+
+		ProjectUpdateManager GetProjectUpdateManager()
+		{
+			return _projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _webClient);
 		}
 
 		public void OnPrivacyPolicyClicked()
@@ -833,15 +837,17 @@ namespace EvneRex
 		}
 
 		/// <summary>
-		/// Looks for new controller firmware and opens the updates view when there is any.
+		/// Looks for new controller firmware; the updates view opens when there is any, or always when
+		/// it is asked for from the menu.
 		/// </summary>
-		public async Task CheckSoftwareUpdateAsync()
+		public async Task CheckSoftwareUpdateAsync(bool showView = false)
 		{
+			var projectUpdateManager = GetProjectUpdateManager();
 			RunOnUiThread(() => OnProgress(Resource.String.progress_wait));
-			_projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 			try
 			{
-				await _projectUpdateManager.CheckForUpdatesAsync().ConfigureAwait(false);
+				if (!projectUpdateManager.IsFirmwareUpdating)
+					await projectUpdateManager.LoadAsync().ConfigureAwait(false);
 			}
 			catch (Exception ex)
 			{
@@ -852,18 +858,37 @@ namespace EvneRex
 			RunOnUiThread(() =>
 			{
 				DismissProgress();
-				if (_projectUpdateManager.HowManyPendingUpdate() > 0)
-					OpenNavigationMenuItem(Resource.Id.nav_updates);
+				if (showView || projectUpdateManager.HowManyPendingUpdate() > 0)
+				{
+					while (_navigationViews.Count > 0)
+						CloseNavigationView();
+					ShowUpdatesView(false);
+				}
 				else
 					Utils.ShowToast(this, Resource.String.updates_none);
 			});
 		}
 
+		/// <summary>
+		/// The updates view started the update; after it the next start shows what was updated.
+		/// </summary>
 		public void StartFirmwareUpdating(bool sendUpdatingToServer = true)
 		{
 			AppData.Global.IsShowUpdatedScreen = true;
-			if (sendUpdatingToServer)
-				_projectUpdateManager.StartUpdatingAsync().ConfigureAwait(false);
+			if (!sendUpdatingToServer)
+				return;
+
+			Task.Run(async () =>
+			{
+				try
+				{
+					await GetProjectUpdateManager().UpdateFirmwareAsync().ConfigureAwait(false);
+				}
+				catch (Exception ex)
+				{
+					RunOnUiThread(() => OnError(ex));
+				}
+			});
 		}
 
 		public void FirmwareUpdateFailed(ControllerFirmware FailedController)
