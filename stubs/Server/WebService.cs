@@ -253,6 +253,14 @@ namespace StandIn.Server
                         return (404, null);
                     invitation.Remove();
                     return (204, null);
+                case "GET projects/*/users":
+                    // A user of the project is its owner until roles are set for them.
+                    return (200, new JArray(_data["users"].Where(u => u["Projects"].Any(p => (Guid)p == id)).SelectMany(u =>
+                        ((System.Collections.Generic.IEnumerable<JToken>)project["Roles"]?[(string)u["UserId"]]?["Roles"] ?? new[] { new JObject { ["Role"] = 10 } })
+                            .Select(r => new JObject { ["UserId"] = u["UserId"], ["Name"] = u["Name"], ["ZoneId"] = r["ZoneId"], ["ProjectRole"] = r["Role"], ["EndTimeUtc"] = r["EndTimeUtc"] }))));
+                case "GET zones/*/residents":
+                    return (200, new JArray(_data["users"].Where(u => u["Residences"]?.Any(r => (Guid)r["ZoneId"] == id) == true)
+                        .Select(u => new JObject { ["UserId"] = u["UserId"], ["Name"] = u["Name"], ["ResidenceRole"] = 2 })));
                 case "PUT projects/*/users/*/roles":
                     project["Roles"] = project["Roles"] ?? new JObject();
                     project["Roles"][route[3]] = body;

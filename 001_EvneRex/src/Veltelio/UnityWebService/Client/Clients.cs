@@ -114,6 +114,9 @@ namespace Veltelio.UnityWebService.Client
         public Task RebuildAsync(Guid projectId, CancellationToken cancellationToken = default) =>
             SendAsync(HttpMethod.Post, Url("projects/" + projectId + "/rebuild"), new { }, cancellationToken);
 
+        public Task<List<ProjectUserAccessItem>> GetUsersAsync(Guid projectId, CancellationToken cancellationToken = default) =>
+            SendAsync<List<ProjectUserAccessItem>>(HttpMethod.Get, Url("projects/" + projectId + "/users"), null, cancellationToken);
+
         public Task UpdateUserRolesAsync(Guid projectId, Guid userId, object roles, CancellationToken cancellationToken = default) =>
             SendAsync(HttpMethod.Put, Url("projects/" + projectId + "/users/" + userId + "/roles"), roles, cancellationToken);
     }
