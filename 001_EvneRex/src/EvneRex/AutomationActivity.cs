@@ -35,17 +35,6 @@ namespace EvneRex
 		const int SipReconnectTimeout = 5000;
 		const int SipReconnectAttemptsMax = 10;
 
-		/// <summary>
-		/// The drawer's items, in the order they are listed.
-		/// </summary>
-		static readonly int[] NavigationItemIds =
-		{
-			Resource.Id.nav_profile, Resource.Id.nav_access, Resource.Id.nav_tiles, Resource.Id.nav_devices,
-			Resource.Id.nav_equipments, Resource.Id.nav_updates, Resource.Id.nav_settings, Resource.Id.nav_theme,
-			Resource.Id.nav_subscription, Resource.Id.nav_help, Resource.Id.nav_console, Resource.Id.nav_about,
-			Resource.Id.nav_logout
-		};
-
 		[Bind(Resource.Id.drawer_layout)]
 		DrawerLayout Drawer { get; set; }
 		[Bind(Resource.Id.nav_view)]
@@ -96,13 +85,8 @@ namespace EvneRex
 			InitializeBindings();
 
 			ThemeHelper.PopulateNavigation(Navigation);
-			foreach (var itemId in NavigationItemIds)
-			{
-				var item = FindViewById<TextView>(itemId);
-				item.SetTextColor(ThemeHelper.TextColor);
-				item.Click += (sender, e) => OpenNavigationMenuItem(itemId);
-			}
-			MenuButton.Click += (sender, e) => { ZonesFragment?.CloseModals(); Drawer.OpenDrawer(Navigation); };
+			Navigation.NavigationItemSelected += (sender, e) => OpenNavigationMenuItem(e.MenuItem.ItemId);
+			MenuButton.Click += (sender, e) => { ZonesFragment?.CloseModals(); Drawer.OpenDrawer((int)GravityFlags.Start); };
 			Toolbar.SetBackgroundColor(new Color(ThemeHelper.GetBackgroundColor()));
 			ToolbarTitle.SetTextColor(ThemeHelper.TextColor);
 			ToolbarTemperature.SetTextColor(ThemeHelper.TextColor);
@@ -218,7 +202,7 @@ namespace EvneRex
 		{
 			if (_navigationViews.Count > 0)
 				CloseNavigationView();
-			else if (Drawer.IsDrawerOpen(Navigation))
+			else if (Drawer.IsDrawerOpen((int)GravityFlags.Start))
 				CloseNavigationMenu();
 			else if (ZonesFragment?.IsModalViewOpened() == true)
 				ZonesFragment.CloseModals();
@@ -228,7 +212,7 @@ namespace EvneRex
 
 		public void CloseNavigationMenu()
 		{
-			RunOnUiThread(() => Drawer.CloseDrawer(Navigation));
+			RunOnUiThread(() => Drawer.CloseDrawer((int)GravityFlags.Start));
 		}
 
 		public void OpenNavigationMenuItem(int itemId)
