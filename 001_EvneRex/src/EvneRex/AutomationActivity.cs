@@ -100,11 +100,15 @@ namespace EvneRex
 
 			if (Global.Project != null && Global.Token != null)
 			{
-				_client = AppData.Global.Client ?? MultiplexingControllerClientManager.GetClient(Global.Project, Global.Token.Hostname);
-				AppData.Global.Client = _client;
+				// The link outlives a reload of this screen; a new login clears it.
+				_client = AppData.Global.Client;
+				if (_client == null)
+				{
+					_client = AppData.Global.Client = MultiplexingControllerClientManager.GetClient(Global.Project, Global.Token.Hostname);
+					_client.Connect();
+				}
 				_connectionStateMonitor = new ConnectionStateMonitor(_client, this, _logger);
 				SubscribeAlarms(_client);
-				_client.Connect();
 			}
 			OnClientStateChanged();
 			SonosHelper = new SonosHelper(this);
