@@ -33,7 +33,8 @@ namespace EvneRex.Tests
             Assert.Same(project.Zone, livingRoom.Parent);
             var lights = Assert.IsType<RoomLightModus>(project.ControllerObjects[101]);
             Assert.Contains(lights, livingRoom.ControllerObjects);
-            Assert.Contains(lights.AllOnAction, project.ControllerActions.Values);
+            Assert.Same(project.ControllerActions[2001], lights.AllOnAction);
+            Assert.Same(project.ControllerObjects[212], ((Thermostat)project.ControllerObjects[201]).LastHourHeating);
             Assert.Equal("Outdoor", project.Zone.CustomTiles.Single().Name);
         }
 
@@ -60,6 +61,31 @@ namespace EvneRex.Tests
                 loaded.Zones.Values.SelectMany(z => z.ControllerObjects).Select(o => o.GetType().Name + o.Id).OrderBy(n => n),
                 project.Zones.Values.SelectMany(z => z.ControllerObjects).Select(o => o.GetType().Name + o.Id).OrderBy(n => n));
             Assert.Equal(loaded.Zone.CustomTiles.Single().Elements.Count, project.Zone.CustomTiles.Single().Elements.Count);
+        }
+
+        [Fact]
+        public async Task RehashLoadsTheProjectAgainAndKeepsItWhenTheServiceRefuses()
+        {
+            var token = await StandInServer.LoginAsync();
+            var listed = (await new WebClient(token.Hostname).GetProjectsAsync(token, "self")).Single();
+            var data = new ProjectData { Token = token, Project = listed };
+            var completed = false;
+            Exception failure = null;
+            data.RehashingCompleted += (s, e) => completed = true;
+            data.RehashingFailed += (s, e) => failure = e.Exception;
+
+            await data.RehashAsync(new ProjectModifiedEventArgs(listed.ProjectModifiedTimestamp));
+
+            Assert.True(completed);
+            Assert.NotSame(listed, data.Project);
+            Assert.NotEmpty(data.Project.ControllerObjects);
+
+            var loaded = data.Project;
+            await token.RevokeAsync();
+            await data.RehashAsync(new ProjectModifiedEventArgs(loaded.ProjectModifiedTimestamp));
+
+            Assert.NotNull(failure);
+            Assert.Same(loaded, data.Project);
         }
     }
 }
