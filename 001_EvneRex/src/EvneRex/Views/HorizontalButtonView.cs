@@ -64,7 +64,7 @@ namespace EvneRex.Views
         /// Must be called before any touch, since the touch handler and default styling read
         /// ThemeHelper.
         /// </summary>
-        public void SetParams(string title, ThemeHelper ThemeHelper, int? imageResource, bool darkTheme = false, bool selected = false)
+        public void SetParams(string title, ThemeHelper ThemeHelper, int? imageResource = null, bool darkTheme = false, bool selected = false)
         {
             this.ThemeHelper = ThemeHelper;
 
