@@ -33,6 +33,9 @@ namespace Veltelio
 
         public string Name { get; set; }
 
+        /// <summary>The name of the site (the residence) the project is shown under.</summary>
+        public string SiteName { get; set; }
+
         /// <summary>The project's primary controller (the first one listed).</summary>
         public UserProjectController Controller { get; set; }
 
@@ -87,7 +90,11 @@ namespace Veltelio
                 Guis = apiProject.Guis,
                 Controller = apiProject.Controllers?.FirstOrDefault(),
                 Permissions = apiProject.Permissions,
-                Serialization = apiProject.ToJson()
+                Serialization = apiProject.ToJson(),
+                // The project's own zone as the list knows it, until the details give the tree.
+                Zone = apiProject.ZoneId.HasValue
+                    ? new Zone(new ProjectZone { ZoneId = apiProject.ZoneId.Value, Name = apiProject.Name, Type = UnityWebService.Client.ZoneType.Root })
+                    : null
             };
         }
 
