@@ -23,6 +23,7 @@ namespace Veltelio
         private readonly string _hostAddress;
         private readonly bool _onlyInitializedProjects;
         private readonly IConnectionStateRepository _logger;
+        private readonly IWebClientCallback _callback;
         private readonly VeltelioHttpClient _httpClient;
         private CancellationTokenSource _cancellation = new CancellationTokenSource();
         private AuthenticationHeaderValue _authorization;
@@ -36,6 +37,7 @@ namespace Veltelio
             _hostAddress = hostAddress;
             _onlyInitializedProjects = onlyInitializedProjects;
             _logger = logger;
+            _callback = callback;
             Certificates = certificates;
             _httpClient = new VeltelioHttpClient(this);
             var apiBaseUrl = "https://" + hostAddress + "/api/v1/";
@@ -86,17 +88,26 @@ namespace Veltelio
             _httpClient.Dispose();
         }
 
+        /// <summary>
+        /// Makes the call with the token's credentials and reports its end (or failure) to the
+        /// callback under one operation id; a refused token (401) raises InvalidToken.
+        /// </summary>
         private async Task<T> CallAsync<T>(Token token, string name, Func<Task<T>> call)
         {
             _authorization = TokenAuthorization(token);
+            var operationId = _callback?.NewOperationId();
             try
             {
-                return await call().ConfigureAwait(false);
+                var result = await call().ConfigureAwait(false);
+                _callback?.CompletionHandling(operationId, name);
+                return result;
             }
-            catch (ApiException exception)
+            catch (Exception exception)
             {
-                _logger?.AddMessage("WebClient " + name + ": " + exception.StatusCode, DebugOptions.Api);
-                if (exception.StatusCode == 401)
+                _callback?.CompletionErrorHandling(operationId, exception);
+                var apiException = exception as ApiException;
+                _logger?.AddMessage("WebClient " + name + ": " + (apiException?.StatusCode.ToString() ?? exception.Message), DebugOptions.Api);
+                if (apiException?.StatusCode == 401)
                     InvalidToken?.Invoke();
                 throw;
             }
