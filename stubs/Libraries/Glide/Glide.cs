@@ -49,7 +49,7 @@ namespace Bumptech.Glide
 
         public void Into(ImageView view)
         {
-            var target = new ImageViewTarget(view);
+            var target = new ImageViewTarget();
             Java.Lang.Object image = null;
             if (_model is byte[] bytes)
                 image = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
@@ -108,14 +108,9 @@ namespace Bumptech.Glide.Request.Target
     {
     }
 
+    /// <summary>The ImageView a request loads into.</summary>
     internal class ImageViewTarget : Java.Lang.Object, ITarget
     {
-        internal ImageViewTarget(ImageView view)
-        {
-            View = view;
-        }
-
-        internal ImageView View { get; }
     }
 }
 
