@@ -1,4 +1,5 @@
-// Stand-in for Android.Provider.Settings (Mono.Android): the device settings the app reads.
+// Stand-in for Android.Provider (Mono.Android): the device settings the app reads, and MediaStore's
+// image loading (the picked image's file read into a bitmap).
 using Android.Content;
 
 namespace Android.Provider
@@ -20,5 +21,23 @@ namespace Android.Provider
 
         public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS";
         public const string ActionSettings = "android.settings.SETTINGS";
+    }
+}
+
+namespace Android.Provider
+{
+    public static class MediaStore
+    {
+        public static class Images
+        {
+            public static class Media
+            {
+                public static Android.Graphics.Bitmap GetBitmap(ContentResolver cr, Android.Net.Uri url)
+                {
+                    using var stream = cr.OpenInputStream(url);
+                    return Android.Graphics.BitmapFactory.DecodeStream(stream);
+                }
+            }
+        }
     }
 }

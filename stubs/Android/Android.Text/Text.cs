@@ -57,6 +57,13 @@ namespace Android.Text
         public SpannableStringBuilder() : base("") { }
     }
 
+    // The cursor of a spannable text: the position is kept; there is no cursor to draw.
+    public static class Selection
+    {
+        public static void SetSelection(ISpannable text, int index) => SelectionStart = index;
+        internal static int SelectionStart { get; private set; }
+    }
+
     public static class TextUtils
     {
         public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
