@@ -167,7 +167,9 @@ namespace Android.Content.Res
 
         public int GetColor(int id) => ParseColor((string)Value(id, "Color"));
         public int GetColor(int id, Theme theme) => GetColor(id);
-        public ColorStateList GetColorStateList(int id) => new ColorStateList(new[] { new int[0] }, new[] { GetColor(id) });
+        // A colour, or (for a selector drawable) its default: black.
+        public ColorStateList GetColorStateList(int id)
+            => new ColorStateList(new[] { new int[0] }, new[] { _values.TryGetValue(NameOf(id), out var v) && v is string s ? ParseColor(Resolve(s)) : unchecked((int)0xFF000000) });
         public ColorStateList GetColorStateList(int id, Theme theme) => GetColorStateList(id);
         public int GetInteger(int id) => int.Parse((string)Value(id, "Integer"), CultureInfo.InvariantCulture);
         public bool GetBoolean(int id) => bool.Parse((string)Value(id, "Boolean"));
@@ -180,7 +182,17 @@ namespace Android.Content.Res
         {
             var key = NameOf(id);
             if (key.type.EndsWith("color")) return new ColorDrawable(new Android.Graphics.Color(GetColor(id)));
-            return new BitmapDrawable { ResourceId = id };
+            return new BitmapDrawable(DecodeFile(key)) { ResourceId = id };
+        }
+
+        // The bitmap of a drawable's file (its size read from the file; 1x1 when it has none).
+        internal Android.Graphics.Bitmap DecodeFile(int id) => DecodeFile(NameOf(id));
+
+        static Android.Graphics.Bitmap DecodeFile((string type, string name) key)
+        {
+            var folder = Path.Combine(HostEnvironment.ResourceDirectory, key.type);
+            var file = Directory.Exists(folder) ? Directory.GetFiles(folder, key.name + ".*").FirstOrDefault() : null;
+            return (file != null ? Android.Graphics.BitmapFactory.DecodeFile(file) : null) ?? Android.Graphics.BitmapFactory.DecodeByteArray(new byte[1], 0, 1);
         }
 
         public Stream OpenRawResource(int id)
