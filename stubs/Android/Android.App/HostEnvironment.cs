@@ -101,15 +101,19 @@ namespace Android.App
                 }
                 below?.RunPause();
                 activity.RunCreate();
-                activity.RunStart();
-                activity.RunResume();
+                if (!activity.IsFinishing)
+                {
+                    activity.RunStart();
+                    activity.RunResume();
+                }
                 below?.RunStop();
             });
         }
 
+        // Closes a finishing activity after its current step (Finish in OnCreate skips start and resume).
         internal static void Close(Activity activity)
         {
-            OnMain(() =>
+            Post(() =>
             {
                 bool wasTop;
                 lock (_lock)
