@@ -67,37 +67,16 @@ namespace EvneRex
         }
 
         /// <summary>
-        /// Null when the values are not fetched yet. With isMakeAvg the sets are merged into one,
-        /// each bucket holding the mean of the sets' values.
+        /// Null when the values are not fetched yet. The average chart draws the first set as it
+        /// is, so isMakeAvg asks for nothing else.
         /// </summary>
         public SmartMetrics GetMetricsValuesFromCache(ChartPeriodType period, ChartMetricsGroup group, bool isActiveZone, bool isMakeAvg, int rangeIndex)
         {
-            SmartMetrics metrics;
             lock (_lock)
             {
-                _cache.TryGetValue(GetKey(period, group, rangeIndex, GetZone(isActiveZone)), out metrics);
-            }
-            if (metrics == null || !isMakeAvg || !metrics.MetricValues.Any())
-            {
+                _cache.TryGetValue(GetKey(period, group, rangeIndex, GetZone(isActiveZone)), out var metrics);
                 return metrics;
             }
-
-            var first = metrics.MetricValues[0];
-            var average = new ProjectMetricValueSet
-            {
-                MetricId = first.MetricId,
-                Values = first.Values.Select((bucket, i) => new ProjectMetricBucketValue
-                {
-                    TimestampLocal = bucket.TimestampLocal,
-                    AverageValue = metrics.MetricValues.Where(s => s.Values.Count > i).Average(s => s.Values[i].AverageValue)
-                }).ToList()
-            };
-            return new SmartMetrics
-            {
-                CreatedAt = metrics.CreatedAt, FromDate = metrics.FromDate, ToDate = metrics.ToDate, Zone = metrics.Zone,
-                ChartPeriodType = period, ChartMetricsGroups = metrics.ChartMetricsGroups, MetricItems = metrics.MetricItems,
-                MetricValues = new List<ProjectMetricValueSet> { average }
-            };
         }
 
         /// <summary>
