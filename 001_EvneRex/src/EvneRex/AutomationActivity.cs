@@ -9,7 +9,6 @@ using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.OS;
-using Android.Provider;
 using Android.Views;
 using Android.Widget;
 using AndroidX.DrawerLayout.Widget;
@@ -406,7 +405,7 @@ namespace EvneRex
 
 		ProjectUpdateManager GetProjectUpdateManager()
 		{
-			return _projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _webClient);
+			return _projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 		}
 
 		public void OnPrivacyPolicyClicked()
@@ -835,7 +834,7 @@ namespace EvneRex
 			try
 			{
 				if (!projectUpdateManager.IsFirmwareUpdating)
-					await projectUpdateManager.LoadAsync().ConfigureAwait(false);
+					await projectUpdateManager.CheckForUpdatesAsync().ConfigureAwait(false);
 			}
 			catch (Exception ex)
 			{
@@ -870,7 +869,7 @@ namespace EvneRex
 			{
 				try
 				{
-					await GetProjectUpdateManager().UpdateFirmwareAsync().ConfigureAwait(false);
+					await GetProjectUpdateManager().StartUpdatingAsync().ConfigureAwait(false);
 				}
 				catch (Exception ex)
 				{
@@ -894,7 +893,9 @@ namespace EvneRex
 			if (requestCode != SettingsView.BackgroundImageRequestCode || resultCode != Result.Ok || data?.Data == null)
 				return;
 
-			var bitmap = MediaStore.Images.Media.GetBitmap(ContentResolver, data.Data);
+			Bitmap bitmap;
+			using (var stream = ContentResolver.OpenInputStream(data.Data))
+				bitmap = BitmapFactory.DecodeStream(stream);
 			var imageId = data.Data.ToString();
 			var image = ApplicationPreferences.SaveBackgroundImage(imageId, bitmap);
 			ApplicationPreferences.SaveBackgroundImageToRealm(imageId, image);
