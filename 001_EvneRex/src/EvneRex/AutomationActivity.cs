@@ -9,7 +9,6 @@ using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.OS;
-using Android.Provider;
 using Android.Views;
 using Android.Widget;
 using AndroidX.DrawerLayout.Widget;
@@ -34,17 +33,6 @@ namespace EvneRex
 	{
 		const int SipReconnectTimeout = 5000;
 		const int SipReconnectAttemptsMax = 10;
-
-		/// <summary>
-		/// The drawer's items, in the order they are listed.
-		/// </summary>
-		static readonly int[] NavigationItemIds =
-		{
-			Resource.Id.nav_profile, Resource.Id.nav_access, Resource.Id.nav_tiles, Resource.Id.nav_devices,
-			Resource.Id.nav_equipments, Resource.Id.nav_updates, Resource.Id.nav_settings, Resource.Id.nav_theme,
-			Resource.Id.nav_subscription, Resource.Id.nav_help, Resource.Id.nav_console, Resource.Id.nav_about,
-			Resource.Id.nav_logout
-		};
 
 		[Bind(Resource.Id.drawer_layout)]
 		DrawerLayout Drawer { get; set; }
@@ -96,13 +84,8 @@ namespace EvneRex
 			InitializeBindings();
 
 			ThemeHelper.PopulateNavigation(Navigation);
-			foreach (var itemId in NavigationItemIds)
-			{
-				var item = FindViewById<TextView>(itemId);
-				item.SetTextColor(ThemeHelper.TextColor);
-				item.Click += (sender, e) => OpenNavigationMenuItem(itemId);
-			}
-			MenuButton.Click += (sender, e) => { ZonesFragment?.CloseModals(); Drawer.OpenDrawer(Navigation); };
+			Navigation.NavigationItemSelected += (sender, e) => OpenNavigationMenuItem(e.MenuItem.ItemId);
+			MenuButton.Click += (sender, e) => { ZonesFragment?.CloseModals(); Drawer.OpenDrawer((int)GravityFlags.Start); };
 			Toolbar.SetBackgroundColor(new Color(ThemeHelper.GetBackgroundColor()));
 			ToolbarTitle.SetTextColor(ThemeHelper.TextColor);
 			ToolbarTemperature.SetTextColor(ThemeHelper.TextColor);
@@ -116,11 +99,15 @@ namespace EvneRex
 
 			if (Global.Project != null && Global.Token != null)
 			{
-				_client = AppData.Global.Client ?? MultiplexingControllerClientManager.GetClient(Global.Project, Global.Token.Hostname);
-				AppData.Global.Client = _client;
+				// The link outlives a reload of this screen; a new login clears it.
+				_client = AppData.Global.Client;
+				if (_client == null)
+				{
+					_client = AppData.Global.Client = MultiplexingControllerClientManager.GetClient(Global.Project, Global.Token.Hostname);
+					_client.Connect();
+				}
 				_connectionStateMonitor = new ConnectionStateMonitor(_client, this, _logger);
 				SubscribeAlarms(_client);
-				_client.Connect();
 			}
 			OnClientStateChanged();
 			SonosHelper = new SonosHelper(this);
@@ -218,7 +205,7 @@ namespace EvneRex
 		{
 			if (_navigationViews.Count > 0)
 				CloseNavigationView();
-			else if (Drawer.IsDrawerOpen(Navigation))
+			else if (Drawer.IsDrawerOpen((int)GravityFlags.Start))
 				CloseNavigationMenu();
 			else if (ZonesFragment?.IsModalViewOpened() == true)
 				ZonesFragment.CloseModals();
@@ -228,7 +215,7 @@ namespace EvneRex
 
 		public void CloseNavigationMenu()
 		{
-			RunOnUiThread(() => Drawer.CloseDrawer(Navigation));
+			RunOnUiThread(() => Drawer.CloseDrawer((int)GravityFlags.Start));
 		}
 
 		public void OpenNavigationMenuItem(int itemId)
@@ -254,7 +241,7 @@ namespace EvneRex
 			else if (itemId == Resource.Id.nav_equipments)
 				ShowNavigationView(new EquipmentsView(this)).LoadData();
 			else if (itemId == Resource.Id.nav_updates)
-				ShowUpdatesView(false);
+				CheckSoftwareUpdateAsync(true).ConfigureAwait(false);
 			else if (itemId == Resource.Id.nav_settings)
 				ShowNavigationView(new SettingsView(this)).SetParams(ThemeHelper);
 			else if (itemId == Resource.Id.nav_theme)
@@ -412,9 +399,13 @@ namespace EvneRex
 
 		void ShowUpdatesView(bool isModal)
 		{
-			_projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 			var view = ShowNavigationView(new UpdatesView(this) { parentDelegate = this });
-			view.SetParams((sender, e) => OnBackPressed(), _client, _projectUpdateManager, new UpdateInfoManager(), isModal);
+			view.SetParams((sender, e) => OnBackPressed(), _client, GetProjectUpdateManager(), new UpdateInfoManager(), isModal);
+		}
+
+		ProjectUpdateManager GetProjectUpdateManager()
+		{
+			return _projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 		}
 
 		public void OnPrivacyPolicyClicked()
@@ -833,15 +824,17 @@ namespace EvneRex
 		}
 
 		/// <summary>
-		/// Looks for new controller firmware and opens the updates view when there is any.
+		/// Looks for new controller firmware; the updates view opens when there is any, or always when
+		/// it is asked for from the menu.
 		/// </summary>
-		public async Task CheckSoftwareUpdateAsync()
+		public async Task CheckSoftwareUpdateAsync(bool showView = false)
 		{
+			var projectUpdateManager = GetProjectUpdateManager();
 			RunOnUiThread(() => OnProgress(Resource.String.progress_wait));
-			_projectUpdateManager ??= new ProjectUpdateManager(Global.Token, Global.Project, _client);
 			try
 			{
-				await _projectUpdateManager.CheckForUpdatesAsync().ConfigureAwait(false);
+				if (!projectUpdateManager.IsFirmwareUpdating)
+					await projectUpdateManager.CheckForUpdatesAsync().ConfigureAwait(false);
 			}
 			catch (Exception ex)
 			{
@@ -852,18 +845,37 @@ namespace EvneRex
 			RunOnUiThread(() =>
 			{
 				DismissProgress();
-				if (_projectUpdateManager.HowManyPendingUpdate() > 0)
-					OpenNavigationMenuItem(Resource.Id.nav_updates);
+				if (showView || projectUpdateManager.HowManyPendingUpdate() > 0)
+				{
+					while (_navigationViews.Count > 0)
+						CloseNavigationView();
+					ShowUpdatesView(false);
+				}
 				else
 					Utils.ShowToast(this, Resource.String.updates_none);
 			});
 		}
 
+		/// <summary>
+		/// The updates view started the update; after it the next start shows what was updated.
+		/// </summary>
 		public void StartFirmwareUpdating(bool sendUpdatingToServer = true)
 		{
 			AppData.Global.IsShowUpdatedScreen = true;
-			if (sendUpdatingToServer)
-				_projectUpdateManager.StartUpdatingAsync().ConfigureAwait(false);
+			if (!sendUpdatingToServer)
+				return;
+
+			Task.Run(async () =>
+			{
+				try
+				{
+					await GetProjectUpdateManager().StartUpdatingAsync().ConfigureAwait(false);
+				}
+				catch (Exception ex)
+				{
+					RunOnUiThread(() => OnError(ex));
+				}
+			});
 		}
 
 		public void FirmwareUpdateFailed(ControllerFirmware FailedController)
@@ -881,7 +893,9 @@ namespace EvneRex
 			if (requestCode != SettingsView.BackgroundImageRequestCode || resultCode != Result.Ok || data?.Data == null)
 				return;
 
-			var bitmap = MediaStore.Images.Media.GetBitmap(ContentResolver, data.Data);
+			Bitmap bitmap;
+			using (var stream = ContentResolver.OpenInputStream(data.Data))
+				bitmap = BitmapFactory.DecodeStream(stream);
 			var imageId = data.Data.ToString();
 			var image = ApplicationPreferences.SaveBackgroundImage(imageId, bitmap);
 			ApplicationPreferences.SaveBackgroundImageToRealm(imageId, image);
