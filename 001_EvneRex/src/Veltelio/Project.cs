@@ -55,6 +55,11 @@ namespace Veltelio
 
         public string YrWeatherUrl { get; set; }
 
+        /// <summary>Addresses of other weather services, when the project names them; the weather tile shows with any of the three.</summary>
+        public string WeatherUrl1 { get; set; }
+
+        public string WeatherUrl2 { get; set; }
+
         public ProjectPosition Position { get; set; }
 
         public ProjectPreferences Preferences { get; set; }

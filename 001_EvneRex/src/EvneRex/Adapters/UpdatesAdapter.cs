@@ -191,7 +191,7 @@ namespace EvneRex.Adapters
 
             // Switch controllers show an extra icon and second details line; these stay hidden for
             // all other types from the reset above.
-            if (update.ControllerType == (int)ControllerModel.SwitchController)
+            if (update.ControllerType == (int)ControllerModel.SC1)
             {
                 updateHolder.ScSecondDetails.Visibility = ViewStates.Visible;
                 updateHolder.ScSecondDetails.SetTextColor(_themeHelper.TextColor);
@@ -226,7 +226,7 @@ namespace EvneRex.Adapters
             // Together these conditions only hold for a switch controller whose grace period
             // elapsed. It gets its own message instead of the red error styling.
             if ((updateStatus == UpdateStatus.UpdatingFirmwareFailure || updateStatus == UpdateStatus.FirmwareGracePeriodElapsed)
-                && update.ControllerType == (int)ControllerModel.SwitchController
+                && update.ControllerType == (int)ControllerModel.SC1
                 && updateStatus == UpdateStatus.FirmwareGracePeriodElapsed)
             {
                 updateHolder.Details.Text = _context.GetString(Resource.String.FirmwareMessageSwitch);
@@ -261,7 +261,7 @@ namespace EvneRex.Adapters
             // From 80 percent on, a switch controller being updated shows its special message in
             // place of the generic updating text.
             if (updateStatus == UpdateStatus.UpdatingFirmware
-                && update.ControllerType == (int)ControllerModel.SwitchController && progress >= 80)
+                && update.ControllerType == (int)ControllerModel.SC1 && progress >= 80)
             {
                 updateHolder.Details.Text = _context.GetString(Resource.String.FirmwareMessageSwitchSpecial);
             }
