@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Views;
 using Veltelio;
 using static Veltelio.ProjectData;
+using WebClient = Veltelio.WebClient;
 using Veltelio.UnityWebService.Client;
 
 namespace EvneRex

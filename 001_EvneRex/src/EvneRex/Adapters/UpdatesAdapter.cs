@@ -15,6 +15,7 @@ using Android.Content;
 using EvneRex.Helpers;
 using EvneRex.Models;
 using Veltelio;
+using Veltelio.UnityWebService.Client;
 using EvneRex.Interfaces;
 
 namespace EvneRex.Adapters
