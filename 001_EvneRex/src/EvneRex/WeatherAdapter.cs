@@ -38,25 +38,25 @@ namespace EvneRex
         /// <summary>
         /// A holder that is not laid out (null) is skipped.
         /// </summary>
-        public void UpdateSunrise(RecyclerView.ViewHolder holder, object value)
+        public void UpdateSunrise(RecyclerView.ViewHolder holder, TimeSpan? value)
         {
             if (holder is WeatherHolder weatherHolder)
             {
-                weatherHolder.Sunrise.Text = "↑ " + FormatTime(value);
+                weatherHolder.Sunrise.Text = FormatTime("↑ ", value);
             }
         }
 
-        public void UpdateSunset(RecyclerView.ViewHolder holder, object value)
+        public void UpdateSunset(RecyclerView.ViewHolder holder, TimeSpan? value)
         {
             if (holder is WeatherHolder weatherHolder)
             {
-                weatherHolder.Sunset.Text = "↓ " + FormatTime(value);
+                weatherHolder.Sunset.Text = FormatTime("↓ ", value);
             }
         }
 
-        private static string FormatTime(object value)
+        private static string FormatTime(string arrow, TimeSpan? time)
         {
-            return value is DateTime time ? time.ToString("HH:mm") : value?.ToString();
+            return time == null ? string.Empty : arrow + time.Value.ToString(@"hh\:mm");
         }
 
         public override int ItemCount => _weathers.Count;
@@ -68,8 +68,8 @@ namespace EvneRex
 
             weatherHolder.Time.Text = $"{weather.From:HH:mm} - {weather.To:HH:mm}";
             weatherHolder.Forecast.SetParams(ThemeHelper, weather);
-            weatherHolder.Sunrise.Text = weather.Sunrise == null ? string.Empty : "↑ " + FormatTime(weather.Sunrise.Value);
-            weatherHolder.Sunset.Text = weather.Sunset == null ? string.Empty : "↓ " + FormatTime(weather.Sunset.Value);
+            weatherHolder.Sunrise.Text = FormatTime("↑ ", weather.Sunrise?.TimeOfDay);
+            weatherHolder.Sunset.Text = FormatTime("↓ ", weather.Sunset?.TimeOfDay);
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
