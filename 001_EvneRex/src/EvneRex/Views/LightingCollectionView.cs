@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Android.App;
+using Activity = Android.App.Activity;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
