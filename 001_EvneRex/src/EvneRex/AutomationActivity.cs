@@ -533,7 +533,8 @@ namespace EvneRex
 			RunOnUiThread(() =>
 			{
 				ToolbarInfo.SetTextColor(new Color(color));
-				ToolbarInfo.Text = GetString(text);
+				// While logging for support runs, the toolbar says so instead.
+				ToolbarInfo.Text = GetString(LoggingSourceId == LoggingType.Support ? Resource.String.toolbar_logging : text);
 			});
 		}
 
