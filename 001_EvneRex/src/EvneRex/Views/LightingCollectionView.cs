@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Android.App;
-using Activity = Android.App.Activity;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
