@@ -3,6 +3,7 @@ using Microsoft.AppCenter.Crashes;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 using static Veltelio.WebClient;
+using ConsumptionGroupType = Veltelio.UnityWebService.Client.ProjectMetricEnergyGroup;
 using System;
 using System.Collections;
 using System.Collections.Generic;
