@@ -11,8 +11,11 @@
 //   back                    the back key
 //   wait [SECONDS]          let the app work (network replies, timers)
 //   quit
+// Arguments: the stand-in server's host name (default localhost), whose certificate the app gets
+// as its bundled certificate authorities, as a device gets them in its package.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
@@ -28,6 +31,12 @@ namespace EvneRex.Start
         public static void Main(string[] args)
         {
             HostEnvironment.ResourceClass = typeof(EvneRex.Resource);
+            HostEnvironment.DataDirectory = Path.Combine(AppContext.BaseDirectory, "data");
+            var certificate = Path.Combine(Environment.GetEnvironmentVariable("STANDIN_CERT_DIR") ?? "/tmp/evnerex-standin", (args.Length > 0 ? args[0] : "localhost") + ".pem");
+            var assets = Path.Combine(HostEnvironment.ResourceDirectory, "..", "Assets");
+            Directory.CreateDirectory(assets);
+            foreach (var name in new[] { "century.crt", "veltelio_ca.crt", "unity_ca.crt" })
+                File.Copy(certificate, Path.Combine(assets, name), true);
             HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer));
             HostEnvironment.StartActivity(typeof(MainActivity));
             Settle(2);
