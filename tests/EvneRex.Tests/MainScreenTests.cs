@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Google.Android.Material.Navigation;
+using StandIn.Server;
+using Veltelio;
+using Xunit;
+
+namespace EvneRex.Tests
+{
+    // The main screen on the stand-ins: a login through the login screen opens it with the
+    // project's zones and tiles, the drawer opens each view, and a tile reaches the controller.
+    [Collection("controller link")]
+    public sealed class MainScreenTests : IDisposable
+    {
+        private readonly ControllerServer _controller;
+        private readonly AutomationActivity _activity;
+
+        public MainScreenTests()
+        {
+            HostEnvironment.Reset();
+            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-main-screen-" + Guid.NewGuid());
+            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
+            ApplicationPreferences.SaveIntroduction();
+
+            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
+            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
+            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
+            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
+            login.FindViewById(Resource.Id.btnLogin).PerformClick();
+            var ok = HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000);
+            Assert.True(ok, HostEnvironment.CurrentActivity + ": " + string.Join("; ", HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Select(d => d.Message)));
+            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+        }
+
+        private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
+
+        private static IEnumerable<View> Tree(View view) =>
+            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
+
+        [Fact]
+        public void LoginOpensTheMainScreenWithTheZonesAndTheHomeTiles()
+        {
+            var texts = Tree(_activity.FindViewById(Resource.Id.zones_menu)).OfType<TextView>().Select(t => t.Text).ToList();
+            Assert.Contains("Living room", texts);
+            Assert.Contains("Kitchen", texts);
+            Assert.Contains(Tree(Grid).OfType<HousemodusView>(), v => v.Parent == Grid);
+        }
+
+        [Fact]
+        public void DrawerOpensEachView()
+        {
+            var navigation = _activity.FindViewById<NavigationView>(Resource.Id.nav_view);
+            var container = _activity.FindViewById<FrameLayout>(Resource.Id.navigation_container);
+            var views = new Dictionary<int, Type>
+            {
+                [Resource.Id.nav_profile] = typeof(ProfileView), [Resource.Id.nav_access] = typeof(EvneRex.Views.AccessView),
+                [Resource.Id.nav_tiles] = typeof(EvneRex.Views.TilesView), [Resource.Id.nav_devices] = typeof(EvneRex.Views.DevicesView),
+                [Resource.Id.nav_equipments] = typeof(EvneRex.Views.EquipmentsView), [Resource.Id.nav_updates] = typeof(EvneRex.Views.UpdatesView),
+                [Resource.Id.nav_settings] = typeof(EvneRex.Views.SettingsView), [Resource.Id.nav_theme] = typeof(ThemeSettingsView),
+                [Resource.Id.nav_subscription] = typeof(SubscriptionView), [Resource.Id.nav_help] = typeof(HelpView),
+                [Resource.Id.nav_console] = typeof(ConsoleView), [Resource.Id.nav_about] = typeof(EvneRex.Views.AboutView),
+            };
+            foreach (var (itemId, viewType) in views)
+            {
+                navigation.PerformItemSelected(itemId);
+                Assert.True(HostEnvironment.RunUntil(() => container.ChildCount == 1));
+                Assert.IsType(viewType, container.GetChildAt(0));
+                while (HostEnvironment.Dialogs.Any(d => d.IsShowing))
+                    HostEnvironment.Back();
+                HostEnvironment.Back();
+                Assert.Equal(0, container.ChildCount);
+            }
+        }
+
+        [Fact]
+        public void HouseModeTileCommandReachesTheController()
+        {
+            var houseModus = _controller.Data.Objects.Single(o => o.Id == 601);
+            var before = string.Join(" ", houseModus.Values);
+            var tile = Tree(Grid).OfType<HousemodusView>().Single();
+
+            Tree(tile).OfType<VerticalButtonView>().ElementAt(1).PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => string.Join(" ", houseModus.Values) != before));
+        }
+
+        public void Dispose()
+        {
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+            _controller.Dispose();
+            HostEnvironment.Reset();
+        }
+    }
+}
