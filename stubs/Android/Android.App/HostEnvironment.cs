@@ -207,8 +207,16 @@ namespace Android.App
 
         // Runs on the main thread now, with the main-thread SynchronizationContext, so that awaits in
         // app code come back through the queue.
+        internal static T OnMain<T>(Func<T> func)
+        {
+            T result = default;
+            OnMain(() => { result = func(); });
+            return result;
+        }
+
         internal static void OnMain(Action action)
         {
+            if (IsMainThread && SynchronizationContext.Current == MainContext.Instance) { action(); return; }
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(MainContext.Instance);
             _onMain++;

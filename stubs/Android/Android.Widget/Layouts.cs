@@ -372,7 +372,9 @@ namespace Android.Widget
         public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
         /// <summary>Host: a tap on the item at the position (selects it in a Spinner).</summary>
-        public virtual bool PerformItemClick(View view, int position, long id)
+        public virtual bool PerformItemClick(View view, int position, long id) => Android.App.HostEnvironment.OnMain(() => ItemClick_(view, position, id));
+
+        bool ItemClick_(View view, int position, long id)
         {
             if (this is Spinner) { SetSelection(position); return true; }
             if (ItemClick == null) return false;

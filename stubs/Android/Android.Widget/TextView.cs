@@ -37,7 +37,11 @@ namespace Android.Widget
         public virtual string Text
         {
             get => _text;
-            set
+            set => Android.App.HostEnvironment.OnMain(() => SetText_(value));
+        }
+
+        void SetText_(string value)
+        {
             {
                 value ??= "";
                 var before = _text;
@@ -149,8 +153,8 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { }
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public EditText(Context context) : base(context) { Background = new GradientDrawable(); }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Background = new GradientDrawable(); }
         public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
@@ -174,8 +178,9 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { }
-        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        // A button has its theme's background drawable, as on a device.
+        public Button(Context context) : base(context) { Background = new GradientDrawable(); }
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Background = new GradientDrawable(); }
         public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
@@ -192,7 +197,11 @@ namespace Android.Widget
         public virtual bool Checked
         {
             get => _checked;
-            set
+            set => Android.App.HostEnvironment.OnMain(() => SetChecked_(value));
+        }
+
+        void SetChecked_(bool value)
+        {
             {
                 if (_checked == value) return;
                 _checked = value;
@@ -397,7 +406,9 @@ namespace Android.Widget
         }
 
         /// <summary>Host: a person drags the thumb to the given progress (start, change, stop tracking).</summary>
-        public void PerformSeek(int progress)
+        public void PerformSeek(int progress) => Android.App.HostEnvironment.OnMain(() => Seek_(progress));
+
+        void Seek_(int progress)
         {
             if (!Enabled) return;
             StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
