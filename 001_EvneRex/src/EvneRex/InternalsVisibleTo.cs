@@ -1,0 +1,4 @@
+// The tests reach the custom tile's internal element builders, as ZoneFragment does.
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("EvneRex.Tests")]
