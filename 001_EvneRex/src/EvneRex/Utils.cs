@@ -151,7 +151,7 @@ namespace EvneRex
         /// starts with "On", carries BindAttribute and ends with a known event suffix. They must
         /// take (sender, e).
         /// </summary>
-        public static void InitializeBindings(View view)
+        public static void InitializeBindings(this View view)
         {
             var type = view.GetType();
             var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;

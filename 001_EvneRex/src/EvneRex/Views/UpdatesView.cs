@@ -75,7 +75,7 @@ namespace EvneRex.Views
 			Modal.Visibility = ViewStates.Gone;
 			UpdatesAllButton.Visibility = ViewStates.Visible;
 			
-			UpdatesAllButton.SetParams(Context.GetString(Resource.String.UpdateAll).ToUpper(), Theme, shouldSetTypeFace: true);
+			UpdatesAllButton.SetParams(Context.GetString(Resource.String.UpdateAll).ToUpper(), Theme, null);
 			UpdatesDetailsText.Text = Context.GetString(Resource.String.UpdatesDetailsText);
 
 			//when new version opened project in modal, so projectManager.ControllersFirmwares is null
@@ -129,7 +129,7 @@ namespace EvneRex.Views
 			{
 				HeaderContainer.Visibility = ViewStates.Gone;
 				Modal.Visibility = ViewStates.Visible;
-				Modal.SetParams(Theme, Context.GetString(Resource.String.UpdatedControllersLabel), collapseBtnClick: ExitAction);
+				Modal.SetParams(Theme, Context.GetString(Resource.String.UpdatedControllersLabel), 0, ExitAction);
 				Modal.SetDarkBackground();
 				Container.SetBackgroundColor(Theme.IsDarkTheme() ? new Color(ContextCompat.GetColor(Context, Resource.Color.veltelio_jet)) : Theme.ModalBackgroundColor);
 
