@@ -16,7 +16,6 @@ using Veltelio;
 using EvneRex;
 using EvneRex.Interfaces;
 using static Android.Views.View;
-using Activity = Android.App.Activity;
 
 namespace EvneRex.Views
 {
