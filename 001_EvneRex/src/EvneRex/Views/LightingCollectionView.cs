@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Android.App;
+using Activity = Android.App.Activity;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
@@ -15,7 +16,6 @@ using Veltelio;
 using EvneRex;
 using EvneRex.Interfaces;
 using static Android.Views.View;
-using Activity = Android.App.Activity;
 
 namespace EvneRex.Views
 {
