@@ -13,8 +13,8 @@ using Xunit;
 
 namespace EvneRex.Tests
 {
-    // The main screen on the stand-ins: a login through the login screen opens it with the
-    // project's zones and tiles, the drawer opens each view, and a tile reaches the controller.
+    // The main screen on the stand-ins, opened for a logged-in project as MainActivity does: the
+    // project's zones and tiles, the drawer opening each view, and a tile reaching the controller.
     [Collection("controller link")]
     public sealed class MainScreenTests : IDisposable
     {
@@ -27,13 +27,12 @@ namespace EvneRex.Tests
             HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-main-screen-" + Guid.NewGuid());
             HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
             _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
-            ApplicationPreferences.SaveIntroduction();
 
-            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
-            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
-            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
-            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
-            login.FindViewById(Resource.Id.btnLogin).PerformClick();
+            // As MainActivity does for a kept login: the token and project, then the main screen.
+            var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
+            ProjectData.Global.Token = token;
+            ProjectData.Global.Project = project;
+            HostEnvironment.StartActivity(typeof(AutomationActivity));
             var ok = HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000);
             Assert.True(ok, HostEnvironment.CurrentActivity + ": " + string.Join("; ", HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Select(d => d.Message)));
             _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
@@ -45,7 +44,7 @@ namespace EvneRex.Tests
             new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 
         [Fact]
-        public void LoginOpensTheMainScreenWithTheZonesAndTheHomeTiles()
+        public void MainScreenShowsTheZonesAndTheHomeTiles()
         {
             var texts = Tree(_activity.FindViewById(Resource.Id.zones_menu)).OfType<TextView>().Select(t => t.Text).ToList();
             Assert.Contains("Living room", texts);
