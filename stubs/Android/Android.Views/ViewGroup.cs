@@ -38,7 +38,8 @@ namespace Android.Views
         public virtual void AddView(View child, int index, LayoutParams lp)
         {
             if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent.");
-            child.LayoutParameters = lp ?? child.LayoutParameters ?? GenerateDefaultLayoutParams();
+            lp ??= child.LayoutParameters;
+            child.LayoutParameters = lp == null ? GenerateDefaultLayoutParams() : GenerateLayoutParams(lp);
             if (index < 0 || index > Children.Count) Children.Add(child); else Children.Insert(index, child);
             child.Parent = this;
             if (IsAttachedToWindow) child.Attached(true);
@@ -46,6 +47,8 @@ namespace Android.Views
         }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        // Parameters of another layout's kind become this layout's kind (size and margins kept).
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
         public virtual void OnViewAdded(View child) { }
         public virtual void OnViewRemoved(View child) { }
 
