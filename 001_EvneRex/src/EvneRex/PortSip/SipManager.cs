@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Android.App;
 using Com.Portsip;
 using PortSIP;
-using PortSip.Droid;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 using Debug = Android.Util.Log;
