@@ -1,5 +1,5 @@
 // Stand-in for the vendor web service (HTTPS, https://{host}/api/v1/...): tokens, users, sites,
-// clients, projects (zones, functions, devices, tiles, controllers), events, files, setup,
+// clients (configuration, the panel's SIP device), projects (zones, functions, devices, tiles, controllers), events, files, setup,
 // invitations, licence/subscription/trial and controllers. It serves one home from Data/home.json,
 // keeps in memory what is PUT or POSTed, and answers with its own certificate, made for the host
 // it is given (see CertificateStore). Billing answers unpaid and the trial refuses unless a test
@@ -212,8 +212,13 @@ namespace StandIn.Server
                 case "GET clients/*/configuration":
                     return (200, _data["clientConfiguration"]);
                 case "POST clients/*/sipdevice":
+                    var sip = (JObject)_data["sipDevice"]?.DeepClone();
+                    if (sip == null)
+                        return (403, new { Message = "Calling over the internet is not enabled." });
+                    sip["SipServerHost"] = Host.Split(':')[0];
+                    return (200, sip);
                 case "DELETE clients/*/sipdevice":
-                    return (403, new { Message = "Calling over the internet is not enabled." });
+                    return (204, null);
                 case "GET devices":
                     return (200, new { Devices = project["Devices"] });
                 case "GET devices/*/images/latest":

@@ -282,7 +282,7 @@ namespace Android.Content
         public int GetInt(string key, int defValue) => Get(key, defValue);
         public long GetLong(string key, long defValue) => Get(key, defValue);
         public string GetString(string key, string defValue) => Get(key, defValue);
-        public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key, defValues);
+        public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key, defValues)?.ToList(); // a copy of its own, as the Java set marshalled over
         public IDictionary<string, object> All { get { lock (_values) return new Dictionary<string, object>(_values); } }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 

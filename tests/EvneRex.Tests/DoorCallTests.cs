@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Android.App;
+using Android.Runtime;
+using Android.Widget;
+using EvneRex.Activities;
+using EvneRex.PortSip;
+using EvneRex.Views;
+using StandIn.Server;
+using Xunit;
+
+namespace EvneRex.Tests
+{
+    // The door call on the stand-ins: after a login the main screen registers the panel's SIP
+    // device from the web service; a door station's INVITE opens the call screen, and answering
+    // there answers the door station.
+    [Collection("controller link")]
+    public sealed class DoorCallTests : IDisposable
+    {
+        private const int SipLocalPort = 10004; // the port SipManager listens on
+
+        public DoorCallTests()
+        {
+            HostEnvironment.Reset();
+            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-door-call-" + Guid.NewGuid());
+            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            ApplicationPreferences.SaveIntroduction();
+        }
+
+        [Fact]
+        public void DoorStationCallOpensTheCallScreenAndAnswerReachesTheDoor()
+        {
+            var assets = Path.Combine(HostEnvironment.ResourceDirectory, "..", "Assets"); // the app's bundled authorities: the stand-in's certificate
+            Directory.CreateDirectory(assets);
+            _ = StandInServer.Host; // started, so its certificate exists
+            foreach (var name in new[] { "century.crt", "veltelio_ca.crt", "unity_ca.crt" })
+                File.Copy(Environment.GetEnvironmentVariable("SSL_CERT_FILE"), Path.Combine(assets, name), true);
+            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
+            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
+            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
+            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
+            login.FindViewById(Resource.Id.btnLogin).PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => SipManager.Instance?.RegistrationState == SipRegistrationState.Connected, 20000));
+
+            var device = SipManager.Instance.SipDevice;
+            using var door = new UdpClient(0);
+            door.Client.ReceiveTimeout = 10000;
+            var doorId = Guid.NewGuid().ToString("N");
+            var invite = $"INVITE sip:{device.DeviceName}@localhost SIP/2.0\r\nVia: SIP/2.0/UDP localhost:{((IPEndPoint)door.Client.LocalEndPoint).Port};branch=z9hG4bK{doorId}\r\n" +
+                $"From: \"Front door\" <sip:{doorId}@{device.SipServerHost}:{device.SipServerPort}>;tag=1\r\nTo: <sip:{device.DeviceName}@{device.SipServerHost}>\r\n" +
+                $"Call-ID: {doorId}\r\nCSeq: 1 INVITE\r\nContent-Length: 0\r\n\r\n";
+            door.Send(Encoding.UTF8.GetBytes(invite), Encoding.UTF8.GetByteCount(invite), "localhost", SipLocalPort);
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is CallActivity, 10000));
+            var ringing = HostEnvironment.CurrentActivity.FindViewById<RingingView>(Resource.Id.ringingView);
+            Assert.Equal("Front door", CallActivity.CallerName);
+
+            ringing.AnswerButton.PerformClick();
+            HostEnvironment.RunPending();
+
+            var remote = new IPEndPoint(IPAddress.Any, 0);
+            Assert.StartsWith("SIP/2.0 180", Encoding.UTF8.GetString(door.Receive(ref remote)));
+            Assert.StartsWith("SIP/2.0 200", Encoding.UTF8.GetString(door.Receive(ref remote)));
+        }
+
+        public void Dispose()
+        {
+            SipManager.Instance?.Destroy();
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+            HostEnvironment.Reset();
+        }
+    }
+}
