@@ -8,6 +8,11 @@ import glob, os, re, shutil, subprocess, sys
 
 FRAMEWORK = "/usr/share/android-framework-res/framework-res.apk"
 CLASSES = {"attr": "Attribute", "dimen": "Dimension", "bool": "Boolean", "anim": "Animation"}
+KEYWORDS = set("""abstract as base bool break byte case catch char checked class const continue decimal default
+delegate do double else enum event explicit extern false finally fixed float for foreach goto if implicit in int
+interface internal is lock long namespace new null object operator out override params private protected public
+readonly ref return sbyte sealed short sizeof stackalloc static string struct switch this throw true try typeof
+uint ulong unchecked unsafe ushort using virtual void volatile while""".split())  # such a name gets "@"
 
 res, manifest, work, output = sys.argv[1:5]
 work = os.path.join(work, "aapt")
@@ -30,7 +35,7 @@ for kind, body in re.findall(r"public static final class (\w+) \{(.*?)\n    \}",
     if not fields:
         continue
     lines += ["\t\tpublic partial class " + CLASSES.get(kind, kind.capitalize()), "\t\t{"]
-    lines += ["\t\t\tpublic const int %s = %s;" % (names.get((kind, n), n), v) for n, v in fields]
+    lines += ["\t\t\tpublic const int %s%s = %s;" % ("@" if n in KEYWORDS else "", names.get((kind, n), n), v) for n, v in fields]
     lines += ["\t\t}"]
 lines += ["\t}", "}", ""]
 open(output, "w").write("\n".join(lines))
