@@ -20,6 +20,8 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public Android.Graphics.Drawables.Drawable Foreground { get; set; }
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => p as LayoutParams ?? new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -48,6 +50,8 @@ namespace Android.Widget
         public ShowDividers ShowDividers { get; set; }
         public Android.Graphics.Drawables.Drawable DividerDrawable { get; set; }
         public bool BaselineAligned { get; set; }
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => p as LayoutParams ?? new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -81,6 +85,7 @@ namespace Android.Widget
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         // A child added without layout parameters gets this layout's own, which the app casts to.
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => p as LayoutParams ?? new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {
