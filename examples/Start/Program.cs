@@ -48,7 +48,7 @@ namespace EvneRex.Start
                 if (words.Length == 0) continue;
                 if (words[0] == "quit") break;
                 try { Do(words); }
-                catch (Exception ex) { Console.WriteLine("! " + ex.Message); }
+                catch (Exception ex) { Console.WriteLine("! " + ex.Message); if (Environment.GetEnvironmentVariable("EVNEREX_TRACE") != null) Console.WriteLine(ex); }
             }
         }
 
