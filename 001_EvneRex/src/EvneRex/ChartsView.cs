@@ -103,7 +103,10 @@ namespace EvneRex
                 ChartListAdapter.RangeIndexChanged += OnRangeIndexChanged;
             }
             ChartList.SetAdapter(ChartListAdapter);
+            ProjectMetrics.Instance().MetricsDownloaded += OnMetricsDownloaded;
         }
+
+        private void OnMetricsDownloaded(object sender, MetricsDownloadedEventArgs e) => ChartListAdapter.DrawChart(e.ChartPeriodType);
 
         private void OnCardInfoClick(object sender, EventArgs e)
         {
@@ -276,6 +279,7 @@ namespace EvneRex
         {
             if (ChartListAdapter != null)
             {
+                ProjectMetrics.Instance().MetricsDownloaded -= OnMetricsDownloaded;
                 if (ChartListAdapter.LiveConsumptionView != null)
                 {
                     ChartListAdapter.LiveConsumptionView.StopAutoUpdate();
