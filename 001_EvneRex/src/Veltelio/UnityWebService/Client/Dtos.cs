@@ -5,28 +5,14 @@ using Newtonsoft.Json;
 // The request and response shapes of the web service that the clients use (only the members called).
 namespace Veltelio.UnityWebService.Client
 {
-    public class ProjectGui
+    // The same shape as the one Token reads.
+    public class ProjectGui : Token.ApiGui
     {
-        public Guid GuiId { get; set; }
-        public string Name { get; set; }
-        public DateTime? UploadTimeLocal { get; set; }
-        public int? Version { get; set; }
-        public int? Height { get; set; }
-        public int? Width { get; set; }
-        public int GroupId { get; set; }
-        public GuiType? Type { get; set; }
     }
 
-    public class UserProjectController
+    public class UserProjectController : Token.ApiController
     {
-        public Guid ControllerId { get; set; }
         public string Name { get; set; }
-        public string MacAddress { get; set; }
-        public string SerialNumber { get; set; }
-        public string TrafficServerHostAddress { get; set; }
-        public string LocalIp { get; set; }
-        public string PublicIp { get; set; }
-        public DateTime? LicenseExpireTimeLocal { get; set; }
     }
 
     public class ProjectController : UserProjectController
