@@ -68,10 +68,10 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
+            HostEnvironment.Reset();
             SipManager.Instance?.Destroy();
             AppData.Global.Client?.Unsubscribe();
             AppData.Global.Client = null;
-            HostEnvironment.Reset();
         }
     }
 }

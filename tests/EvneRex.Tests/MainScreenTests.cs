@@ -84,6 +84,8 @@ namespace EvneRex.Tests
             var houseModus = _controller.Data.Objects.Single(o => o.Id == 601);
             var before = string.Join(" ", houseModus.Values);
             var tile = Tree(Grid).OfType<HousemodusView>().Single();
+            var houseModusObject = ProjectData.Global.Project.Zones.Values.SelectMany(z => z.ControllerObjects).OfType<HouseModus>().First();
+            Assert.True(HostEnvironment.RunUntil(() => houseModusObject.ImmediateStatus != HouseModusType.Unknown)); // the controller's answer is shown, as before a user's tap
 
             Tree(tile).OfType<VerticalButtonView>().ElementAt(1).PerformClick();
 
@@ -92,10 +94,11 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
+            HostEnvironment.Reset();
+            EvneRex.PortSip.SipManager.Instance?.Destroy();
             AppData.Global.Client?.Unsubscribe();
             AppData.Global.Client = null;
             _controller.Dispose();
-            HostEnvironment.Reset();
         }
     }
 }

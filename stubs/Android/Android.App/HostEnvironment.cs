@@ -232,9 +232,12 @@ namespace Android.App
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        /// <summary>Clears the activity stack, queue, dialogs and toasts (between tests).</summary>
+        /// <summary>Ends the task (its activities finish and are destroyed, so late work sees them gone),
+        /// then clears the activity stack, queue, dialogs and toasts (between tests).</summary>
         public static void Reset()
         {
+            foreach (var activity in Stack.ToArray()) OnMain(activity.Finish);
+            try { RunPending(); } catch (Exception) { }
             lock (_lock) { Stack.Clear(); _queue.Clear(); }
             Dialogs.Clear();
             Toasts.Clear();
