@@ -92,6 +92,24 @@ namespace EvneRex.Tests
             Assert.True(HostEnvironment.RunUntil(() => string.Join(" ", houseModus.Values) != before));
         }
 
+        [Fact]
+        public void CameraTilePlaysTheProjectsStreamAndItsModalGoesOnPlaying()
+        {
+            var camera = Tree(Grid).OfType<CameraView>().Single();
+            HostEnvironment.RunPending();
+
+            camera.PlayButton.PerformClick();
+            HostEnvironment.RunPending();
+
+            Assert.Equal(ViewStates.Visible, camera.CameraVideo.Visibility);
+            Assert.Equal(ViewStates.Gone, camera.CameraImage.Visibility);
+
+            camera.CameraMore.PerformClick();
+            HostEnvironment.RunPending();
+            var modal = Tree(_activity.Window.DecorView).OfType<CameraModalView>().Single();
+            Assert.Equal(ViewStates.Visible, modal.CameraVideo.Visibility);
+        }
+
         public void Dispose()
         {
             HostEnvironment.Reset();
