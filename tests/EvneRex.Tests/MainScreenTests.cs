@@ -93,6 +93,21 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void CustomLightSceneTileRunsItsScene()
+        {
+            var menu = _activity.FindViewById<ViewGroup>(Resource.Id.zones_menu);
+            var livingRoom = Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt).First(v => v.FindViewById<TextView>(Resource.Id.TextView).Text == "Living room");
+            livingRoom.FindViewById(Resource.Id.Container).PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<EvneRex.Views.CustomLightScenesView>().Any()));
+            var lightModus = ProjectData.Global.Project.ControllerObjects[101];
+            Assert.True(HostEnvironment.RunUntil(() => lightModus.DataState.HasFlag(ControllerObjectDataState.Received)));
+
+            Tree(Grid).OfType<EvneRex.Views.CustomLightScenesView>().Single().FindViewById<VerticalButtonView>(Resource.Id.button).PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => _controller.Data.Objects.Single(o => o.Id == 101).Values[0] == "6.0"));
+        }
+
+        [Fact]
         public void CameraTilePlaysTheProjectsStreamAndItsModalGoesOnPlaying()
         {
             var camera = Tree(Grid).OfType<CameraView>().Single();
