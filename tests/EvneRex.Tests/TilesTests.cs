@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using StandIn.Server;
+using Veltelio;
+using Xunit;
+
+namespace EvneRex.Tests
+{
+    // The main screen's tiles worked as a person does: a zone opened through the zones menu, a tile's
+    // buttons, switches and sliders and its modal view; each command is checked on the controller
+    // stand-in's objects, once the controller has answered the tile's objects.
+    [Collection("controller link")]
+    public sealed class TilesTests : IDisposable
+    {
+        private readonly ControllerServer _controller;
+        private readonly AutomationActivity _activity;
+
+        public TilesTests()
+        {
+            HostEnvironment.Reset();
+            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-tiles-" + Guid.NewGuid());
+            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
+            var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
+            ProjectData.Global.Token = token;
+            ProjectData.Global.Project = project;
+            HostEnvironment.StartActivity(typeof(AutomationActivity));
+            Assert.True(HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000));
+            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+        }
+
+        private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
+
+        private static IEnumerable<View> Tree(View view) =>
+            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
+
+        private static bool Shown(View view) => view.Visibility == ViewStates.Visible && (!(view.Parent is View parent) || Shown(parent));
+
+        private T Tile<T>() where T : View => Tree(Grid).OfType<T>().Single();
+
+        private void OpenZone(string name)
+        {
+            var menu = _activity.FindViewById<ViewGroup>(Resource.Id.zones_menu);
+            Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt).First(v => v.FindViewById<TextView>(Resource.Id.TextView).Text == name)
+                .FindViewById(Resource.Id.Container).PerformClick();
+            HostEnvironment.RunPending();
+        }
+
+        /// <summary>Waits until the controller has answered these objects, as before a person's tap.</summary>
+        private static void Answered(params int[] ids)
+        {
+            Assert.True(HostEnvironment.RunUntil(() => ids.All(id => ProjectData.Global.Project.ControllerObjects[id].DataState.HasFlag(ControllerObjectDataState.Received))));
+            HostEnvironment.RunPending();
+        }
+
+        private bool Reaches(int id, string values) => HostEnvironment.RunUntil(() => string.Join(" ", _controller.Data.Objects.Single(o => o.Id == id).Values) == values);
+
+        /// <summary>The tile's card settings opens its modal view.</summary>
+        private View OpenModal(View tile)
+        {
+            Tree(tile).Single(v => v.Id == Resource.Id.card_settings).PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => ModalOf(tile.GetType()) != null));
+            return ModalOf(tile.GetType());
+        }
+
+        private View ModalOf(Type tileType) =>
+            Tree(_activity.Window.DecorView).FirstOrDefault(v => v.GetType().Name == tileType.Name.Replace("View", "ModalView") && Shown(v));
+
+        [Fact]
+        public void LightsTileDimsAndSwitchesTheRoomsLights()
+        {
+            OpenZone("Living room");
+            Answered(102, 103);
+            var tile = Tile<EvneRex.Views.LightingCollectionView>();
+
+            Tree(tile).OfType<SeekBar>().First(s => s.Id == Resource.Id.lightSlider && Shown(s)).PerformSeek(70);
+            Tree(tile).OfType<CompoundButton>().First(s => s.Id == Resource.Id.lightSwitch && Shown(s)).PerformClick();
+
+            Assert.True(Reaches(102, "70"));
+            Assert.True(Reaches(103, "0.0"));
+            Assert.True(HostEnvironment.RunUntil(() => Tree(tile).OfType<TextView>().Any(t => t.Id == Resource.Id.lightPercentage && t.Text == "70%")));
+        }
+
+        [Fact]
+        public void HeatingTileSetsTheModeAndItsModalTheComfortTemperature()
+        {
+            OpenZone("Living room");
+            Answered(201, 202);
+            var tile = Tile<HeatingView>();
+            Tree(tile).Where(v => v.Id == Resource.Id.button).ElementAt(1).PerformClick();
+            Assert.True(Reaches(202, "2.0"));
+
+            var modal = OpenModal(tile);
+            Answered(203);
+            var comfort = Tree(modal).OfType<SeekBar>().First(v => v.Id == Resource.Id.control);
+            comfort.PerformSeek(comfort.Progress + 2);
+
+            Assert.True(Reaches(203, "23 19 8"));
+            Assert.Equal("23.0°C", ((ViewGroup)comfort.Parent).FindViewById<TextView>(Resource.Id.percent).Text);
+        }
+
+        [Fact]
+        public void HeatPumpTileSetsTheSceneAndItsModalSavesThePreset()
+        {
+            OpenZone("Living room");
+            Answered(301);
+            var tile = Tile<HeatingPumpView>();
+            tile.FindViewById(Resource.Id.heating_pump_saving_button).PerformClick();
+            Assert.True(Reaches(301, "2.0"));
+
+            var modal = OpenModal(tile);
+            Answered(304, 305, 306, 307);
+            modal.FindViewById(Resource.Id.comfort_header_container).PerformClick();
+            modal.FindViewById(Resource.Id.high_button).PerformClick();
+            modal.FindViewById(Resource.Id.cooling_container).PerformClick();
+            modal.FindViewById<SeekBar>(Resource.Id.temperature_slider).PerformSeek(8);
+            modal.FindViewById(Resource.Id.save_button).PerformClick();
+
+            Assert.Equal("24°", modal.FindViewById<TextView>(Resource.Id.temperature).Text);
+            Assert.True(Reaches(305, "24 19"));
+            Assert.True(Reaches(306, "3 2"));
+            Assert.True(Reaches(307, "1 2"));
+        }
+
+        [Fact]
+        public void BlindsTileClosesAndItsModalSetsTheLightSensor()
+        {
+            OpenZone("Living room");
+            Answered(401);
+            var tile = Tile<BlindsView>();
+            tile.FindViewById(Resource.Id.closeButton).PerformClick();
+            Assert.True(Reaches(401, "1.0"));
+
+            var modal = OpenModal(tile);
+            Tree(modal).Where(v => v.Id == Resource.Id.modalMenu).ElementAt(2).PerformClick();
+            Answered(404, 405);
+            modal.FindViewById<CompoundButton>(Resource.Id.view_lightsensor_switch).PerformClick();
+            modal.FindViewById<EditText>(Resource.Id.view_lightsensor_current_limit_value).Text = "4000";
+            modal.FindViewById(Resource.Id.view_lightsensor_current_limit_save_btn).PerformClick();
+
+            Assert.True(Reaches(405, "0"));
+            Assert.True(Reaches(404, "4000"));
+        }
+
+        [Fact]
+        public void RadioTilePlaysTheChannelAndSetsTheVolume()
+        {
+            OpenZone("Living room");
+            Answered(1001, 1003);
+            var tile = Tile<EvneRex.Views.RadioView>();
+
+            tile.FindViewById(Resource.Id.radio_button_play).PerformClick();
+            tile.FindViewById<SeekBar>(Resource.Id.radio_progressbar_volume).PerformSeek(35);
+
+            Assert.True(Reaches(1001, "1.0"));
+            Assert.True(Reaches(1002, "0.0"));
+            Assert.True(Reaches(1003, "35"));
+        }
+
+        [Fact]
+        public void AppleTvTileSwitchesTheTvOn()
+        {
+            OpenZone("Living room");
+            Answered(1201);
+
+            Tile<EvneRex.Views.AppleTvView>().FindViewById(Resource.Id.view_tablet_tv_on).PerformClick();
+
+            Assert.True(Reaches(1201, "1.0"));
+        }
+
+        [Fact]
+        public void HouseTilesRunTheMacroTheHeatingModeAndTheCustomTilesActions()
+        {
+            Answered(210, 701);
+            Tile<EvneRex.Views.MacroView>().FindViewById(Resource.Id.button).PerformClick();
+            Assert.True(Reaches(601, "2.0"));
+
+            Tree(Tile<HeatingmodusView>()).Where(v => v.Id == Resource.Id.button).ElementAt(2).PerformClick();
+            Assert.True(Reaches(210, "4.0"));
+
+            var custom = Tile<CustomTileView>();
+            custom.FindViewById(Resource.Id.switchView_container).PerformClick();
+            Assert.True(Reaches(1401, "1.0"));
+            custom.FindViewById(Resource.Id.View_2).FindViewById(Resource.Id.button).PerformClick();
+            Assert.True(Reaches(101, "0.0"));
+        }
+
+        [Fact]
+        public void HouseModusModalSetsTheZonesLightAndHeatSettings()
+        {
+            Answered(601);
+            var modal = OpenModal(Tile<HousemodusView>());
+            Answered(602, 603);
+
+            modal.FindViewById<Spinner>(Resource.Id.spinner).SetSelection(1);
+            modal.FindViewById<Spinner>(Resource.Id.housemodusSpinner).SetSelection(1);
+
+            Assert.True(Reaches(602, "1"));
+            Assert.True(Reaches(603, "1"));
+        }
+
+        [Fact]
+        public void StatusTileSwitchesTheOutputAndCarChargerStartsCharging()
+        {
+            OpenZone("Hall");
+            Answered(802, 803);
+            Tree(Tree(Grid).OfType<StatusView>().First()).First(v => v.Id == Resource.Id.switchView_container && Shown(v)).PerformClick();
+            Assert.True(Reaches(802, "1.0"));
+
+            OpenZone("Garage");
+            Answered(901);
+            var charger = Tile<CarChargerView>();
+            charger.FindViewById(Resource.Id.ActionButton).PerformClick();
+
+            Assert.True(Reaches(901, "4.0"));
+            Assert.True(HostEnvironment.RunUntil(() => charger.FindViewById<TextView>(Resource.Id.buttonTitle).Text == _activity.GetString(Resource.String.ChargingButtonCharging)));
+        }
+
+        public void Dispose()
+        {
+            HostEnvironment.Reset();
+            EvneRex.PortSip.SipManager.Instance?.Destroy();
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+            _controller.Dispose();
+        }
+    }
+}
