@@ -88,6 +88,26 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void LightModeTileSetsTheModeAndItsModalEditsAScene()
+        {
+            OpenZone("Kitchen");
+            Answered(121);
+            var tile = Tile<LightingView>();
+            Tree(tile).Where(v => v.Id == Resource.Id.button).ElementAt(1).PerformClick();
+            Assert.True(Reaches(121, "3.0"));
+            Assert.True(HostEnvironment.RunUntil(() => tile.FindViewById<TextView>(Resource.Id.LightsModusText).Text == "Dimmed"));
+
+            var modal = OpenModal(tile);
+            Answered(122, 124);
+            modal.FindViewById<Spinner>(Resource.Id.roomList).SetSelection(3);
+            HostEnvironment.RunPending();
+            Assert.Equal("10%", modal.FindViewById<TextView>(Resource.Id.lightPercentage).Text);
+            modal.FindViewById<SeekBar>(Resource.Id.lightSlider).PerformSeek(25);
+
+            Assert.True(Reaches(124, "80 40 25 0"));
+        }
+
+        [Fact]
         public void HeatingTileSetsTheModeAndItsModalTheComfortTemperature()
         {
             OpenZone("Living room");
