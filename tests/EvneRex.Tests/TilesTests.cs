@@ -108,6 +108,29 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void LightScheduleGetsANewRuleAndIsSwitchedOff()
+        {
+            OpenZone("Kitchen");
+            Answered(121);
+            var modal = OpenModal(Tile<LightingView>());
+            Answered(125);
+            Tree(modal).Where(v => v.Id == Resource.Id.modalMenu).ElementAt(1).PerformClick();
+            var schedule = Tree(modal).OfType<EvneRex.Views.ManagementView>().Single();
+            schedule.FindViewById(Resource.Id.AddButton).PerformClick();
+            HostEnvironment.RunPending();
+            var rule = Tree(_activity.Window.DecorView).OfType<HeatingModalAddSchedulerView>().Single(Shown);
+            rule.FindViewById<TimePicker>(Resource.Id.TimePickerView).Hour = 18;
+            rule.FindViewById<TimePicker>(Resource.Id.TimePickerView).Minute = 30;
+            Tree(rule).Where(v => v.Id == Resource.Id.circle).ElementAt(1).PerformClick();
+            rule.FindViewById(Resource.Id.SaveButton).PerformClick();
+
+            Assert.True(Reaches(125, "7 7F1A421 7F45631 0 0"));
+            Assert.True(HostEnvironment.RunUntil(() => Tree(schedule.FindViewById(Resource.Id.MondayContainer)).OfType<EvneRex.Views.CircleButtonView>().Count() == 2));
+            schedule.FindViewById(Resource.Id.ManagmentSwitch).PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => !_controller.Data.Objects.Single(o => o.Id == 125).Enabled));
+        }
+
+        [Fact]
         public void HeatingTileSetsTheModeAndItsModalTheComfortTemperature()
         {
             OpenZone("Living room");
