@@ -149,13 +149,18 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void HeatPumpTileSetsTheSceneAndItsModalSavesThePreset()
+        public void HeatPumpTileSetsTheSceneAndTemperatureAndItsModalSavesThePreset()
         {
             OpenZone("Living room");
             Answered(301);
             var tile = Tile<HeatingPumpView>();
             tile.FindViewById(Resource.Id.heating_pump_saving_button).PerformClick();
             Assert.True(Reaches(301, "2.0"));
+            Answered(304);
+            tile.FindViewById(Resource.Id.heating_pump_temperature_button).PerformClick();
+            tile.FindViewById<CircularSeekBar>(Resource.Id.automation_heating_seekbar).PerformSeek(7);
+            Assert.Equal("23°", tile.FindViewById<TextView>(Resource.Id.automation_heating_temperature).Text);
+            Assert.True(Reaches(304, "23 16 30"));
 
             var modal = OpenModal(tile);
             Answered(304, 305, 306, 307);
@@ -249,12 +254,13 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void StatusTileSwitchesTheOutputAndCarChargerStartsCharging()
+        public void ControlsTileSwitchesTheDelayedOutputAndCarChargerStartsCharging()
         {
             OpenZone("Hall");
             Answered(802, 803);
             Tree(Tree(Grid).OfType<StatusView>().First()).First(v => v.Id == Resource.Id.switchView_container && Shown(v)).PerformClick();
             Assert.True(Reaches(802, "1.0"));
+            Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<TextView>().Any(v => v.Id == Resource.Id.switchView_tv_time && v.Text == "59s" && Shown(v)))); // the delay's countdown
 
             OpenZone("Garage");
             Answered(901);
