@@ -271,6 +271,17 @@ namespace EvneRex.Tests
             Assert.True(HostEnvironment.RunUntil(() => charger.FindViewById<TextView>(Resource.Id.buttonTitle).Text == _activity.GetString(Resource.String.ChargingButtonCharging)));
         }
 
+        [Fact]
+        public void WeatherModalListsTheForecastDays()
+        {
+            var tile = Tile<WeatherView>();
+            Assert.True(HostEnvironment.RunUntil(() => tile.WeatherList.GetAdapter()?.ItemCount > 0));
+
+            var modal = OpenModal(tile);
+
+            Assert.True(HostEnvironment.RunUntil(() => ((ViewGroup)Tree(modal).OfType<AndroidX.RecyclerView.Widget.RecyclerView>().Single()).ChildCount >= 2)); // tomorrow and the day after
+        }
+
         public void Dispose()
         {
             HostEnvironment.Reset();

@@ -46,6 +46,8 @@ namespace AndroidX.RecyclerView.Widget
             _adapter = adapter;
             if (adapter != null) { adapter.Views.Add(this); adapter.OnAttachedToRecyclerView(this); }
             Rebuild();
+            // The next layout pass lays out the items the adapter holds by then.
+            Post(() => { if (_adapter == adapter && adapter != null && Holders.Count != adapter.ItemCount) Rebuild(); });
         }
 
         public LayoutManager GetLayoutManager() => _layout;
