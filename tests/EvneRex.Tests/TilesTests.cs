@@ -209,6 +209,7 @@ namespace EvneRex.Tests
             Assert.True(Reaches(1001, "1.0"));
             Assert.True(Reaches(1002, "0.0"));
             Assert.True(Reaches(1003, "35"));
+            Assert.Equal("Jazz radio", Tree(tile).OfType<TextView>().First(t => t.Id == Resource.Id.radioName).Text);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Veltelio
                 }
                 if (function.Type == nameof(ControllerAction))
                 {
-                    project.ControllerActions[function.ShortId] = new ControllerAction(function.ShortId, function.Name);
+                    project.ControllerActions[function.ShortId] = new ControllerAction(function.ShortId, function.Name) { FriendlyName = function.FriendlyName };
                     continue;
                 }
 
