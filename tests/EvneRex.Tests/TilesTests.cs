@@ -197,6 +197,25 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void BlindsScheduleRuleOpensWhenOpenIsPicked()
+        {
+            OpenZone("Living room");
+            Answered(401);
+            var modal = OpenModal(Tile<BlindsView>());
+            Answered(406);
+            Tree(modal).Where(v => v.Id == Resource.Id.modalMenu).ElementAt(1).PerformClick();
+            Tree(modal).OfType<EvneRex.Views.ManagementView>().Single().FindViewById(Resource.Id.AddButton).PerformClick();
+            HostEnvironment.RunPending();
+            var rule = Tree(_activity.Window.DecorView).OfType<HeatingModalAddSchedulerView>().Single(Shown);
+            rule.FindViewById<TimePicker>(Resource.Id.TimePickerView).Hour = 18;
+            var open = Tree(rule).OfType<TextView>().Single(t => t.Id == Resource.Id.modusText && t.Text == _activity.GetString(Resource.String.blinds_open_button));
+            ((View)open.Parent).FindViewById(Resource.Id.circle).PerformClick();
+            rule.FindViewById(Resource.Id.SaveButton).PerformClick();
+
+            Assert.True(Reaches(406, "7 7F1A401 7F43801")); // 18:00, every day, open
+        }
+
+        [Fact]
         public void RadioTilePlaysTheChannelAndSetsTheVolume()
         {
             OpenZone("Living room");

@@ -459,7 +459,7 @@ namespace EvneRex
             {
                 _titles = new List<string>() { _context.GetString(Resource.String.blinds_close_button), _context.GetString(Resource.String.blinds_open_button) };
                 _icons = new List<int>() { Resource.Drawable.blinds_close_grey_icon, Resource.Drawable.blinds_open_grey_icon };
-                _types = new List<Views.NonTouchableCircleButtonTypes>() { Views.NonTouchableCircleButtonTypes.Orange, Views.NonTouchableCircleButtonTypes.Blue };
+                _types = new List<Views.NonTouchableCircleButtonTypes>() { Views.NonTouchableCircleButtonTypes.Blue, Views.NonTouchableCircleButtonTypes.Orange };
             }
             else
             {
