@@ -196,23 +196,34 @@ namespace EvneRex.Tests
             Assert.True(Reaches(404, "4000"));
         }
 
-        [Fact]
-        public void BlindsScheduleRuleOpensWhenOpenIsPicked()
+        /// <summary>A new 18:00 rule of the named mode, added through the tile's modal's schedule page.</summary>
+        private void AddScheduleRule(View tile, int schedulerId, int modeTitle)
         {
-            OpenZone("Living room");
-            Answered(401);
-            var modal = OpenModal(Tile<BlindsView>());
-            Answered(406);
+            var modal = OpenModal(tile);
+            Answered(schedulerId);
             Tree(modal).Where(v => v.Id == Resource.Id.modalMenu).ElementAt(1).PerformClick();
             Tree(modal).OfType<EvneRex.Views.ManagementView>().Single().FindViewById(Resource.Id.AddButton).PerformClick();
             HostEnvironment.RunPending();
             var rule = Tree(_activity.Window.DecorView).OfType<HeatingModalAddSchedulerView>().Single(Shown);
             rule.FindViewById<TimePicker>(Resource.Id.TimePickerView).Hour = 18;
-            var open = Tree(rule).OfType<TextView>().Single(t => t.Id == Resource.Id.modusText && t.Text == _activity.GetString(Resource.String.blinds_open_button));
-            ((View)open.Parent).FindViewById(Resource.Id.circle).PerformClick();
+            var mode = Tree(rule).OfType<TextView>().Single(t => t.Id == Resource.Id.modusText && t.Text == _activity.GetString(modeTitle));
+            ((View)mode.Parent).FindViewById(Resource.Id.circle).PerformClick();
             rule.FindViewById(Resource.Id.SaveButton).PerformClick();
+            modal.FindViewById(Resource.Id.modalExit).PerformClick();
+            HostEnvironment.RunPending();
+        }
+
+        [Fact]
+        public void ScheduleRulesKeepThePickedMode()
+        {
+            OpenZone("Living room");
+            Answered(201, 401);
+
+            AddScheduleRule(Tile<BlindsView>(), 406, Resource.String.blinds_open_button);
+            AddScheduleRule(Tile<HeatingView>(), 204, Resource.String.comfort_button);
 
             Assert.True(Reaches(406, "7 7F1A401 7F43801")); // 18:00, every day, open
+            Assert.True(Reaches(204, "7 7F1A411 7F43811 0")); // 18:00, every day, comfort
         }
 
         [Fact]

@@ -465,7 +465,7 @@ namespace EvneRex
             {
                 _titles = new List<string>() { _context.GetString(Resource.String.cold_button), _context.GetString(Resource.String.comfort_button) };
                 _icons = new List<int>() { Resource.Drawable.cs_icon, Resource.Drawable.h_icon };
-                _types = new List<Views.NonTouchableCircleButtonTypes>() { Views.NonTouchableCircleButtonTypes.Orange, Views.NonTouchableCircleButtonTypes.Green };
+                _types = new List<Views.NonTouchableCircleButtonTypes>() { Views.NonTouchableCircleButtonTypes.Green, Views.NonTouchableCircleButtonTypes.Orange };
             }
 
         }
