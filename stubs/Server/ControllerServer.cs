@@ -36,7 +36,7 @@ namespace StandIn.Server
             public List<string> Values = new List<string>();
 
             public string Line(string op) =>
-                $"{op} {Id} {Name} {Type} {(Enabled ? 1 : 0)} {State}" + (Values.Count > 0 ? " " + string.Join(" ", Values) : "");
+                $"{op} {Id} {Name} {Type} {(Enabled ? 1 : 0)} {State} " + string.Join(" ", Values); // a space ends the state field, as the client reads it
         }
 
         /// <summary>What an action does to one object: a new state, new values, or one value at Index.

@@ -262,6 +262,9 @@ namespace EvneRex.Tests
 
             Tree(Tile<HeatingmodusView>()).Where(v => v.Id == Resource.Id.button).ElementAt(2).PerformClick();
             Assert.True(Reaches(210, "4.0"));
+            var heatingModes = OpenModal(Tile<HeatingmodusView>());
+            Assert.True(HostEnvironment.RunUntil(() => Tree(heatingModes).OfType<ImageView>().Any(v => v.Id == Resource.Id.status && Shown(v) && v.ImageResource == Resource.Drawable.icons8_fire_sign_96))); // the living room's heat relay is on
+            heatingModes.FindViewById(Resource.Id.modal_view).FindViewById(Resource.Id.modalExit).PerformClick();
 
             var custom = Tile<CustomTileView>();
             custom.FindViewById(Resource.Id.switchView_container).PerformClick();
