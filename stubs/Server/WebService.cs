@@ -167,9 +167,9 @@ namespace StandIn.Server
 
         private (int, object) Answer(string method, string[] route, IQueryCollection query, JToken body, JObject user)
         {
-            // Ids (and file names, controller ids or MACs) stand as "*" in the route's key.
+            // Ids (and file names, controller ids or MACs, invitation numbers) stand as "*" in the route's key.
             var key = method + " " + string.Join("/", route.Select((r, i) =>
-                i > 0 && (Guid.TryParse(r, out _) || r == "self" || route[i - 1] == "files" || route[i - 1] == "controllers") ? "*" : r.ToLowerInvariant()));
+                i > 0 && (Guid.TryParse(r, out _) || r == "self" || route[i - 1] == "files" || route[i - 1] == "controllers" || route[i - 1] == "invitations") ? "*" : r.ToLowerInvariant()));
             var id = route.Length > 1 && Guid.TryParse(route[1], out var parsed) ? parsed : Guid.Empty;
             var project = route[0] == "projects" ? Project(user, id) : route[0] == "devices" && Guid.TryParse(query["projectid"], out var pid) ? Project(user, pid) : null;
             var zone = route[0] == "zones" ? _data["projects"].SelectMany(p => p["Zones"]).FirstOrDefault(z => (Guid)z["ZoneId"] == id && Project(user, (Guid)z.Parent.Parent.Parent["ProjectId"]) != null) : null;
@@ -258,8 +258,8 @@ namespace StandIn.Server
                     return (200, (project ?? zone)["Invitations"] ?? new JArray());
                 case "POST projects/*/invitations":
                 case "POST zones/*/invitations":
-                    body["InvitationId"] = Guid.NewGuid();
                     var owner = project ?? zone;
+                    body["InvitationId"] = (owner["Invitations"] ?? new JArray()).Select(i => (long)i["InvitationId"]).DefaultIfEmpty(0).Max() + 1;
                     owner["Invitations"] = new JArray(((JArray)owner["Invitations"] ?? new JArray()).Append(body));
                     return (204, null);
                 case "DELETE projects/*/invitations/*":

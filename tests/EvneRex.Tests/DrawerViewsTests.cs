@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using EvneRex.Views;
+using Google.Android.Material.Navigation;
+using StandIn.Server;
+using Veltelio;
+using Xunit;
+
+namespace EvneRex.Tests
+{
+    // The work done in the drawer's views on the main screen, each against a web service of its
+    // own: what a view saves reaches the service or the preferences, and the view shows the answer.
+    [Collection("controller link")]
+    public sealed class DrawerViewsTests : IDisposable
+    {
+        private readonly WebService _service;
+        private readonly ControllerServer _controller;
+        private readonly AutomationActivity _activity;
+
+        public DrawerViewsTests()
+        {
+            HostEnvironment.Reset();
+            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-drawer-views-" + Guid.NewGuid());
+            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            _service = StandInServer.StartOwn();
+            _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
+
+            // As the login screen and MainActivity do: the token, the typed password and the project.
+            var token = StandInServer.LoginAsync(host: _service.Host).GetAwaiter().GetResult();
+            var webClient = new Veltelio.WebClient(token.Hostname);
+            var project = webClient.GetProjectsAsync(token, "self").GetAwaiter().GetResult().Single();
+            webClient.GetProjectDetailsAsync(token, project).GetAwaiter().GetResult();
+            new ProfilePreferences().SaveString("PasswordKey", StandInServer.Password);
+            ProjectData.Global.Token = token;
+            ProjectData.Global.Project = project;
+            HostEnvironment.StartActivity(typeof(AutomationActivity));
+            Assert.True(HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000));
+            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+        }
+
+        private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
+
+        private FrameLayout Container => _activity.FindViewById<FrameLayout>(Resource.Id.navigation_container);
+
+        private static IEnumerable<View> Tree(View view) =>
+            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
+
+        /// <summary>The drawer item's view (or the view it leads to), once it is on top.</summary>
+        private T Open<T>(int itemId) where T : View
+        {
+            _activity.FindViewById<NavigationView>(Resource.Id.nav_view).PerformItemSelected(itemId);
+            return Top<T>();
+        }
+
+        private T Top<T>() where T : View
+        {
+            Assert.True(HostEnvironment.RunUntil(() => Container.ChildCount > 0 && Container.GetChildAt(Container.ChildCount - 1) is T));
+            return (T)Container.GetChildAt(Container.ChildCount - 1);
+        }
+
+        private static View Row(AndroidX.RecyclerView.Widget.RecyclerView list, int position) =>
+            list.FindViewHolderForAdapterPosition(position).ItemView.FindViewById(Resource.Id.container);
+
+        [Fact]
+        public void ProfileSavedInTheViewReachesTheServiceAndIsShownAgain()
+        {
+            var view = Open<ProfileView>(Resource.Id.nav_profile);
+            Assert.True(HostEnvironment.RunUntil(() => Tree(view.ProfileList).OfType<EditText>().Any(e => e.Text == "Anna Berg")));
+
+            Tree(view.ProfileList).OfType<EditText>().First().Text = "Anna Lund";
+            HostEnvironment.RunPending();
+            view.SaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => !view.SaveButton.Enabled));
+            Assert.Equal("Anna Lund", ProjectData.Global.Token.GetUserInfoAsync().GetAwaiter().GetResult()["NameKey"]);
+            var again = Open<ProfileView>(Resource.Id.nav_profile);
+            HostEnvironment.RunPending();
+            Assert.Equal("Anna Lund", Tree(again.ProfileList).OfType<EditText>().First().Text);
+        }
+
+        [Fact]
+        public void PasswordChangedInTheViewIsTheOneThatLogsIn()
+        {
+            Open<ProfileView>(Resource.Id.nav_profile).ChangePasswordView.PerformClick();
+            var view = Top<PasswordView>();
+            HostEnvironment.RunPending();
+            var fields = Tree(view.PasswordList).OfType<EditText>().ToList();
+            fields[0].Text = StandInServer.Password;
+            fields[1].Text = fields[2].Text = "New-password-1";
+            HostEnvironment.RunPending();
+
+            view.SaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.Toasts.Contains(_activity.GetString(Resource.String.password_updated))));
+            StandInServer.LoginAsync("New-password-1", _service.Host).GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void InvitationSentFromAccessReachesTheService()
+        {
+            Open<AccessView>(Resource.Id.nav_access).AddButton.PerformClick();
+            var invite = Top<AccessInviteView>();
+            invite.EmailView.Text = "per@home.example";
+            invite.RoleSpinner.SetSelection(1);
+
+            invite.SendView.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => Container.GetChildAt(Container.ChildCount - 1) is AccessView));
+            Assert.Contains(_activity.GetString(Resource.String.InviteMessageSent), HostEnvironment.Toasts);
+            var invitation = new Veltelio.WebClient(_service.Host).GetUserInvitationsAsync(ProjectData.Global.Token, ProjectData.Global.Project).GetAwaiter().GetResult().Single();
+            Assert.Equal(("per@home.example", Veltelio.UnityWebService.Client.ProjectRole.Admin), (invitation.EMail, invitation.Role));
+        }
+
+        [Fact]
+        public void SettingsSavedAreKeptAndShownOnReopening()
+        {
+            var view = Open<SettingsView>(Resource.Id.nav_settings);
+            view.BackToHomeSwitch.Checked = true;
+            view.KioskSwitch.Checked = true;
+
+            view.SaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => !view.SaveButton.Enabled));
+            Assert.True(ApplicationPreferences.GetBackToHome() && ApplicationPreferences.GetKioskMode());
+            var again = Open<SettingsView>(Resource.Id.nav_settings);
+            Assert.True(again.BackToHomeSwitch.Checked && again.KioskSwitch.Checked);
+        }
+
+        [Fact]
+        public void AdaptiveHeatingSavedInSettingsReachesTheProjectsPreferences()
+        {
+            var view = Open<SettingsView>(Resource.Id.nav_settings);
+            view.AdaptiveHeatingSwitch.Checked = true;
+
+            view.SaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() =>
+            {
+                var webClient = new Veltelio.WebClient(_service.Host);
+                var project = webClient.GetProjectsAsync(ProjectData.Global.Token, "self").GetAwaiter().GetResult().Single();
+                webClient.GetProjectDetailsAsync(ProjectData.Global.Token, project).GetAwaiter().GetResult();
+                return project.Preferences.AdaptiveHeatingEnabled;
+            }));
+        }
+
+        [Fact]
+        public void ChosenThemeIsAppliedToTheReloadedScreen()
+        {
+            var view = Open<ThemeSettingsView>(Resource.Id.nav_theme);
+            HostEnvironment.RunPending();
+            Row(view.ThemesList, 2).PerformClick();
+
+            view.SaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is AutomationActivity screen && screen != _activity));
+            Assert.Equal(ThemeColor.LightGreen, ((AutomationActivity)HostEnvironment.CurrentActivity).ThemeHelper.GetThemeColorEnum());
+        }
+
+        [Fact]
+        public void SupportTicketIsSentAndAnswered()
+        {
+            Open<HelpView>(Resource.Id.nav_help).ContactSupportText.PerformClick();
+            var support = Top<SupportView>();
+            support.SubjectTextInput.Text = "Lights";
+            support.MessageTextInput.Text = "The hall light blinks.";
+
+            support.SendButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.Toasts.Contains(_activity.GetString(Resource.String.support_caption_success))));
+            Assert.Equal(1, new ProfilePreferences().SupportTicketsCount);
+        }
+
+        [Fact]
+        public void FavouriteTileChosenInTilesIsShownOnTheHome()
+        {
+            Open<TilesView>(Resource.Id.nav_tiles).AddButtonContainer.PerformClick();
+            var zones = Top<TileZonesView>();
+            HostEnvironment.RunPending();
+            Row(zones.ZoneList, 2).PerformClick(); // Living room
+            var tiles = Top<TileZoneTilesView>();
+            HostEnvironment.RunPending();
+            Row(tiles.TileList, 2).PerformClick(); // its light scenes
+
+            tiles.NextButton.PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => Container.ChildCount == 1 && Container.GetChildAt(0) is TilesView));
+            HostEnvironment.Back();
+
+            Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<CustomLightScenesView>().Any()));
+        }
+
+        [Fact]
+        public void PrivacyPolicyFromAboutShowsTheServicesDocument()
+        {
+            Open<AboutView>(Resource.Id.nav_about).PrivacyText.PerformClick();
+            var view = Top<PrivacyPolicyView>();
+
+            Assert.True(HostEnvironment.RunUntil(() => view.PrivacyPolicyText.Text.Contains("used only to run your home")));
+        }
+
+        [Fact]
+        public void EquipmentsListTheDevicesBatteries()
+        {
+            var view = Open<EquipmentsView>(Resource.Id.nav_equipments);
+            HostEnvironment.RunPending();
+
+            var texts = Tree(view.EquipmentLists).OfType<TextView>().Select(t => t.Text).ToList();
+            Assert.Contains("Back door sensor", texts);
+            Assert.Contains("35 %", texts);
+        }
+
+        [Fact]
+        public void DevicesListTheMediaDeviceOfTheProjectsSetup()
+        {
+            var view = Open<DevicesView>(Resource.Id.nav_devices);
+
+            Assert.True(HostEnvironment.RunUntil(() => Tree(view.MusicDeviceList).OfType<TextView>().Any(t => t.Text == "Living room")));
+        }
+
+        public void Dispose()
+        {
+            HostEnvironment.Reset();
+            EvneRex.PortSip.SipManager.Instance?.Destroy();
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+            _controller.Dispose();
+            _service.Dispose();
+        }
+    }
+}
