@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.App;
+using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
@@ -10,6 +11,7 @@ using EvneRex.Views;
 using Google.Android.Material.Navigation;
 using StandIn.Server;
 using Veltelio;
+using Veltelio.UnityWebService.Client;
 using Xunit;
 
 namespace EvneRex.Tests
@@ -214,12 +216,45 @@ namespace EvneRex.Tests
             Assert.Contains("35 %", texts);
         }
 
-        [Fact]
-        public void DevicesListTheMediaDeviceOfTheProjectsSetup()
+        private DevicesView OpenDevices()
         {
             var view = Open<DevicesView>(Resource.Id.nav_devices);
-
             Assert.True(HostEnvironment.RunUntil(() => Tree(view.MusicDeviceList).OfType<TextView>().Any(t => t.Text == "Living room")));
+            return view;
+        }
+
+        private MediaDeviceDto[] MediaDevices() =>
+            new Veltelio.WebClient(_service.Host).GetProjectSetupAsync(ProjectData.Global.Token, ProjectData.Global.Project).GetAwaiter().GetResult().MediaDevices.ToArray();
+
+        [Fact]
+        public void MediaDeviceMovedToAnotherZoneWithAChannelIsSavedInTheSetup()
+        {
+            Row(OpenDevices().MusicDeviceList, 0).PerformClick();
+            var zones = Top<DeviceZonesView>();
+            HostEnvironment.RunPending();
+            Row(zones.ZoneList, 3).PerformClick(); // Kitchen
+            zones.NextButton.PerformClick();
+            var channels = Top<DeviceChannelsView>();
+            Assert.True(HostEnvironment.RunUntil(() => channels.ChannelList.GetAdapter().ItemCount > 0));
+            Row(channels.ChannelList, 0).PerformClick();
+
+            channels.NextButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => Container.ChildCount == 1 && Container.GetChildAt(0) is DevicesView));
+            var device = MediaDevices().Single();
+            Assert.Equal(("Kitchen", "NRK P1"), (ProjectData.Global.Project.Zones[device.ZoneId].Name, device.Channels.Single().Name));
+        }
+
+        [Fact]
+        public void MediaDeviceDeletedFromDevicesLeavesTheSetup()
+        {
+            var row = Row(OpenDevices().MusicDeviceList, 0);
+            Assert.Single(MediaDevices());
+            row.Pressed = true; // held for more than half a second
+            row.PerformTouch(MotionEvent.Obtain(0, 600, MotionEventActions.Up, 0, 0, 0));
+            ((AlertDialog)HostEnvironment.Dialogs.Last(d => d.IsShowing)).ClickButton(DialogButtonType.Positive);
+
+            Assert.True(HostEnvironment.RunUntil(() => MediaDevices().Length == 0));
         }
 
         public void Dispose()
