@@ -270,14 +270,18 @@ namespace StandIn.Server
                     invitation.Remove();
                     return (204, null);
                 case "GET projects/*/users":
-                    // Every user with the project; the project's roles (owner when none is set).
-                    return (200, new JArray(_data["users"].Where(u => u["Projects"].Any(p => (Guid)p == id)).Select(u => new JObject
+                    // Every user with the project, one row per role that was set (a zone's, or the whole
+                    // project's); owner of the whole project when none is set.
+                    return (200, new JArray(_data["users"].Where(u => u["Projects"].Any(p => (Guid)p == id)).SelectMany(u =>
+                        (project["Roles"]?[(string)u["UserId"]]?["Roles"] ?? new JArray(new JObject { ["Role"] = u["ProjectRole"] ?? 10 })).Select(r => new JObject
                     {
                         ["UserId"] = u["UserId"],
                         ["Name"] = u["Name"],
-                        ["ProjectRole"] = project["Roles"]?[(string)u["UserId"]]?["Roles"]?.First?["Role"] ?? (JToken)u["ProjectRole"] ?? 10,
+                        ["ZoneId"] = r["ZoneId"],
+                        ["ProjectRole"] = r["Role"],
+                        ["EndTimeUtc"] = r["EndTimeUtc"],
                         ["Permissions"] = project["Permissions"]
-                    })));
+                    }))));
                 case "GET zones/*/residents":
                     return (200, new JArray(_data["users"].Where(u => u["Residences"]?.Any(r => (Guid)r["ZoneId"] == id) == true)
                         .Select(u => new JObject { ["UserId"] = u["UserId"], ["Name"] = u["Name"], ["ResidenceRole"] = u["Residences"].First(r => (Guid)r["ZoneId"] == id)["Role"] ?? 2 })));

@@ -119,6 +119,28 @@ namespace EvneRex.Tests
             Assert.Equal(("per@home.example", Veltelio.UnityWebService.Client.ProjectRole.Admin), (invitation.EMail, invitation.Role));
         }
 
+        private AccessDetailsView OpenAccessDetails()
+        {
+            Open<AccessView>(Resource.Id.nav_access).UserList.FindViewHolderForAdapterPosition(0).ItemView.PerformClick();
+            var view = Top<AccessDetailsView>();
+            HostEnvironment.RunPending();
+            return view;
+        }
+
+        [Fact]
+        public void ZoneAccessTakenAwayInAccessDetailsIsShownOnReopening()
+        {
+            var view = OpenAccessDetails();
+            Tree(view.AccessesList).OfType<CompoundButton>().ElementAt(2).Checked = false; // Living room
+
+            view.ExitButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => Container.GetChildAt(Container.ChildCount - 1) is AccessView));
+            var switches = Tree(OpenAccessDetails().AccessesList).OfType<CompoundButton>().ToList();
+            Assert.False(switches[2].Checked);
+            Assert.True(switches[3].Checked);
+        }
+
         [Fact]
         public void SettingsSavedAreKeptAndShownOnReopening()
         {
