@@ -87,6 +87,24 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void PhoneNumberChangedInProfileIsTakenOnceTheSmsCodeIsGiven()
+        {
+            var view = Open<ProfileView>(Resource.Id.nav_profile);
+            Assert.True(HostEnvironment.RunUntil(() => Tree(view.ProfileList).OfType<EditText>().Any(e => e.Text == "+4712345678")));
+            Tree(view.ProfileList).OfType<EditText>().ElementAt(2).Text = "+4799999999";
+            HostEnvironment.RunPending();
+            view.SaveButton.PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => view.SmsCodeContainer.Visibility == ViewStates.Visible));
+
+            view.SmsCodeTextInput.Text = "123456";
+            view.SmsCodeSaveButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => view.ProfileContainer.Visibility == ViewStates.Visible));
+            Assert.Equal("+4799999999", ProjectData.Global.Token.GetUserInfoAsync().GetAwaiter().GetResult()["PhoneNumberKey"]);
+            Assert.Equal("+4799999999", new ProfilePreferences().PhoneNumber);
+        }
+
+        [Fact]
         public void PasswordChangedInTheViewIsTheOneThatLogsIn()
         {
             Open<ProfileView>(Resource.Id.nav_profile).ChangePasswordView.PerformClick();
@@ -216,6 +234,15 @@ namespace EvneRex.Tests
             HostEnvironment.Back();
 
             Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<CustomLightScenesView>().Any()));
+        }
+
+        [Fact]
+        public void UserManualFromHelpOpensTheIntroduction()
+        {
+            Open<HelpView>(Resource.Id.nav_help).UserManualText.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is IntroductionActivity));
+            Assert.True(HostEnvironment.CurrentActivity.Intent.GetBooleanExtra("isFromHelp", false));
         }
 
         [Fact]
