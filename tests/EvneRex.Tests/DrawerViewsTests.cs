@@ -211,6 +211,7 @@ namespace EvneRex.Tests
             var support = Top<SupportView>();
             support.SubjectTextInput.Text = "Lights";
             support.MessageTextInput.Text = "The hall light blinks.";
+            Assert.True(HostEnvironment.RunUntil(() => new ProfilePreferences().EmailAddress != null)); // the user's details have come in
 
             support.SendButton.PerformClick();
 
