@@ -313,6 +313,7 @@ namespace EvneRex.Tests
             EvneRex.PortSip.SipManager.Instance?.Destroy();
             AppData.Global.Client?.Unsubscribe();
             AppData.Global.Client = null;
+            ProjectData.Global.HasToWaitForNewProfile = false; // a project preference saved waits for a new profile that no test sends
             _controller.Dispose();
             _service.Dispose();
         }
