@@ -296,6 +296,32 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void SonosFoundByTheControllerIsAddedToAZone()
+        {
+            Assert.True(HostEnvironment.RunUntil(() => AppData.Global.Client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedLocal));
+            OpenDevices().AddButtonContainer.PerformClick();
+            var types = Top<DeviceTypesView>();
+            HostEnvironment.RunPending();
+            Row(types.MediaDeviceTypeList, 0).PerformClick();
+            var sonos = Top<SonosDevicesView>();
+            Assert.True(HostEnvironment.RunUntil(() => sonos.DeviceList.GetAdapter().ItemCount == 1)); // the one not in the setup yet
+            Row(sonos.DeviceList, 0).PerformClick();
+            sonos.NextButton.PerformClick();
+            var zones = Top<DeviceZonesView>();
+            HostEnvironment.RunPending();
+            Row(zones.ZoneList, 3).PerformClick(); // Kitchen
+            zones.NextButton.PerformClick();
+
+            var channels = Top<DeviceChannelsView>();
+            Assert.True(HostEnvironment.RunUntil(() => channels.ChannelList.GetAdapter().ItemCount > 0));
+
+            channels.NextButton.PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => Container.ChildCount == 1 && Container.GetChildAt(0) is DevicesView));
+            Assert.Equal(new[] { "Living room", "Kitchen" }, MediaDevices().Select(d => ProjectData.Global.Project.Zones[d.ZoneId].Name));
+        }
+
+        [Fact]
         public void MediaDeviceDeletedFromDevicesLeavesTheSetup()
         {
             var row = Row(OpenDevices().MusicDeviceList, 0);
