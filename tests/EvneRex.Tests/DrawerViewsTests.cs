@@ -247,6 +247,32 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void MacroTileMadeInTilesRunsItsMacroFromTheHome()
+        {
+            Row(Open<TilesView>(Resource.Id.nav_tiles).TileList, 0).PerformClick(); // the macro tile
+            var macros = Top<TileMacrosView>();
+            HostEnvironment.RunPending();
+            macros.TitleTextInput.Text = "Evening";
+            macros.NextButton.PerformClick();
+            var zones = Top<TileZonesView>();
+            HostEnvironment.RunPending();
+            Row(zones.ZoneList, 0).PerformClick();
+            var tiles = Top<TileZoneTilesView>();
+            HostEnvironment.RunPending();
+            Row(tiles.TileList, 0).PerformClick(); // Good night
+            tiles.NextButton.PerformClick();
+            Assert.True(HostEnvironment.RunUntil(() => Container.ChildCount == 2 && Container.GetChildAt(1) is TileMacrosView));
+            HostEnvironment.Back();
+            HostEnvironment.Back();
+
+            Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<TextView>().Any(t => t.Text == "Evening")));
+            var tile = Tree(Grid).OfType<MacroView>().Single(m => Tree(m).OfType<TextView>().Any(t => t.Text == "Evening"));
+            Tree(tile).OfType<VerticalButtonView>().First().PerformClick();
+
+            Assert.True(HostEnvironment.RunUntil(() => { lock (_controller.Received) return _controller.Received.Any(l => l.StartsWith("x_act 2071")); }));
+        }
+
+        [Fact]
         public void PrivacyPolicyFromAboutShowsTheServicesDocument()
         {
             Open<AboutView>(Resource.Id.nav_about).PrivacyText.PerformClick();

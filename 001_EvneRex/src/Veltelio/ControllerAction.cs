@@ -18,6 +18,7 @@ namespace Veltelio
         public string Name { get; set; }
         public string FriendlyName { get; set; }
         public string Image { get; set; }
+        [Newtonsoft.Json.JsonIgnore] // the link, not kept with a stored action
         public IObjects Client { get; set; }
 
         public virtual async Task InvokeAsync(params object[] arguments)

@@ -41,6 +41,7 @@ namespace Veltelio
         {
         }
 
+        [Newtonsoft.Json.JsonConstructor] // the favourite macro tile keeps its macros in the preferences
         public MacroControllerObjectAction(long id, string name, string friendlyName, string imageName, string properties) : base(id, name, friendlyName)
         {
             ImageName = imageName;
