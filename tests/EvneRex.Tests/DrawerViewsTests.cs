@@ -137,6 +137,22 @@ namespace EvneRex.Tests
             Assert.Equal(("per@home.example", Veltelio.UnityWebService.Client.ProjectRole.Admin), (invitation.EMail, invitation.Role));
         }
 
+        [Fact]
+        public void PendingInvitationDeletedInAccessLeavesTheService()
+        {
+            var webClient = new Veltelio.WebClient(_service.Host);
+            webClient.CreateUserInvitationAsync(ProjectData.Global.Token, ProjectData.Global.Project.Id, new CreateProjectInvitationRequest { EMail = "per@home.example", Role = ProjectRole.User }).GetAwaiter().GetResult();
+            var view = Open<AccessView>(Resource.Id.nav_access);
+            var row = Enumerable.Range(0, view.UserList.GetAdapter().ItemCount).Select(i => view.UserList.FindViewHolderForAdapterPosition(i).ItemView)
+                .Single(v => Tree(v).OfType<TextView>().Any(t => t.Text == "per@home.example"));
+
+            row.PerformLongClick();
+            ((AlertDialog)HostEnvironment.Dialogs.Last(d => d.IsShowing)).ClickButton(DialogButtonType.Positive);
+
+            Assert.True(HostEnvironment.RunUntil(() => view.UserList.GetAdapter().ItemCount == 1));
+            Assert.Empty(webClient.GetUserInvitationsAsync(ProjectData.Global.Token, ProjectData.Global.Project).GetAwaiter().GetResult());
+        }
+
         private AccessDetailsView OpenAccessDetails()
         {
             Open<AccessView>(Resource.Id.nav_access).UserList.FindViewHolderForAdapterPosition(0).ItemView.PerformClick();
