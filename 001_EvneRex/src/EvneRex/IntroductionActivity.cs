@@ -48,6 +48,9 @@ namespace EvneRex
             adapter = new IntroductionPageAdapter(this.SupportFragmentManager, this, this);
             ViewPager.Adapter = adapter;
             Tabs.SetupWithViewPager(ViewPager, true);
+            // The adapter resumes only the current page and gives no visible hints, so the pager
+            // reports the shown page.
+            ViewPager.PageSelected += (sender, e) => ShowingFragmentPosition(e.Position);
             LeftButton.Click += LeftButtonClick;
             RightButton.Click += RightButtonClick;
         }

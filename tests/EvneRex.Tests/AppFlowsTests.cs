@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using EvneRex.PortSip;
+using EvneRex.Views;
+using Google.Android.Material.Navigation;
+using StandIn.Server;
+using Veltelio;
+using Veltelio.UnityWebService.Client;
+using Xunit;
+
+namespace EvneRex.Tests
+{
+    // The app's flows around the main screen on the stand-ins: logout, the introduction on a first
+    // login, alarms, events, a modified project, an expired subscription and the controller link.
+    [Collection("controller link")]
+    public sealed class AppFlowsTests : IDisposable
+    {
+        private ControllerServer _controller;
+
+        public AppFlowsTests()
+        {
+            HostEnvironment.Reset();
+            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-app-flows-" + Guid.NewGuid());
+            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+        }
+
+        private static IEnumerable<View> Tree(View view) =>
+            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
+
+        private static AutomationActivity Main => HostEnvironment.CurrentActivity as AutomationActivity;
+
+        private static void LogIn()
+        {
+            var assets = Path.Combine(HostEnvironment.ResourceDirectory, "..", "Assets");
+            Directory.CreateDirectory(assets);
+            _ = StandInServer.Host;
+            foreach (var name in new[] { "century.crt", "veltelio_ca.crt", "unity_ca.crt" })
+                File.Copy(Environment.GetEnvironmentVariable("SSL_CERT_FILE"), Path.Combine(assets, name), true);
+            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
+            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
+            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
+            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
+            login.FindViewById(Resource.Id.btnLogin).PerformClick();
+        }
+
+        /// <summary>The main screen for a kept login, with the controller and, when asked, the traffic server on this machine.</summary>
+        private AutomationActivity OpenMainScreen(bool traffic = false, bool paid = false)
+        {
+            _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, traffic ? CertificateStore.GetOrCreate("localhost").Certificate : null,
+                new[] { ControllerServer.ControllerPort }, traffic ? new[] { 3428 } : new int[0]);
+            _controller.IsBillingPaid = () => paid;
+            var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
+            ProjectData.Global.Token = token;
+            ProjectData.Global.Project = project;
+            if (traffic) // the traffic server of the web service's host name, without its port
+                AppData.Global.Client = MultiplexingControllerClientManager.GetClient(project, "localhost");
+            HostEnvironment.StartActivity(typeof(AutomationActivity));
+            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+            return Main;
+        }
+
+        [Fact]
+        public void LogoutEndsTheSessionAndTheNextStartShowsTheLogin()
+        {
+            ApplicationPreferences.SaveIntroduction();
+            LogIn();
+            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+            var prefs = new ProfilePreferences();
+            Assert.True(HostEnvironment.RunUntil(() => prefs.IsSipDeviceExists() && prefs.EmailAddress != null, 10000));
+
+            Main.FindViewById<NavigationView>(Resource.Id.nav_view).PerformItemSelected(Resource.Id.nav_logout);
+            HostEnvironment.RunPending();
+            HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Last(d => d.IsShowing).ClickButton(DialogButtonType.Positive);
+
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is LoginActivity, 10000));
+            Assert.Null(new LoginManager().GetFirst());
+            Assert.False(prefs.IsSipDeviceExists());
+            Assert.Null(prefs.EmailAddress);
+            var loginScreen = HostEnvironment.CurrentActivity;
+            HostEnvironment.StartActivity(typeof(MainActivity));
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is LoginActivity && HostEnvironment.CurrentActivity != loginScreen, 5000));
+        }
+
+        [Fact]
+        public void FirstLoginShowsTheIntroductionAndItsLastPageOpensTheMainScreen()
+        {
+            // As on a new install: the app opens its preferences once per process, so the flag an earlier test set is taken out.
+            ((ISharedPreferences)typeof(ApplicationPreferences).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Edit().Remove("introduction_key").Commit();
+            LogIn();
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.CurrentActivity is IntroductionActivity, 20000));
+            var intro = HostEnvironment.CurrentActivity;
+            var next = intro.FindViewById<TextView>(Resource.Id.right_btn);
+            for (var i = 0; i < 20 && HostEnvironment.CurrentActivity == intro; i++)
+            {
+                next.PerformClick();
+                HostEnvironment.RunPending();
+            }
+
+            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+            Assert.True(ApplicationPreferences.GetIntroduction());
+        }
+
+        [Fact]
+        public void ControllerAlarmShowsTheAlarmDialogAndItsCancelClosesIt()
+        {
+            OpenMainScreen();
+            Assert.True(HostEnvironment.RunUntil(() => Main.FindViewById<TextView>(Resource.Id.toolbar_info).Text == Main.GetString(Resource.String.toolbar_connected_local), 10000));
+            var alarm = _controller.Data.Objects.Single(o => o.Id == 1501);
+            alarm.Values[0] = ((int)AlarmStateCodes.Active).ToString();
+            var triggered = Main.GetString(Resource.String.alarm_triggered);
+            _controller.PushAsync(alarm).Wait();
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Any(d => d.IsShowing && d.Message == triggered), 10000));
+
+            alarm.Values[0] = ((int)AlarmStateCodes.Inactive).ToString();
+            _controller.PushAsync(alarm).Wait();
+            Assert.True(HostEnvironment.RunUntil(() => !HostEnvironment.Dialogs.Any(d => d.IsShowing), 10000));
+        }
+
+        [Fact]
+        public void PushedEventShowsInTheEventsTile()
+        {
+            OpenMainScreen(true, true);
+            var client = AppData.Global.Client.TrafficServerClient.Value;
+            Assert.True(HostEnvironment.RunUntil(() => client.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected, 20000));
+            var events = Tree(Main.Window.DecorView).OfType<EventView>().Single();
+
+            _controller.PushEventAsync(DateTime.UtcNow, "Garage door", "The garage door was opened").Wait();
+
+            Assert.True(HostEnvironment.RunUntil(() => Tree(events).OfType<TextView>().Any(t => t.Text == "The garage door was opened"), 10000));
+        }
+
+        [Fact]
+        public void ProjectModifiedReloadsTheMainScreen()
+        {
+            var first = OpenMainScreen(true, true);
+            var client = AppData.Global.Client.TrafficServerClient.Value;
+            Assert.True(HostEnvironment.RunUntil(() => client.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected, 20000));
+
+            _controller.PushProjectModifiedAsync(ProjectData.Global.Project.Id, DateTime.UtcNow.AddMinutes(1)).Wait();
+
+            Assert.True(HostEnvironment.RunUntil(() => Main != null && Main != first && Main.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+        }
+
+        [Fact]
+        public void ExpiredSubscriptionOpensTheSubscriptionView()
+        {
+            OpenMainScreen(true);
+            var container = Main.FindViewById<FrameLayout>(Resource.Id.navigation_container);
+
+            Assert.True(HostEnvironment.RunUntil(() => container.ChildCount == 1 && container.GetChildAt(0) is SubscriptionView, 20000));
+        }
+
+        [Fact]
+        public void ControllerLinkDropAndReconnectShowInTheToolbar()
+        {
+            var activity = OpenMainScreen();
+            var info = activity.FindViewById<TextView>(Resource.Id.toolbar_info);
+            var connected = activity.GetString(Resource.String.toolbar_connected_local);
+            var houseModus = ProjectData.Global.Project.ControllerObjects[601];
+            Assert.True(HostEnvironment.RunUntil(() => info.Text == connected && houseModus.DataState.HasFlag(ControllerObjectDataState.Received), 10000));
+
+            // The link drops; the panel finds out when it next writes to it (a tap, else a ping).
+            _controller.Dispose();
+            var button = Tree(Tree(activity.FindViewById(Resource.Id.zone_grid)).OfType<HousemodusView>().Single()).OfType<VerticalButtonView>().ElementAt(1);
+            for (var i = 0; i < 5 && info.Text == connected; i++)
+            {
+                button.PerformClick();
+                HostEnvironment.RunUntil(() => info.Text != connected, 500);
+            }
+            Assert.NotEqual(connected, info.Text);
+            _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
+
+            Assert.True(HostEnvironment.RunUntil(() => info.Text == connected, 20000), info.Text);
+        }
+
+        public void Dispose()
+        {
+            HostEnvironment.Reset();
+            SipManager.Instance?.Destroy();
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+            _controller?.Dispose();
+        }
+    }
+}
