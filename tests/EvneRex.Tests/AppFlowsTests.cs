@@ -144,9 +144,12 @@ namespace EvneRex.Tests
             var client = AppData.Global.Client.TrafficServerClient.Value;
             Assert.True(HostEnvironment.RunUntil(() => client.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected, 20000));
 
-            _controller.PushProjectModifiedAsync(ProjectData.Global.Project.Id, DateTime.UtcNow.AddMinutes(1)).Wait();
+            var project = ProjectData.Global.Project;
+
+            _controller.PushProjectModifiedAsync(project.Id, DateTime.UtcNow.AddMinutes(1)).Wait();
 
             Assert.True(HostEnvironment.RunUntil(() => Main != null && Main != first && Main.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+            Assert.NotSame(project, ProjectData.Global.Project);
         }
 
         [Fact]
