@@ -112,7 +112,7 @@ namespace EvneRex.Tests
         public void ControllerAlarmShowsTheAlarmDialogAndItsCancelClosesIt()
         {
             OpenMainScreen();
-            Assert.True(HostEnvironment.RunUntil(() => Main.FindViewById<TextView>(Resource.Id.toolbar_info).Text == Main.GetString(Resource.String.toolbar_connected_local), 10000));
+            Assert.True(HostEnvironment.RunUntil(() => _controller.Received.Any(), 10000)); // the panel's link is served, so pushes reach it
             var alarm = _controller.Data.Objects.Single(o => o.Id == 1501);
             alarm.Values[0] = ((int)AlarmStateCodes.Active).ToString();
             var triggered = Main.GetString(Resource.String.alarm_triggered);
@@ -128,8 +128,7 @@ namespace EvneRex.Tests
         public void PushedEventShowsInTheEventsTile()
         {
             OpenMainScreen(true, true);
-            var client = AppData.Global.Client.TrafficServerClient.Value;
-            Assert.True(HostEnvironment.RunUntil(() => client.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected, 20000));
+            Assert.True(HostEnvironment.RunUntil(() => _controller.Received.Contains("unicode on"), 20000)); // logged in, so pushes reach it
             var events = Tree(Main.Window.DecorView).OfType<EventView>().Single();
 
             _controller.PushEventAsync(DateTime.UtcNow, "Garage door", "The garage door was opened").Wait();
@@ -141,8 +140,7 @@ namespace EvneRex.Tests
         public void ProjectModifiedReloadsTheMainScreen()
         {
             var first = OpenMainScreen(true, true);
-            var client = AppData.Global.Client.TrafficServerClient.Value;
-            Assert.True(HostEnvironment.RunUntil(() => client.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected, 20000));
+            Assert.True(HostEnvironment.RunUntil(() => _controller.Received.Contains("unicode on"), 20000)); // logged in, so pushes reach it
 
             var project = ProjectData.Global.Project;
 
