@@ -74,7 +74,7 @@ namespace EvneRex.Tests
             LogIn();
             Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
             var prefs = new ProfilePreferences();
-            Assert.True(HostEnvironment.RunUntil(() => prefs.IsSipDeviceExists() && prefs.EmailAddress != null, 10000));
+            Assert.True(HostEnvironment.RunUntil(() => SipManager.Instance?.RegistrationState == SipRegistrationState.Connected && prefs.EmailAddress != null, 20000));
 
             Main.FindViewById<NavigationView>(Resource.Id.nav_view).PerformItemSelected(Resource.Id.nav_logout);
             HostEnvironment.RunPending();
@@ -104,7 +104,7 @@ namespace EvneRex.Tests
                 HostEnvironment.RunPending();
             }
 
-            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
+            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0 && SipManager.Instance?.RegistrationState == SipRegistrationState.Connected, 20000));
             Assert.True(ApplicationPreferences.GetIntroduction());
         }
 
@@ -157,6 +157,8 @@ namespace EvneRex.Tests
             var container = Main.FindViewById<FrameLayout>(Resource.Id.navigation_container);
 
             Assert.True(HostEnvironment.RunUntil(() => container.ChildCount == 1 && container.GetChildAt(0) is SubscriptionView, 20000));
+            var view = (SubscriptionView)container.GetChildAt(0);
+            Assert.True(HostEnvironment.RunUntil(() => view.SubscriptionText.Text?.StartsWith(Main.GetString(Resource.String.subscription_message_1)) == true, 10000)); // the days left and the renewal
         }
 
         [Fact]
