@@ -148,6 +148,7 @@ namespace EvneRex.Tests
 
             Assert.True(HostEnvironment.RunUntil(() => Main != null && Main != first && Main.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
             Assert.NotSame(project, ProjectData.Global.Project);
+            Assert.True(HostEnvironment.RunUntil(() => Main.FindViewById(Resource.Id.rehashing_container).Visibility == ViewStates.Gone), "the loading view stays");
         }
 
         [Fact]
