@@ -283,6 +283,7 @@ namespace EvneRex.Tests
 
             Assert.True(HostEnvironment.RunUntil(() => Tree(Grid).OfType<TextView>().Any(t => t.Text == "Evening")));
             var tile = Tree(Grid).OfType<MacroView>().Single(m => Tree(m).OfType<TextView>().Any(t => t.Text == "Evening"));
+            Assert.True(HostEnvironment.RunUntil(() => AppData.Global.Client?.PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Connected));
             Tree(tile).OfType<VerticalButtonView>().First().PerformClick();
 
             Assert.True(HostEnvironment.RunUntil(() => { lock (_controller.Received) return _controller.Received.Any(l => l.StartsWith("x_act 2071")); }));

@@ -1787,9 +1787,10 @@ namespace Veltelio
 
         /// <summary>
         /// Starts an asynchronous connect and waits up to timeoutMSec for OnTcpConnected. The
-        /// result and the error pass through static fields, so they are shared by every client
-        /// instance.
+        /// result and the error pass through static fields, so the calls of all client instances
+        /// are made one at a time.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static TcpClient TryConnect(string serverIp, int port, int timeoutMSec)
         {
             _threadSynchObject.Reset();
