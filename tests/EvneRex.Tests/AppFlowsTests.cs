@@ -15,6 +15,7 @@ using StandIn.Server;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -27,29 +28,10 @@ namespace EvneRex.Tests
 
         public AppFlowsTests()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-app-flows-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("app-flows");
         }
-
-        private static IEnumerable<View> Tree(View view) =>
-            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 
         private static AutomationActivity Main => HostEnvironment.CurrentActivity as AutomationActivity;
-
-        private static void LogIn()
-        {
-            var assets = Path.Combine(HostEnvironment.ResourceDirectory, "..", "Assets");
-            Directory.CreateDirectory(assets);
-            _ = StandInServer.Host;
-            foreach (var name in new[] { "century.crt", "veltelio_ca.crt", "unity_ca.crt" })
-                File.Copy(Environment.GetEnvironmentVariable("SSL_CERT_FILE"), Path.Combine(assets, name), true);
-            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
-            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
-            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
-            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
-            login.FindViewById(Resource.Id.btnLogin).PerformClick();
-        }
 
         /// <summary>The main screen for a kept login, with the controller and, when asked, the traffic server on this machine.</summary>
         private AutomationActivity OpenMainScreen(bool traffic = false, bool paid = false)
@@ -58,13 +40,9 @@ namespace EvneRex.Tests
                 new[] { ControllerServer.ControllerPort }, traffic ? new[] { 3428 } : new int[0]);
             _controller.IsBillingPaid = () => paid;
             var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
-            ProjectData.Global.Token = token;
-            ProjectData.Global.Project = project;
             if (traffic) // the traffic server of the web service's host name, without its port
                 AppData.Global.Client = MultiplexingControllerClientManager.GetClient(project, "localhost");
-            HostEnvironment.StartActivity(typeof(AutomationActivity));
-            Assert.True(HostEnvironment.RunUntil(() => Main?.FindViewById<GridLayout>(Resource.Id.zone_grid)?.ChildCount > 0, 20000));
-            return Main;
+            return AppHost.OpenMainScreen(token, project);
         }
 
         [Fact]

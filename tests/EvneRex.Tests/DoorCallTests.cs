@@ -11,6 +11,7 @@ using EvneRex.PortSip;
 using EvneRex.Views;
 using StandIn.Server;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -24,25 +25,14 @@ namespace EvneRex.Tests
 
         public DoorCallTests()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-door-call-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("door-call");
             ApplicationPreferences.SaveIntroduction();
         }
 
         [Fact]
         public void DoorStationCallOpensTheCallScreenAndAnswerReachesTheDoor()
         {
-            var assets = Path.Combine(HostEnvironment.ResourceDirectory, "..", "Assets"); // the app's bundled authorities: the stand-in's certificate
-            Directory.CreateDirectory(assets);
-            _ = StandInServer.Host; // started, so its certificate exists
-            foreach (var name in new[] { "century.crt", "veltelio_ca.crt", "unity_ca.crt" })
-                File.Copy(Environment.GetEnvironmentVariable("SSL_CERT_FILE"), Path.Combine(assets, name), true);
-            var login = HostEnvironment.StartActivity(typeof(LoginActivity));
-            login.FindViewById<AutoCompleteTextView>(Resource.Id.hostnameEditText).Text = StandInServer.Host;
-            login.FindViewById<EditText>(Resource.Id.usernameEditText).Text = StandInServer.Username;
-            login.FindViewById<EditText>(Resource.Id.passwordEditText).Text = StandInServer.Password;
-            login.FindViewById(Resource.Id.btnLogin).PerformClick();
+            LogIn();
             Assert.True(HostEnvironment.RunUntil(() => SipManager.Instance?.RegistrationState == SipRegistrationState.Connected, 20000));
 
             var device = SipManager.Instance.SipDevice;

@@ -13,6 +13,7 @@ using StandIn.Server;
 using Veltelio;
 using Veltelio.UnityWebService.Client;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -27,9 +28,7 @@ namespace EvneRex.Tests
 
         public DrawerViewsTests()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-drawer-views-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("drawer-views");
             _service = StandInServer.StartOwn();
             _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
 
@@ -39,19 +38,12 @@ namespace EvneRex.Tests
             var project = webClient.GetProjectsAsync(token, "self").GetAwaiter().GetResult().Single();
             webClient.GetProjectDetailsAsync(token, project).GetAwaiter().GetResult();
             new ProfilePreferences().SaveString("PasswordKey", StandInServer.Password);
-            ProjectData.Global.Token = token;
-            ProjectData.Global.Project = project;
-            HostEnvironment.StartActivity(typeof(AutomationActivity));
-            Assert.True(HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000));
-            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+            _activity = OpenMainScreen(token, project);
         }
 
         private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
 
         private FrameLayout Container => _activity.FindViewById<FrameLayout>(Resource.Id.navigation_container);
-
-        private static IEnumerable<View> Tree(View view) =>
-            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 
         /// <summary>The drawer item's view (or the view it leads to), once it is on top.</summary>
         private T Open<T>(int itemId) where T : View

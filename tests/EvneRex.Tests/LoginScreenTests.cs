@@ -6,6 +6,7 @@ using Android.App;
 using Android.Runtime;
 using Android.Widget;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -16,9 +17,7 @@ namespace EvneRex.Tests
         [Fact]
         public void LoginActivityBindsEveryViewOfItsLayout()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-login-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("login");
 
             var login = HostEnvironment.StartActivity(typeof(LoginActivity));
             HostEnvironment.RunPending();

@@ -10,6 +10,7 @@ using Google.Android.Material.Navigation;
 using StandIn.Server;
 using Veltelio;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -23,25 +24,14 @@ namespace EvneRex.Tests
 
         public MainScreenTests()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-main-screen-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("main-screen");
             _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
 
-            // As MainActivity does for a kept login: the token and project, then the main screen.
             var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
-            ProjectData.Global.Token = token;
-            ProjectData.Global.Project = project;
-            HostEnvironment.StartActivity(typeof(AutomationActivity));
-            var ok = HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000);
-            Assert.True(ok, HostEnvironment.CurrentActivity + ": " + string.Join("; ", HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Select(d => d.Message)));
-            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+            _activity = OpenMainScreen(token, project);
         }
 
         private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
-
-        private static IEnumerable<View> Tree(View view) =>
-            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 
         [Fact]
         public void MainScreenShowsTheZonesAndTheHomeTiles()

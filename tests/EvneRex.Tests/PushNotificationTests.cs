@@ -6,6 +6,7 @@ using Android.App;
 using Android.Runtime;
 using Firebase.Messaging;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -17,9 +18,7 @@ namespace EvneRex.Tests
         [Fact]
         public void PushMessageIsPostedAndItsNotificationOpensTheApp()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-push-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("push");
 
             new FirebaseNotificationService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["message"] = "The garage door is open" }));
 

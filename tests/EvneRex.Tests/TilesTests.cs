@@ -9,6 +9,7 @@ using Android.Widget;
 using StandIn.Server;
 using Veltelio;
 using Xunit;
+using static EvneRex.Tests.AppHost;
 
 namespace EvneRex.Tests
 {
@@ -23,22 +24,13 @@ namespace EvneRex.Tests
 
         public TilesTests()
         {
-            HostEnvironment.Reset();
-            HostEnvironment.DataDirectory = Path.Combine(Path.GetTempPath(), "evnerex-tiles-" + Guid.NewGuid());
-            HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
+            StartApp("tiles");
             _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, null, new[] { ControllerServer.ControllerPort }, new int[0]);
             var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
-            ProjectData.Global.Token = token;
-            ProjectData.Global.Project = project;
-            HostEnvironment.StartActivity(typeof(AutomationActivity));
-            Assert.True(HostEnvironment.RunUntil(() => Grid?.ChildCount > 0, 20000));
-            _activity = (AutomationActivity)HostEnvironment.CurrentActivity;
+            _activity = OpenMainScreen(token, project);
         }
 
         private static GridLayout Grid => (HostEnvironment.CurrentActivity as AutomationActivity)?.FindViewById<GridLayout>(Resource.Id.zone_grid);
-
-        private static IEnumerable<View> Tree(View view) =>
-            new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 
         private static bool Shown(View view) => view.Visibility == ViewStates.Visible && (!(view.Parent is View parent) || Shown(parent));
 
