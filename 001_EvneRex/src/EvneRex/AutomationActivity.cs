@@ -182,6 +182,7 @@ namespace EvneRex
 			if (SipManager.Instance != null)
 			{
 				SipManager.Instance.InviteIncoming -= OnSipInviteIncoming;
+				SipManager.Instance.InviteClosed -= OnSipInviteClosed;
 				SipManager.Instance.RegistrationStateChanged -= OnSipRegistrationStateChanged;
 			}
 
@@ -981,6 +982,8 @@ namespace EvneRex
 				var sipManager = SipManager.Instance;
 				sipManager.InviteIncoming -= OnSipInviteIncoming;
 				sipManager.InviteIncoming += OnSipInviteIncoming;
+				sipManager.InviteClosed -= OnSipInviteClosed;
+				sipManager.InviteClosed += OnSipInviteClosed;
 				sipManager.RegistrationStateChanged -= OnSipRegistrationStateChanged;
 				sipManager.RegistrationStateChanged += OnSipRegistrationStateChanged;
 				sipManager.ReconnectIsEnabled = true;
@@ -1012,6 +1015,8 @@ namespace EvneRex
 			_playCallSound = true;
 			RunOnUiThread(() => StartActivity(intent));
 		}
+
+		void OnSipInviteClosed(object sender, EventArgs e) => CallActivity.Instance?.CloseCall();
 
 		public void OnLoggingStarted()
 		{
