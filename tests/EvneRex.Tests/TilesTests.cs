@@ -80,7 +80,7 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void LightModeTileSetsTheModeAndItsModalEditsAScene()
+        public void LightModeTileSetsTheModeAndItsModalMovesTheLightAndEditsAScene()
         {
             OpenZone("Kitchen");
             Answered(121);
@@ -91,6 +91,9 @@ namespace EvneRex.Tests
 
             var modal = OpenModal(tile);
             Answered(122, 124);
+            Assert.Equal("60%", modal.FindViewById<TextView>(Resource.Id.lightPercentage).Text); // the room's own mode shows the live level
+            modal.FindViewById<SeekBar>(Resource.Id.lightSlider).PerformSeek(55);
+            Assert.True(Reaches(122, "55"));
             modal.FindViewById<Spinner>(Resource.Id.roomList).SetSelection(3);
             HostEnvironment.RunPending();
             Assert.Equal("10%", modal.FindViewById<TextView>(Resource.Id.lightPercentage).Text);

@@ -356,13 +356,13 @@ namespace EvneRex
             RoomSpinner.ItemSelected -= RoomSelection;
 
             // With ImmediateStatusValue of 1 to 5, the spinner position is value-1. For example,
-            // status 3 (night) selects position 2. Position 0 would then be discard, which matches
+            // status 3 (dimmed) selects position 2. Position 0 would then be discard, which matches
             // the entry order only when every save action exists.
             if (roomLightModus.ImmediateStatusValue != -1 && roomLightModus.ImmediateStatusValue < 6)
             {
                 int position = (int)roomLightModus.ImmediateStatusValue - 1;
                 RoomSpinner.SetSelection(position);
-                _lightsAdapter.ChangeValues(true, position);
+                _lightsAdapter.ChangeValues(true, position - 1);
             }
 
             RoomSpinner.ItemSelected += RoomSelection;
