@@ -103,6 +103,15 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void RoomChartShowsItsDay()
+        {
+            OpenZone("Living room");
+            var progress = Tree(Tile<ChartsView>()).Single(v => v.Id == Resource.Id.progress);
+
+            Assert.True(HostEnvironment.RunUntil(() => progress.Visibility == ViewStates.Gone, 10000)); // the day's metrics came and are shown
+        }
+
+        [Fact]
         public void LightScheduleGetsANewRuleAndIsSwitchedOff()
         {
             OpenZone("Kitchen");

@@ -572,6 +572,7 @@ namespace EvneRex
             switch (period)
             {
                 case ChartPeriodType.Custom:
+                case ChartPeriodType.Last24HoursWith10MinStep:
                 case ChartPeriodType.Daily:
                 case ChartPeriodType.Monthly:
                 case ChartPeriodType.Weekly:
