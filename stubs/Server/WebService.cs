@@ -246,6 +246,8 @@ namespace StandIn.Server
                     return (204, null);
                 case "GET projects/*/license":
                     return (200, new { LicenseExpireTimeLocal = project["Controllers"].First["LicenseExpireTimeLocal"], Paid = _billingPaid });
+                case "GET projects/*/subscriptions/products":
+                    return (200, _data["subscriptionProducts"]);
                 case "POST projects/*/subscriptions":
                     if (!_billingPaid)
                         return (402, new { Message = "The payment was not made." });

@@ -13,6 +13,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.DrawerLayout.Widget;
 using Google.Android.Material.Navigation;
+using Newtonsoft.Json;
 using Veltelio;
 using static Veltelio.ProjectData;
 using EvneRex.Activities;
@@ -760,14 +761,15 @@ namespace EvneRex
 		}
 
 		/// <summary>
-		/// Asks the web service for the licence expiry, so the charts and the subscription view see
-		/// what the licence says now.
+		/// Asks the web service for the licence expiry and the subscription products, so the charts
+		/// and the subscription view see what the licence says now and what can be bought.
 		/// </summary>
 		async Task CheckSubscriptionAsync()
 		{
 			try
 			{
 				await _webClient.GetProjectLicenseExpireTimeAsync(Global.Token, Global.Project).ConfigureAwait(false);
+				prefs.SaveSubscriptions(JsonConvert.SerializeObject(await _webClient.GetSubscriptionProductsAsync(Global.Token, Global.Project.Id).ConfigureAwait(false)));
 			}
 			catch (Exception ex)
 			{

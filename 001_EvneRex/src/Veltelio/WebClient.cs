@@ -248,6 +248,9 @@ namespace Veltelio
             return license?.LicenseExpireTimeLocal;
         }
 
+        public Task<List<SubscriptionProduct>> GetSubscriptionProductsAsync(Token token, Guid projectId) =>
+            CallAsync(token, nameof(GetSubscriptionProductsAsync), () => ProjectsClient.GetSubscriptionProductsAsync(projectId, _cancellation.Token));
+
         public Task AddSubscriptionAsync(Token token, Guid projectId, string productId) =>
             CallAsync(token, nameof(AddSubscriptionAsync), () => ProjectsClient.AddSubscriptionAsync(projectId, productId, _cancellation.Token));
 

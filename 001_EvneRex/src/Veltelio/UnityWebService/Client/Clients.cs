@@ -90,6 +90,9 @@ namespace Veltelio.UnityWebService.Client
         public Task<ProjectLicense> GetLicenseAsync(Guid projectId, CancellationToken cancellationToken = default) =>
             SendAsync<ProjectLicense>(HttpMethod.Get, Url("projects/" + projectId + "/license"), null, cancellationToken);
 
+        public Task<List<SubscriptionProduct>> GetSubscriptionProductsAsync(Guid projectId, CancellationToken cancellationToken = default) =>
+            SendAsync<List<SubscriptionProduct>>(HttpMethod.Get, Url("projects/" + projectId + "/subscriptions/products"), null, cancellationToken);
+
         public Task AddSubscriptionAsync(Guid projectId, string productId, CancellationToken cancellationToken = default) =>
             SendAsync(HttpMethod.Post, Url("projects/" + projectId + "/subscriptions"), new { ProductId = productId }, cancellationToken);
 
