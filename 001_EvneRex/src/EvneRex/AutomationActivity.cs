@@ -13,6 +13,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.DrawerLayout.Widget;
 using Google.Android.Material.Navigation;
+using Newtonsoft.Json;
 using Veltelio;
 using static Veltelio.ProjectData;
 using EvneRex.Activities;
@@ -182,6 +183,7 @@ namespace EvneRex
 			if (SipManager.Instance != null)
 			{
 				SipManager.Instance.InviteIncoming -= OnSipInviteIncoming;
+				SipManager.Instance.InviteClosed -= OnSipInviteClosed;
 				SipManager.Instance.RegistrationStateChanged -= OnSipRegistrationStateChanged;
 			}
 
@@ -759,14 +761,15 @@ namespace EvneRex
 		}
 
 		/// <summary>
-		/// Asks the web service for the licence expiry, so the charts and the subscription view see
-		/// what the licence says now.
+		/// Asks the web service for the licence expiry and the subscription products, so the charts
+		/// and the subscription view see what the licence says now and what can be bought.
 		/// </summary>
 		async Task CheckSubscriptionAsync()
 		{
 			try
 			{
 				await _webClient.GetProjectLicenseExpireTimeAsync(Global.Token, Global.Project).ConfigureAwait(false);
+				prefs.SaveSubscriptions(JsonConvert.SerializeObject(await _webClient.GetSubscriptionProductsAsync(Global.Token, Global.Project.Id).ConfigureAwait(false)));
 			}
 			catch (Exception ex)
 			{
@@ -981,6 +984,8 @@ namespace EvneRex
 				var sipManager = SipManager.Instance;
 				sipManager.InviteIncoming -= OnSipInviteIncoming;
 				sipManager.InviteIncoming += OnSipInviteIncoming;
+				sipManager.InviteClosed -= OnSipInviteClosed;
+				sipManager.InviteClosed += OnSipInviteClosed;
 				sipManager.RegistrationStateChanged -= OnSipRegistrationStateChanged;
 				sipManager.RegistrationStateChanged += OnSipRegistrationStateChanged;
 				sipManager.ReconnectIsEnabled = true;
@@ -1012,6 +1017,8 @@ namespace EvneRex
 			_playCallSound = true;
 			RunOnUiThread(() => StartActivity(intent));
 		}
+
+		void OnSipInviteClosed(object sender, EventArgs e) => CallActivity.Instance?.CloseCall();
 
 		public void OnLoggingStarted()
 		{
