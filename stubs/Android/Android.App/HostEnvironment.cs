@@ -1,6 +1,7 @@
 // Stand-in for the Android host itself (the system that runs an app's process): the data and
-// resource folders, the activity stack, the main-thread queue, shown dialogs and toasts. The host
-// program (tests, examples) drives the app through this class.
+// resource folders, the activity stack, the main-thread queue, shown dialogs and toasts, and the
+// intents that another app would open (links). The host program (tests, examples) drives the app
+// through this class.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +60,9 @@ namespace Android.App
         /// <summary>Texts of the toasts shown so far.</summary>
         public static List<string> Toasts { get; } = new List<string>();
 
+        /// <summary>Intents started that name no activity of the app (links, the market), which another app opens.</summary>
+        public static List<Intent> Opened { get; } = new List<Intent>();
+
         public static void StartApplication(Application app)
         {
             Application = app;
@@ -79,7 +83,7 @@ namespace Android.App
         // current step, through the main-thread queue.
         internal static void StartFromIntent(Intent intent, Activity caller, int requestCode)
         {
-            if (intent.ComponentType == null) return;
+            if (intent.ComponentType == null) { lock (Opened) Opened.Add(intent); return; }
             var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
             Post(() => Launch(activity, intent, caller, requestCode));
         }
@@ -241,6 +245,7 @@ namespace Android.App
             lock (_lock) { Stack.Clear(); _queue.Clear(); }
             Dialogs.Clear();
             Toasts.Clear();
+            Opened.Clear();
             Application = null;
             Application.Context = null;
         }

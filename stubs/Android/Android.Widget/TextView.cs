@@ -178,10 +178,10 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        // A button has its theme's background drawable, as on a device.
-        public Button(Context context) : base(context) { Background = new GradientDrawable(); }
-        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Background = new GradientDrawable(); }
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        // A button has its theme's background drawable and takes clicks, as on a device.
+        public Button(Context context) : base(context) { Background = new GradientDrawable(); Clickable = true; }
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Background = new GradientDrawable(); Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { Clickable = true; }
         protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
@@ -330,8 +330,8 @@ namespace Android.Widget
 
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context) { }
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ImageButton(Context context) : base(context) { Clickable = true; }
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
     }
 
     public class ProgressBar : View
