@@ -347,10 +347,12 @@ namespace StandIn.Server
             }
         }
 
-        /// <summary>The samples of the asked metrics between from and to, averaged per bucket of the resolution.</summary>
+        /// <summary>The samples of the asked metrics between from and to, averaged per bucket of the resolution.
+        /// The data file's samples are moved by whole days so that the last of them is of today.</summary>
         private static JArray MetricValues(JObject project, IQueryCollection query)
         {
             var ids = ((string)query["metricIds"] ?? "").Split(',');
+            var days = DateTime.Today - project["Metrics"].SelectMany(m => m["Samples"]).Max(v => (DateTime)v["TimestampLocal"]).Date;
             var (from, to) = (DateTime.Parse(query["from"]), DateTime.Parse(query["to"]));
             Func<DateTime, DateTime> bucket;
             switch ((string)query["resolution"])
@@ -364,7 +366,7 @@ namespace StandIn.Server
             return new JArray(project["Metrics"].Where(m => ids.Contains((string)m["MetricId"])).Select(m => new JObject
             {
                 ["MetricId"] = m["MetricId"],
-                ["Values"] = new JArray(m["Samples"].Select(v => ((DateTime)v["TimestampLocal"], (double)v["AverageValue"]))
+                ["Values"] = new JArray(m["Samples"].Select(v => ((DateTime)v["TimestampLocal"] + days, (double)v["AverageValue"]))
                     .Where(v => v.Item1 >= from && v.Item1 <= to).GroupBy(v => bucket(v.Item1)).OrderBy(g => g.Key)
                     .Select(g => new JObject { ["TimestampLocal"] = g.Key, ["AverageValue"] = g.Average(v => v.Item2) }))
             }));

@@ -20,8 +20,8 @@ namespace EvneRex.Tests
             ProjectData.Global.Project = project;
             HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
             var context = Application.Context;
-            // The data file's samples are of this day.
-            var rangeIndex = (new DateTime(2026, 12, 12) - DateTime.Today).Days;
+            // The data file's first day of samples, served as yesterday.
+            var rangeIndex = -1;
             var smartChart = ChartDataManager.SmartChartsFactory(new ConfigureCharts(), new List<ChartMetricsGroup> { ChartMetricsGroup.OutsideTemperatureAndMainMeter })[0];
             smartChart.Periods[0].CurrentRangeIndex = rangeIndex;
             MetricsDownloadedEventArgs downloaded = null;
