@@ -1,5 +1,5 @@
 // Stand-in for the vendor web service (HTTPS, https://{host}/api/v1/...): tokens, users, sites,
-// clients (configuration, the panel's SIP device), projects (zones, functions, devices, tiles, controllers), events, files, setup,
+// clients (configuration, the panel's SIP device, its door opener), projects (zones, functions, devices, tiles, controllers), events, files, setup,
 // invitations, licence/subscription/trial and controllers. It serves one home from Data/home.json,
 // keeps in memory what is PUT or POSTed, and answers with its own certificate, made for the host
 // it is given (see CertificateStore). Billing answers unpaid and the trial refuses unless a test
@@ -105,6 +105,9 @@ namespace StandIn.Server
             (int Status, object Body) answer;
             if (!path.StartsWith("/api/v1/", StringComparison.OrdinalIgnoreCase))
                 answer = (404, null);
+            else if (request.Method == "POST" && path.EndsWith("/opendoor", StringComparison.OrdinalIgnoreCase))
+                lock (_lock)
+                    answer = OpenDoor(path.Split('/')[^2], request.Headers.Authorization.ToString());
             else
             {
                 var route = path.Substring("/api/v1/".Length).Split('/');
@@ -259,6 +262,8 @@ namespace StandIn.Server
                 case "POST projects/*/invitations":
                 case "POST zones/*/invitations":
                     var owner = project ?? zone;
+                    if (zone != null) // a residence invitation is asked for with ToEMail and listed with its address in EMail
+                        body = new JObject { ["EMail"] = body["ToEMail"], ["Role"] = body["Role"] };
                     body["InvitationId"] = (owner["Invitations"] ?? new JArray()).Select(i => (long)i["InvitationId"]).DefaultIfEmpty(0).Max() + 1;
                     owner["Invitations"] = new JArray(((JArray)owner["Invitations"] ?? new JArray()).Append(body));
                     return (204, null);
@@ -345,6 +350,21 @@ namespace StandIn.Server
             }
         }
 
+        /// <summary>
+        /// The SIP server's door opener, "POST devices/{device}/opendoor" with Basic device:secret:
+        /// the panel's SIP device and secret open the door (kept with the time and written out), others get 401.
+        /// </summary>
+        private (int, object) OpenDoor(string device, string header)
+        {
+            var sip = _data["sipDevice"];
+            var expected = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(sip?["SipDeviceId"] + ":" + sip?["SipDevicePassword"]));
+            if (sip == null || device != (string)sip["SipDeviceId"] || header != expected)
+                return (401, new { Message = "Authorization has been denied for this request." });
+            sip["DoorOpenedTimeUtc"] = DateTime.UtcNow;
+            Console.WriteLine($"Door opened by {device} at {DateTime.UtcNow:HH:mm:ss} UTC");
+            return (200, null);
+        }
+
         /// <summary>The samples of the asked metrics between from and to, averaged per bucket of the resolution.</summary>
         private static JArray MetricValues(JObject project, IQueryCollection query)
         {
@@ -386,7 +406,7 @@ namespace StandIn.Server
         private static JObject Project(JToken project, params string[] include)
         {
             var answer = new JObject();
-            foreach (var name in new[] { "ProjectId", "Name", "LastModifiedTimeUtc", "ZoneId", "SiteId", "YrWeatherUrl", "Position", "CompatibilityLevel", "Permissions" }.Concat(include.Where(i => i != null)))
+            foreach (var name in new[] { "ProjectId", "Name", "LastModifiedTimeUtc", "ZoneId", "SiteId", "YrWeatherUrl", "Position", "CompatibilityLevel", "Permissions", "RebuildAdvice" }.Concat(include.Where(i => i != null)))
                 if (project[name] != null)
                     answer[name] = project[name].DeepClone();
             return answer;

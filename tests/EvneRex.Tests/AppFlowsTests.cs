@@ -87,7 +87,7 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void ControllerAlarmShowsTheAlarmDialogAndItsCancelClosesIt()
+        public void ControllerAlarmShowsTheAlarmDialogItsCancelClosesItAndItsCountdownCounts()
         {
             OpenMainScreen();
             Assert.True(HostEnvironment.RunUntil(() => _controller.Received.Any(), 10000)); // the panel's link is served, so pushes reach it
@@ -100,6 +100,12 @@ namespace EvneRex.Tests
             alarm.Values[0] = ((int)AlarmStateCodes.Inactive).ToString();
             _controller.PushAsync(alarm).Wait();
             Assert.True(HostEnvironment.RunUntil(() => !HostEnvironment.Dialogs.Any(d => d.IsShowing), 10000));
+
+            var countdown = _controller.Data.Objects.Single(o => o.Id == 1502);
+            countdown.Values[0] = "30";
+            _controller.PushAsync(countdown).Wait();
+            var counted = Main.GetString(Resource.String.alarm_countdown, 29);
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.Dialogs.OfType<Android.App.AlertDialog>().Any(d => d.IsShowing && d.Message == counted), 10000));
         }
 
         [Fact]

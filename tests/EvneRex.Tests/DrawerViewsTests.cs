@@ -114,19 +114,26 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void InvitationSentFromAccessReachesTheService()
+        public void InvitationSentFromAccessInZoneModeIsListedByItsAddressAndWarnedAboutAgain()
         {
-            Open<AccessView>(Resource.Id.nav_access).AddButton.PerformClick();
-            var invite = Top<AccessInviteView>();
-            invite.EmailView.Text = "per@home.example";
-            invite.RoleSpinner.SetSelection(1);
+            void Invite()
+            {
+                Open<AccessView>(Resource.Id.nav_access).AddButton.PerformClick();
+                var invite = Top<AccessInviteView>();
+                invite.EmailView.Text = "per@home.example";
+                invite.RoleSpinner.SetSelection(1);
+                invite.SendView.PerformClick();
+            }
+            new ProfilePreferences().IsZoneMode = true; // as the login sets it for a user with a residence
 
-            invite.SendView.PerformClick();
-
+            Invite();
             Assert.True(HostEnvironment.RunUntil(() => Container.GetChildAt(Container.ChildCount - 1) is AccessView));
             Assert.Contains(_activity.GetString(Resource.String.InviteMessageSent), HostEnvironment.Toasts);
-            var invitation = new Veltelio.WebClient(_service.Host).GetUserInvitationsAsync(ProjectData.Global.Token, ProjectData.Global.Project).GetAwaiter().GetResult().Single();
-            Assert.Equal(("per@home.example", Veltelio.UnityWebService.Client.ProjectRole.Admin), (invitation.EMail, invitation.Role));
+            Assert.Contains(Tree(Open<AccessView>(Resource.Id.nav_access).UserList).OfType<TextView>(), t => t.Text == "per@home.example");
+
+            Invite();
+            var warning = _activity.GetString(Resource.String.DuplicateInviteMessage);
+            Assert.True(HostEnvironment.RunUntil(() => HostEnvironment.Dialogs.OfType<AlertDialog>().Any(d => d.IsShowing && d.Message == warning)));
         }
 
         [Fact]

@@ -270,13 +270,18 @@ namespace EvneRex.Tests
         {
             Answered(601);
             var modal = OpenModal(Tile<HousemodusView>());
-            Answered(602, 603);
+            Answered(602, 603, 604, 605, 606, 607, 608, 609);
 
-            modal.FindViewById<Spinner>(Resource.Id.spinner).SetSelection(1);
-            modal.FindViewById<Spinner>(Resource.Id.housemodusSpinner).SetSelection(1);
+            for (var tab = 0; tab < 4; tab++) // Home, Night, Away, Vacation: the living room's settings 602/603, 604/605, ...
+            {
+                Tree(modal).Where(v => v.Id == Resource.Id.mainContainer).ElementAt(tab).PerformClick();
+                HostEnvironment.RunPending();
+                modal.FindViewById<Spinner>(Resource.Id.spinner).SetSelection(1);
+                modal.FindViewById<Spinner>(Resource.Id.housemodusSpinner).SetSelection(1);
 
-            Assert.True(Reaches(602, "1"));
-            Assert.True(Reaches(603, "1"));
+                Assert.True(Reaches(602 + 2 * tab, "1"));
+                Assert.True(Reaches(603 + 2 * tab, "1"));
+            }
         }
 
         [Fact]

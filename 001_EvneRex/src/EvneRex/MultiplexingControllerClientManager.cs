@@ -20,8 +20,8 @@ namespace EvneRex
 
             foreach (var pair in project.ControllerObjects)
             {
-                // Only Alarm objects from the project are registered with the client.
-                if (!(pair.Value is Alarm))
+                // Only the project's Alarm objects and their countdowns are registered with the client.
+                if (!(pair.Value is Alarm) && !(pair.Value is Veltelio.AlarmCountdown))
                     continue;
 
                 RegisterObject(pair.Value);
