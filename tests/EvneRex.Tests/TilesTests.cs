@@ -106,9 +106,9 @@ namespace EvneRex.Tests
         public void RoomChartShowsItsDay()
         {
             OpenZone("Living room");
-            var progress = Tree(Tile<ChartsView>()).Single(v => v.Id == Resource.Id.progress);
 
-            Assert.True(HostEnvironment.RunUntil(() => progress.Visibility == ViewStates.Gone, 10000)); // the day's metrics came and are shown
+            // the day's metrics came and are shown (in the zone's tile as it stands by then)
+            Assert.True(HostEnvironment.RunUntil(() => Tree(Tile<ChartsView>()).Single(v => v.Id == Resource.Id.progress).Visibility == ViewStates.Gone, 10000));
         }
 
         [Fact]
