@@ -171,10 +171,7 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
-            HostEnvironment.Reset();
-            SipManager.Instance?.Destroy();
-            AppData.Global.Client?.Unsubscribe();
-            AppData.Global.Client = null;
+            StopApp();
             _controller?.Dispose();
         }
     }

@@ -23,6 +23,15 @@ namespace EvneRex.Tests
             HostEnvironment.StartApplication(new EvneRexlication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
         }
 
+        /// <summary>Ends the app's run as Android ends its process: the activities, the SIP manager and the controller link.</summary>
+        public static void StopApp()
+        {
+            HostEnvironment.Reset();
+            EvneRex.PortSip.SipManager.Instance?.Destroy();
+            AppData.Global.Client?.Unsubscribe();
+            AppData.Global.Client = null;
+        }
+
         public static IEnumerable<View> Tree(View view) =>
             new[] { view }.Concat(view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : new View[0]);
 

@@ -79,10 +79,7 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
-            HostEnvironment.Reset();
-            SipManager.Instance?.Destroy();
-            AppData.Global.Client?.Unsubscribe();
-            AppData.Global.Client = null;
+            StopApp();
         }
     }
 }

@@ -377,10 +377,7 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
-            HostEnvironment.Reset();
-            EvneRex.PortSip.SipManager.Instance?.Destroy();
-            AppData.Global.Client?.Unsubscribe();
-            AppData.Global.Client = null;
+            StopApp();
             ProjectData.Global.HasToWaitForNewProfile = false; // a project preference saved waits for a new profile that no test sends
             _controller.Dispose();
             _service.Dispose();

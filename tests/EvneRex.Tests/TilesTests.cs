@@ -327,10 +327,7 @@ namespace EvneRex.Tests
 
         public void Dispose()
         {
-            HostEnvironment.Reset();
-            EvneRex.PortSip.SipManager.Instance?.Destroy();
-            AppData.Global.Client?.Unsubscribe();
-            AppData.Global.Client = null;
+            StopApp();
             _controller.Dispose();
         }
     }
