@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Runtime;
 using Android.Views;
@@ -103,8 +104,18 @@ namespace EvneRex.Tests
         }
 
         [Fact]
-        public void RoomChartShowsItsDay()
+        public async Task RoomChartShowsItsDay()
         {
+            // Charts need a licence that runs: once the main screen has read it, the test renews it as the
+            // subscription view does, billing set paid by its own call, and the app reads it again.
+            Assert.True(HostEnvironment.RunUntil(() => new ProfilePreferences().GetSubscriptions() != "", 10000));
+            using (var service = StandInServer.StartOwn())
+            {
+                service.SetBillingPaid(true);
+                var token = await StandInServer.LoginAsync(host: service.Host);
+                await new WebClient(service.Host).AddSubscriptionAsync(token, ProjectData.Global.Project.Id, "year");
+                await new WebClient(service.Host).GetProjectLicenseExpireTimeAsync(token, ProjectData.Global.Project);
+            }
             OpenZone("Living room");
 
             // the day's metrics came and are shown (in the zone's tile as it stands by then)
