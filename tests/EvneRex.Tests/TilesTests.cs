@@ -297,6 +297,23 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void HouseModusModalReopenedAfterTheNightTabLeavesNightsSettingAlone()
+        {
+            Answered(601);
+            var modal = OpenModal(Tile<HousemodusView>());
+            Answered(602, 604);
+            Tree(modal).Where(v => v.Id == Resource.Id.mainContainer).ElementAt(1).PerformClick();
+            HostEnvironment.RunPending();
+            modal.FindViewById(Resource.Id.modalExit).PerformClick();
+            modal = OpenModal(Tile<HousemodusView>());
+            HostEnvironment.RunPending();
+            modal.FindViewById<Spinner>(Resource.Id.spinner).SetSelection(1); // Home's, sent after any stray write
+
+            Assert.True(Reaches(602, "1"));
+            Assert.Equal("4.0", string.Join(" ", _controller.Data.Objects.Single(o => o.Id == 604).Values));
+        }
+
+        [Fact]
         public void ControlsTileSwitchesTheDelayedOutputAndCarChargerStartsCharging()
         {
             OpenZone("Hall");

@@ -324,7 +324,7 @@ namespace Android.Widget
     {
         T _adapter;
         readonly Observer _observer;
-        int _selected = InvalidPosition;
+        int _selected = InvalidPosition, _told = InvalidPosition;
 
         protected AdapterView(Context context) : base(context) { _observer = new Observer(this); }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { _observer = new Observer(this); }
@@ -338,8 +338,9 @@ namespace Android.Widget
                 _adapter = value;
                 _adapter?.RegisterDataSetObserver(_observer);
                 _selected = _adapter != null && _adapter.Count > 0 && SelectsFirst ? 0 : InvalidPosition;
+                _told = InvalidPosition;
                 Populate();
-                if (_selected >= 0) RaiseSelected(_selected);
+                if (_selected >= 0) RaiseSelected();
             }
         }
 
@@ -358,11 +359,17 @@ namespace Android.Widget
         {
             if (position == _selected || position < 0 || position >= Count) { _selected = position < Count ? position : _selected; return; }
             _selected = position;
-            RaiseSelected(position);
+            RaiseSelected();
         }
 
-        void RaiseSelected(int position)
-            => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(position), position, _adapter.GetItemId(position)));
+        // As Android after the layout that follows setSelection/setAdapter: the listener is told on the
+        // main thread, once, of the selection then held, where it is not the one last told.
+        void RaiseSelected() => Android.App.HostEnvironment.Post(() =>
+        {
+            if (_selected < 0 || _selected == _told) return;
+            _told = _selected;
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, GetChildAt(_selected), _selected, _adapter.GetItemId(_selected)));
+        });
 
         internal void Populate()
         {
