@@ -396,6 +396,13 @@ namespace StandIn.Server
         public Task PushProjectModifiedAsync(Guid projectId, DateTime utc) =>
             PushAsync($"PROJECT_MODIFIED {projectId} {utc:yyyy-MM-ddTHH:mm:ssZ}");
 
+        /// <summary>As a home controller that has loaded a rebuilt profile: "new_profile" on its links, then the traffic server's PROJECT_MODIFIED.</summary>
+        public async Task PushNewProfileAsync(Guid projectId, DateTime utc)
+        {
+            await PushAsync("new_profile "); // a space ends the command, as the client reads it
+            await PushProjectModifiedAsync(projectId, utc);
+        }
+
         static async Task WriteFrameAsync(Connection connection, string text)
         {
             var body = connection.Encoding.GetBytes(text);

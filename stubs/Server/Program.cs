@@ -24,6 +24,7 @@ namespace StandIn.Server
                 new[] { ControllerServer.ControllerPort }, ControllerServer.TrafficPorts);
             controller.IsBillingPaid = () => web.BillingPaid;
             controller.IsValidToken = web.IsValidToken;
+            web.ProjectRebuilt = controller.PushNewProfileAsync;
             Console.WriteLine($"Stand-in server on {host}; data in {dataDir}. Ctrl+C stops it.");
             Console.WriteLine($"Log in with host {web.Host}; trust its certificate with SSL_CERT_FILE={web.CertificateFile}");
             var projectId = (Guid)JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "home.json")))["projects"][0]["ProjectId"];

@@ -69,6 +69,9 @@ namespace StandIn.Server
 
         public void SetTrialAllowed(bool allowed) => _trialAllowed = allowed;
 
+        /// <summary>Told the project's id and new modified time after its rebuild, as the home controller and traffic server are.</summary>
+        public Func<Guid, DateTime, Task> ProjectRebuilt { get; set; }
+
         /// <summary>Whether billing is paid (the traffic server stand-in refuses logins while it is not).</summary>
         public bool BillingPaid => _billingPaid;
 
@@ -310,6 +313,7 @@ namespace StandIn.Server
                 case "POST projects/*/rebuild":
                     Modified(project);
                     project["RebuildAdvice"] = 0;
+                    ProjectRebuilt?.Invoke(id, (DateTime)project["LastModifiedTimeUtc"]);
                     return (204, null);
                 case "GET projects/*/metrics":
                     return (200, new JArray(project["Metrics"].Select(m => Without((JObject)m, "Samples"))));

@@ -50,7 +50,8 @@ namespace Veltelio
             foreach (var controller in _project.ProjectControllers ?? new List<ProjectController>())
                 firmwares.Add(new ControllerFirmware(controller, await _webClient.GetFirmwareAsync(_token, controller.ControllerId.ToString()).ConfigureAwait(false)));
             ControllersFirmwares = firmwares;
-            FriendlyStatus = firmwares.Select(Status).Append(UpdateStatus.None).ToList();
+            // UpdateState is that of the last update, which may have ended long ago: a check reads an ended update as none in progress.
+            FriendlyStatus = firmwares.Select(f => f.Firmware?.UpdateState == FirmwareUpdateState.InProgress ? UpdateStatus.UpdatingFirmware : NotUpdating(f)).Append(UpdateStatus.None).ToList();
         }
 
         public int HowManyPendingUpdate() =>
@@ -125,8 +126,11 @@ namespace Veltelio
                 case FirmwareUpdateState.InProgress: return UpdateStatus.UpdatingFirmware;
                 case FirmwareUpdateState.CompleteSuccess: return UpdateStatus.UpdatingFirmwareSuccess;
                 case FirmwareUpdateState.CompleteFailure: return UpdateStatus.UpdatingFirmwareFailure;
-                default: return NeedsUpdate(firmware) ? UpdateStatus.NotStarted : UpdateStatus.FirmwareUpToDate;
+                default: return NotUpdating(firmware);
             }
         }
+
+        private static UpdateStatus NotUpdating(ControllerFirmware firmware) =>
+            NeedsUpdate(firmware) ? UpdateStatus.NotStarted : UpdateStatus.FirmwareUpToDate;
     }
 }
