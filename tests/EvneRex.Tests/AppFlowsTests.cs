@@ -40,6 +40,7 @@ namespace EvneRex.Tests
                 new[] { ControllerServer.ControllerPort }, traffic ? new[] { 3428 } : new int[0]);
             _controller.IsBillingPaid = () => paid;
             var (token, project) = ControllerLink.LoadProjectAsync().GetAwaiter().GetResult();
+            (ProjectData.Global.Token, ProjectData.Global.Project) = (token, project); // as MainActivity does, for the link's handshake
             if (traffic) // the traffic server of the web service's host name, without its port
                 AppData.Global.Client = MultiplexingControllerClientManager.GetClient(project, "localhost");
             return AppHost.OpenMainScreen(token, project);
