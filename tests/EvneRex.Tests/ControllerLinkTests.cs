@@ -39,9 +39,9 @@ namespace EvneRex.Tests
 
         public static string DataDirectory => Path.Combine(AppContext.BaseDirectory, "Data");
 
-        public static async Task<(Token Token, Project Project)> LoadProjectAsync()
+        public static async Task<(Token Token, Project Project)> LoadProjectAsync(string host = null)
         {
-            var token = await StandInServer.LoginAsync();
+            var token = await StandInServer.LoginAsync(host: host);
             var webClient = new Veltelio.WebClient(token.Hostname);
             var project = (await webClient.GetProjectsAsync(token, "self")).Single();
             await webClient.GetProjectDetailsAsync(token, project);

@@ -113,8 +113,9 @@ namespace EvneRex.Tests
             {
                 service.SetBillingPaid(true);
                 var token = await StandInServer.LoginAsync(host: service.Host);
-                await new WebClient(service.Host).AddSubscriptionAsync(token, ProjectData.Global.Project.Id, "year");
-                await new WebClient(service.Host).GetProjectLicenseExpireTimeAsync(token, ProjectData.Global.Project);
+                var webClient = new WebClient(service.Host);
+                await webClient.AddSubscriptionAsync(token, ProjectData.Global.Project.Id, "year");
+                await webClient.GetProjectLicenseExpireTimeAsync(token, ProjectData.Global.Project);
             }
             OpenZone("Living room");
 

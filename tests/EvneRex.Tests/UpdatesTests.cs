@@ -55,10 +55,7 @@ namespace EvneRex.Tests
             _controller = ControllerServer.Start("localhost", ControllerLink.DataDirectory, CertificateStore.GetOrCreate("localhost").Certificate, new[] { ControllerServer.ControllerPort }, new[] { 3428 });
             _controller.IsBillingPaid = () => _service.BillingPaid;
             _service.ProjectRebuilt = _controller.PushNewProfileAsync;
-            var token = StandInServer.LoginAsync(host: _service.Host).GetAwaiter().GetResult();
-            var webClient = new Veltelio.WebClient(token.Hostname);
-            var project = webClient.GetProjectsAsync(token, "self").GetAwaiter().GetResult().Single();
-            webClient.GetProjectDetailsAsync(token, project).GetAwaiter().GetResult();
+            var (token, project) = ControllerLink.LoadProjectAsync(_service.Host).GetAwaiter().GetResult();
             (ProjectData.Global.Token, ProjectData.Global.Project) = (token, project); // as MainActivity does, for the link's handshake
             AppData.Global.Client = MultiplexingControllerClientManager.GetClient(project, "localhost"); // the traffic server of the host name, without the service's port
             var first = OpenMainScreen(token, project);
