@@ -152,7 +152,7 @@ namespace EvneRex
             // Null, empty or whitespace-only names are never recorded.
             if (!string.IsNullOrWhiteSpace(server))
             {
-                var serverHistory = GetServerHistory();
+                var serverHistory = new List<string>(GetServerHistory());
                 // Removing the name before adding it keeps a single entry per server.
                 serverHistory.Remove(server);
                 serverHistory.Add(server);
