@@ -173,6 +173,15 @@ namespace EvneRex
                 // the one at this position.
                 Items.Remove(item);
 
+                if (position == LastSelectedItemPosition)
+                {
+                    ResetLastSelectedItem();
+                }
+                else if (position < LastSelectedItemPosition)
+                {
+                    LastSelectedItemPosition--;
+                }
+
                 NotifyDataSetChanged();
 
                 InvokeItemRemoved(new BaseListItemEventArgs<T>
