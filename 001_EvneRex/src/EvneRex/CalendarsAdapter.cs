@@ -50,11 +50,11 @@ namespace EvneRex
             var evHolder = holder as EventHolder;
 
             var summary = t?.Description;
-            if (summary.StartsWith("", StringComparison.Ordinal))
+            if (summary.StartsWith("\"", StringComparison.Ordinal))
             {
                 summary = summary.Substring(1);
             }
-            if (summary.EndsWith("", StringComparison.Ordinal))
+            if (summary.EndsWith("\"", StringComparison.Ordinal))
             {
                 summary = summary.Remove(summary.Length - 1);
             }
