@@ -505,8 +505,9 @@ namespace EvneRex
 
                             CameraImage.Visibility = ViewStates.Visible;
                             PlayButton.SetImageResource(Resource.Drawable.play);
-                            StartAutoUpdate();
                             StopPlaying();
+                            SetWillNotDraw(false);
+                            StartAutoUpdate();
                         });
                     }
                     else if (_mediaPlayer.PlayerState == PlayerStatePlaying)
@@ -646,9 +647,16 @@ namespace EvneRex
         {
             while (true)
             {
-                if (cancellationToken.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested || _client == null || _camera == null)
                     return;
-                await UpdateAsync(cancellationToken);
+                try
+                {
+                    await UpdateAsync(cancellationToken);
+                }
+                catch (HttpResponseException)
+                {
+                    return;
+                }
             }
         }
 
@@ -721,6 +729,7 @@ namespace EvneRex
                 if (e.Response.StatusCode == System.Net.HttpStatusCode.Unauthorized) // If unauthorized
                 {
                     Console.Error.WriteLine($"Could not get latest camera image from camera with device id {_camera.Id} beacuse authorization failed: {e.Message}. Aborting.");
+                    throw;
                 }
                 else
                 {
