@@ -271,6 +271,7 @@ namespace EvneRex
             media.AddOption(":clock-jitter=0");
             media.AddOption(":clock-synchro=0");
             _mediaPlayer.Media = media;
+            media.Release();
             Progress.Visibility = ViewStates.Visible;
             CameraVideo.Visibility = ViewStates.Visible;
             CameraImage.Visibility = ViewStates.Gone;
@@ -321,6 +322,7 @@ namespace EvneRex
                 var vout = _mediaPlayer.VLCVout;
                 vout.RemoveCallback(this);
                 vout.DetachViews();
+                _mediaPlayer.Release();
                 _mediaPlayer = null;
             }
         }
@@ -396,8 +398,8 @@ namespace EvneRex
         {
             try
             {
-                if (_client == null) return;
-                if (_camera == null) return;
+                if (_client == null) { StopAutoUpdate(); return; }
+                if (_camera == null) { StopAutoUpdate(); return; }
                 HttpResponseMessage response = await _camera.GetLatestPublicImageAsync(cancellationToken).ConfigureAwait(false);
                 if ((int) response.StatusCode == 204)
                 {
