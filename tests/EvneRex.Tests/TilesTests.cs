@@ -341,6 +341,7 @@ namespace EvneRex.Tests
 
             Assert.True(Reaches(901, "4.0"));
             Assert.True(HostEnvironment.RunUntil(() => charger.FindViewById<TextView>(Resource.Id.buttonTitle).Text == _activity.GetString(Resource.String.ChargingButtonCharging)));
+            Assert.True(HostEnvironment.RunUntil(() => charger.PowerText.Text == "7.4kW"), charger.PowerText.Text); // 7400 W
         }
 
         [Fact]

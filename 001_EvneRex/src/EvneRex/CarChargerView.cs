@@ -220,7 +220,7 @@ namespace EvneRex
 
         /// <summary>
         /// ChargePowerValue is divided by 1000 and rounded to two decimals, so 7400 shows as
-        /// "7.4W".
+        /// "7.4kW".
         /// </summary>
         private void LoadPowerData()
         {
@@ -230,7 +230,7 @@ namespace EvneRex
             if (_carCharger.ChargeStateStatus == CarChargerType.Charging)
             {
                 PowerText.Visibility = ViewStates.Visible;
-                PowerText.Text = Math.Round((double)_carCharger.ChargePowerValue / 1000.0, 2) + "W";
+                PowerText.Text = Math.Round((double)_carCharger.ChargePowerValue / 1000.0, 2) + "kW";
             }
             else
             {
