@@ -79,9 +79,9 @@ namespace EvneRex
         public void SetSettings(EventHandler onClick)
         {
             CardSettings.Visibility = ViewStates.Visible;
-            // Only the latest handler is stored, so a different earlier handler stays attached to
-            // the click and cannot be removed by RemoveSettings.
-            CardSettings.Click -= onClick;
+            // Only the latest handler is stored, so the earlier handler is detached before the new
+            // one is attached.
+            CardSettings.Click -= this.onClick;
             CardSettings.Click += onClick;
             this.onClick = onClick;
         }
