@@ -424,13 +424,23 @@ namespace EvneRex
             keyValuePrepareChart.TextFormatted =
                 AttributedTitleAndSubTitle(
                     ConfigureCharts.InTotalLabel,
-                    $"\n{GetTotalKWh(itemsSource as List<SimpleDoubleDataset>) * multiplier} {ConfigureCharts.KWhLabel}",
+                    $"\n{GetTotalKWh(AsSimpleDatasets(itemsSource)) * multiplier} {ConfigureCharts.KWhLabel}",
                     ConfigureCharts.SelectedSegmentColor,
                     ConfigureCharts.TextColor,
                     ConfigureCharts.MidFontSize,
                     ConfigureCharts.BigFontSize);
             donutSeries.CenterView = keyValuePrepareChart;
             return donutSeries;
+        }
+
+        private static List<SimpleDoubleDataset> AsSimpleDatasets(System.Collections.IEnumerable itemsSource)
+        {
+            var buckets = itemsSource as List<ProjectMetricBucketValue>;
+            if (buckets != null)
+            {
+                return buckets.Select(b => new SimpleDoubleDataset { Value = b.AverageValue }).ToList();
+            }
+            return itemsSource as List<SimpleDoubleDataset>;
         }
 
         public void SplineChart(SfChart chart, System.Collections.IEnumerable itemsSource, string label, Tuple<double?, double?> minMax, Color lineColor, bool isAllowMultipleAxis = false, bool isSecondAxisVisible = false, string leftUnit = "W", string rightUnit = "°C", float lineWidth = 2.0f, bool isDashed = false, float alpha = 1f, ChartLegendIcon legendIcon = ChartLegendIcon.SeriesType, string xBindingPath = "TimestampLocal", string yBindingPath = "AverageValue")
@@ -903,7 +913,7 @@ namespace EvneRex
                     {
                         modeMetricSet = smartMetric.MetricValues.FirstOrDefault(v => v.MetricId == metricModeItem.MetricId);
 
-                        regionsToAnnotate = FindRegionAnnotations(RoomModeType.Adaptive, modeMetricSet);
+                        regionsToAnnotate = modeMetricSet != null ? FindRegionAnnotations(RoomModeType.Adaptive, modeMetricSet) : null;
                         if (regionsToAnnotate != null && regionsToAnnotate.Count > 0 && setTempDatasetToDisplay != null)
                         {
                             // The set-temperature buckets from the metric cache are changed in
@@ -929,11 +939,6 @@ namespace EvneRex
             if (consumptionDatasetToDisplay != null)
             {
                 BarChart(chart, consumptionDatasetToDisplay, ConfigureCharts.ConsumptionLabel, smartMetric.UpdateMinMax(ProjectMetricType.HeatPower, period, consumptionDatasetToDisplay));
-            }
-
-            if (consumptionDatasetToDisplay != null)
-            {
-                BarChart(chart, consumptionDatasetToDisplay, ConfigureCharts.ConsumptionLabel);
             }
             if (measuredTempDatasetToDisplay != null)
             {
@@ -1435,7 +1440,7 @@ namespace EvneRex
 
             var series = ev.SelectedSeries as DoughnutSeries;
             var centerLabel = series?.CenterView as TextView;
-            var dataset = series?.ItemsSource as List<SimpleDoubleDataset>;
+            var dataset = AsSimpleDatasets(series?.ItemsSource);
 
             if (centerLabel == null || dataset == null)
                 return;
