@@ -336,7 +336,7 @@ namespace EvneRex
                 // A value that does not parse leaves the button's Tag unset and keeps it out of
                 // the map. For duplicate values, only the first button is kept in the map, though
                 // every button is still added to the view.
-                if (int.TryParse(data[1], out value))
+                if (data.Length > 1 && int.TryParse(data[1], out value))
                 {
                     button.Tag = value;
                     if (!dic.ContainsKey(value.ToString()))
