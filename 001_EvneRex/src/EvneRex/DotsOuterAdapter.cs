@@ -33,6 +33,8 @@ namespace EvneRex
         MultiplexingControllerClientManager client;
         private LightsModalAdapter _lightsAdapter;
         private StatusesAdapter _statusesAdapter;
+        private readonly List<LightsModalAdapter> _lightsAdapters = new List<LightsModalAdapter>();
+        private readonly List<StatusesAdapter> _statusesAdapters = new List<StatusesAdapter>();
         public DotsOuterAdapter(Activity context, ThemeHelper ThemeHelper, List<List<T>> groups)
         {
             this.ThemeHelper = ThemeHelper;
@@ -88,15 +90,18 @@ namespace EvneRex
             }
             else if (items.FirstOrDefault()?.GetType() == typeof(Dimmer) || items.FirstOrDefault()?.GetType() == typeof(OnOffSwitch))
                 {
-                    // Only the last bound lights adapter is kept, so OnDestroyView reaches that
-                    // one alone.
+                    // Every bound lights adapter is tracked so OnDestroyView reaches all of them.
+                    ReleaseInnerAdapter(myHolder.OuterList);
                     _lightsAdapter = new LightsModalAdapter(_context, items.Cast<ControllerObject>().ToList(), false, true, this.ThemeHelper, roomLightModusStatusValue);
+                    _lightsAdapters.Add(_lightsAdapter);
                     _lightsAdapter.parentDelegate = lightAdapterDelegate;
                     myHolder.OuterList.SetAdapter(_lightsAdapter);
                 }
             else if (items.FirstOrDefault()?.GetType() == typeof(BinaryInput))
             {
+                ReleaseInnerAdapter(myHolder.OuterList);
                 _statusesAdapter = new StatusesAdapter(_context, true, _inputType, this.ThemeHelper);
+                _statusesAdapters.Add(_statusesAdapter);
                 _statusesAdapter.client = client;
                 _statusesAdapter.SetStatuses(items.Cast<BinaryInput>().ToList());
                 myHolder.OuterList.SetAdapter(_statusesAdapter);
@@ -129,12 +134,25 @@ namespace EvneRex
         }
 
 		/// <summary>
-		/// Only the most recently bound statuses and lights adapters get released here.
+		/// All statuses and lights adapters still held get released here.
 		/// </summary>
 		public void OnDestroyView()
 		{
-			_statusesAdapter?.OnDestroyView();
-            _lightsAdapter?.OnDestroy();
+			foreach (var statuses in _statusesAdapters)
+				statuses.OnDestroyView();
+			_statusesAdapters.Clear();
+            foreach (var lights in _lightsAdapters)
+                lights.OnDestroy();
+            _lightsAdapters.Clear();
+        }
+
+        private void ReleaseInnerAdapter(RecyclerView list)
+        {
+            var old = list.GetAdapter();
+            if (old is LightsModalAdapter lights && _lightsAdapters.Remove(lights))
+                lights.OnDestroy();
+            else if (old is StatusesAdapter statuses && _statusesAdapters.Remove(statuses))
+                statuses.OnDestroyView();
         }
 
         class OuterDotsHolder : RecyclerView.ViewHolder
