@@ -51,6 +51,10 @@ namespace EvneRex
                     }
                 }
             }
+            else
+            {
+                itemHolder.RightText.Text = string.Empty;
+            }
 
             itemHolder.Container.SetBackgroundColor(ItemBackgroundColor);
         }
