@@ -63,6 +63,7 @@ namespace EvneRex
                 var stringResource = equipmentList.SortDirection == Android.Content.QuerySortDirection.Ascending ? Resource.String.FontAwesome_sort_alpha_up_alt : Resource.String.FontAwesome_sort_alpha_down_alt;
 
                 viewHolder.SortButton.SetImageDrawable(BitmapHelper.GetIconDrawable(Context, Context.GetString(stringResource)));
+                viewHolder.SortButton.Visibility = ViewStates.Visible;
 
                 // Store the position
                 viewHolder.SortButton.Tag = position;
@@ -72,8 +73,7 @@ namespace EvneRex
             }
             else
             {
-                // A hidden sort button is not made visible again if the holder is reused for a
-                // sortable list.
+                // Hide the sort button for lists that cannot be sorted.
                 viewHolder.SortButton.Visibility = ViewStates.Gone;
             }
 
@@ -84,6 +84,11 @@ namespace EvneRex
             {
                 viewHolder.HeaderLeftText.Visibility = ViewStates.Gone;
                 viewHolder.HeaderRightText.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                viewHolder.HeaderLeftText.Visibility = ViewStates.Visible;
+                viewHolder.HeaderRightText.Visibility = ViewStates.Visible;
             }
 
             itemsAdapter.UpdateItems(equipmentList.Items);
