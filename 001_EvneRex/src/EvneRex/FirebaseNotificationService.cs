@@ -298,15 +298,18 @@ namespace EvneRex
             return notification;
         }
 
-        // Retries up to 30 times, one minute apart. It stops on the first success, when the source
-        // is cleared, or when the delay is cancelled.
-        private static async Task RegisterPushTokenIterateAsync(string token)
+        // Retries up to 30 times, one minute apart. It stops on the first success, or when its
+        // source is cancelled.
+        private static async Task RegisterPushTokenIterateAsync(string token, CancellationToken cancellationToken)
         {
             for (var i = 0; i < 30; i++)
             {
                 try
                 {
                     await Global.Token.SubscribeToPushNotificationsAsync(token).ConfigureAwait(false);
+
+                    if (cancellationToken.IsCancellationRequested)
+                        return;
 
                     // Saving the token only after the server accepted it means a failed attempt
                     // leaves no token stored.
@@ -324,10 +327,10 @@ namespace EvneRex
 
                 try
                 {
-                    // The source is null after StopRegisterPushTokenIterate, which ends this loop.
-                    if (_registerPushTokenCancellationTokenSource == null)
+                    // The source is cancelled by StopRegisterPushTokenIterate, which ends this loop.
+                    if (cancellationToken.IsCancellationRequested)
                         break;
-                    await Task.Delay(TimeSpan.FromMinutes(1), _registerPushTokenCancellationTokenSource.Token).ConfigureAwait(false);
+                    await Task.Delay(TimeSpan.FromMinutes(1), cancellationToken).ConfigureAwait(false);
                 }
                 catch
                 {
@@ -341,7 +344,10 @@ namespace EvneRex
             if (_registerPushTokenCancellationTokenSource == null) // prevent multiple iterations calls (if OnNewToken was triggered twice)
             {
                 _registerPushTokenCancellationTokenSource = new CancellationTokenSource();
-                Task.Run(() => RegisterPushTokenIterateAsync(token));
+                // Each loop keeps the token of the source it was started with, so a later source
+                // does not extend it.
+                var cancellationToken = _registerPushTokenCancellationTokenSource.Token;
+                Task.Run(() => RegisterPushTokenIterateAsync(token, cancellationToken), cancellationToken);
             }
         }
 
