@@ -353,21 +353,21 @@ namespace EvneRex
         {
             // The request is not awaited. The button is selected right away, and the next mode
             // update corrects it if the device reports another mode.
-            _heatingHouseGroup.ThermostatModus.ComfortAsync().ConfigureAwait(false);
+            _heatingHouseGroup.ThermostatModus?.ComfortAsync().ConfigureAwait(false);
             SelectSettingsButton(ComfortButton);
         }
 
         [Bind(Resource.Id.saving_btn)]
         public void OnSavingButtonClick(object sender, EventArgs e)
         {
-            _heatingHouseGroup.ThermostatModus.SavingAsync().ConfigureAwait(false);
+            _heatingHouseGroup.ThermostatModus?.SavingAsync().ConfigureAwait(false);
             SelectSettingsButton(SavingButton);
         }
 
         [Bind(Resource.Id.frost_btn)]
         public void OnFrostButtonClick(object sender, EventArgs e)
         {
-            _heatingHouseGroup.ThermostatModus.FrostProtectionAsync().ConfigureAwait(false);
+            _heatingHouseGroup.ThermostatModus?.FrostProtectionAsync().ConfigureAwait(false);
             SelectSettingsButton(FrostButton);
         }
 
@@ -387,7 +387,7 @@ namespace EvneRex
         {
             ManagementView.RedrawView();
             if(_heatingHouseGroup.MinMaxSensor != null)
-                PostDelayed(() => { Slider.SetMinMaxValues(_heatingHouseGroup.MinMaxSensor.MinValueStatus, _heatingHouseGroup.MinMaxSensor.MaxValueStatus, (int)_heatingHouseGroup.Thermostat.MinTemperature, true); }, 1000);
+                PostDelayed(() => { Slider.SetMinMaxValues(_heatingHouseGroup.MinMaxSensor.MinValueStatus, _heatingHouseGroup.MinMaxSensor.MaxValueStatus, _heatingHouseGroup.Thermostat != null ? (int)_heatingHouseGroup.Thermostat.MinTemperature : _heatingHouseGroup.MinMaxSensor.LowestMinValue, true); }, 1000);
         }
         #endregion
 
@@ -408,7 +408,7 @@ namespace EvneRex
             {
                 SettingsLayout.Visibility = ViewStates.Visible;
             }
-            else if (position == 2 && _heatingHouseGroup.MinMaxSensor != null)
+            else if (position == (_heatingHouseGroup.Thermostat != null && _heatingHouseGroup.ThermostatModusSettings != null ? 1 : 0) + (_heatingHouseGroup.ThermostatScheduler != null ? 1 : 0) && _heatingHouseGroup.MinMaxSensor != null)
             {
                 MinMaxLayout.Visibility = ViewStates.Visible;
                 // On the first call the slider has already been filled by the value handlers in
@@ -574,7 +574,8 @@ namespace EvneRex
             {
                 // This is the same derivation as in OnMinMaxValueChanged, run live while the
                 // minimum thumb moves, so the hint follows the drag before anything is sent. It
-                // reads the comfort, saving and frost settings without null checks.
+                // does nothing when any of the comfort, saving and frost settings is missing.
+                if (_heatingHouseGroup.ThermostatModusSettings?.ComfortTemperature == null || _heatingHouseGroup.ThermostatModusSettings?.SavingTemperature == null || _heatingHouseGroup.ThermostatModusSettings?.FrostProtectionTemperature == null) return;
                 var comfort = (double)_heatingHouseGroup.ThermostatModusSettings.ComfortTemperature.Value;
                 var saving = temp - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.SavingTemperature.Value);
                 var freeze = temp - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.FrostProtectionTemperature.Value);
@@ -615,7 +616,7 @@ namespace EvneRex
         {
             if (_heatingHouseGroup.ThermostatModusSettings == null) return;
 
-            _context.RunOnUiThread(() => { _heatingSettingsAdapter.NotifyDataSetChanged(); });
+            _context.RunOnUiThread(() => { _heatingSettingsAdapter?.NotifyDataSetChanged(); });
         }
 
         public void OnTimelineClick(EventHandler onSaveClick, Rule ActiveRule = null, EventHandler onDeleteClick = null, EventHandler onEditClick = null)
@@ -627,10 +628,20 @@ namespace EvneRex
 
         /// <summary>
         /// Handlers added in SetParams are removed here so the data objects do not keep calling
-        /// into a dismissed view. The min/max sensor handlers are not among them.
+        /// into a dismissed view. The min/max sensor handlers are among them.
         /// </summary>
         public void OnDestroyView()
         {
+            if (_heatingHouseGroup.MinMaxSensor != null)
+            {
+                _heatingHouseGroup.MinMaxSensor.Update -= OnMinMaxChangedChanged;
+                if (_heatingHouseGroup.MinMaxSensor.ActualValue != null)
+                    _heatingHouseGroup.MinMaxSensor.ActualValue.Update -= OnActualValueChanged;
+                if (_heatingHouseGroup.MinMaxSensor.MinValue != null)
+                    _heatingHouseGroup.MinMaxSensor.MinValue.Update -= OnMinMaxValueChanged;
+                if (_heatingHouseGroup.MinMaxSensor.MaxValue != null)
+                    _heatingHouseGroup.MinMaxSensor.MaxValue.Update -= OnMinMaxValueChanged;
+            }
             if (_heatingHouseGroup.ThermostatModusSettings != null)
             {
                 _heatingHouseGroup.ThermostatModusSettings.Update -= OnUpdateThermostatSettings;
