@@ -167,7 +167,13 @@ namespace EvneRex
             {
                 // SetSelection can raise ItemSelected; the lastSelectedValues check in
                 // OnItemSelected skips the report when the id is unchanged.
-                holderObject.SettingsSpinner.SetSelection(housemodusHelper.GetStatusItemPosition(roomModusSetting.ImmediateStatus));
+                var statusPosition = housemodusHelper.GetStatusItemPosition(roomModusSetting.ImmediateStatus);
+                lastSelectedValues[position] = adapter.GetItemId(statusPosition);
+                holderObject.SettingsSpinner.SetSelection(statusPosition);
+            }
+            else
+            {
+                lastSelectedValues[position] = holderObject.SettingsSpinner.SelectedItemId;
             }
             holderObject.Title.SetTextColor(textColor);
             holderObject.HierarchyShape.SetBackgroundResource(lShape);
