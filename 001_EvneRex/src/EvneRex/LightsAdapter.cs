@@ -91,6 +91,8 @@ namespace EvneRex
             }
 
             viewHolder.LightButton.SetSize(buttonSize);
+            viewHolder.Container.LayoutParameters.Width = (_config.Width - margin*2) / _lights.Count;
+            viewHolder.Container.RequestLayout();
             // Clicks read the position back from this tag. Every selection change rebinds all
             // items, so the tag stays current.
             viewHolder.LightButton.Button.Tag = position;
