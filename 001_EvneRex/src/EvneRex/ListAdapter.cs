@@ -87,7 +87,10 @@ namespace EvneRex
                         Items[LastSelectedItemPosition].IsSelected = false;
                     }
 
-                    LastSelectedItemHolderContainer?.SetBackgroundColor(ItemBackgroundColor);
+                    if (LastSelectedItemHolderContainer != container)
+                    {
+                        LastSelectedItemHolderContainer?.SetBackgroundColor(ItemBackgroundColor);
+                    }
                 }
                 LastSelectedItemPosition = position;
                 LastSelectedItemHolderContainer = container;
