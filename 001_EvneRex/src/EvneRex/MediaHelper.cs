@@ -173,7 +173,7 @@ namespace EvneRex
                 }
                 else if (audioManager.RingerMode == RingerMode.Vibrate)
                 {
-                    StartVibrate(context, looping ? 3 : -1);
+                    StartVibrate(context, looping ? 0 : -1);
                 }
 
                 result = true;
@@ -220,7 +220,7 @@ namespace EvneRex
                 }
                 else if (audioManager.RingerMode == RingerMode.Vibrate)
                 {
-                    StartVibrate(context, looping ? 3 : -1);
+                    StartVibrate(context, looping ? 0 : -1);
                 }
 
                 result = true;
@@ -284,7 +284,7 @@ namespace EvneRex
                 }
                 else if (audioManager.RingerMode == RingerMode.Vibrate)
                 {
-                    StartVibrate(context, ringtoneType == RingtoneType.Ringtone ? 3 : -1);
+                    StartVibrate(context, ringtoneType == RingtoneType.Ringtone ? 0 : -1);
                 }
 
                 result = true;
