@@ -107,6 +107,9 @@ namespace EvneRex.PortSip
 		{
 			// RejectCall returns -1 when no session was found, so InviteClosed fires only when a
 			// call was actually rejected or hung up.
+			if (sessionId > -1 && CallManager.Instance.FindSessionBySessionID(sessionId) == null)
+				return;
+
 			if (this.RejectCall(sessionId, reason) > -1)
 				this.InviteClosed?.Invoke(this, EventArgs.Empty);
 		}
@@ -267,6 +270,10 @@ namespace EvneRex.PortSip
 					return;
 				}
 
+				// Set once initialize succeeded, so a failing later step still shuts the library
+				// down; Connected itself comes later from onRegisterSuccess.
+				IsRegistered = true;
+
 				initializeStatusCode = _portSipLib.setLicenseKey("<PORTSIP_LICENSE_KEY>");
 				// This code still lets registration go ahead; only the wrong-key and other
 				// non-zero codes abort.
@@ -321,10 +328,6 @@ namespace EvneRex.PortSip
 					onRegisterFailure("registerServer failed", initializeStatusCode, null);
 					return;
 				}
-				
-				// Set only after every step succeeded; Connected itself comes later from
-				// onRegisterSuccess.
-				IsRegistered = true;
 			}
 			finally
 			{
