@@ -82,9 +82,8 @@ namespace EvneRex
                     _isMove = true;
 					Xdiff = System.Math.Abs(e.Event.GetX() - XLastMove);
 					Ydiff = System.Math.Abs(e.Event.GetY() - YLastMove);
-                    // Dragging only starts once the finger moves on both axes from the Down point;
-                    // a purely horizontal drag stays still.
-                    if (Xdiff > 3 && Ydiff > 2.5)
+                    // Dragging starts once the finger moves past either threshold from the Down point.
+                    if (Xdiff > 3 || Ydiff > 2.5)
                     {
                         ExecuteMoving(bubbleView, e);
                     }
