@@ -128,8 +128,8 @@ namespace EvneRex
             _statusesAdapter.SetStatusModalAdapterAdditionalParams(numberOfColumnsByInput, inputType, client);
 
             StatusList.SetAdapter(_statusesAdapter);
-            // The dots start at the page that was last selected, even though the new adapter
-            // begins again.
+            // The dots start at the first page, as the new adapter begins again.
+            lastVisibleItem = 0;
             DotsLayout.SetParams(groups.Count, lastVisibleItem, ThemeHelper);
         }
 
