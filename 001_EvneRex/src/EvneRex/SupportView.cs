@@ -146,19 +146,20 @@ namespace EvneRex
                     return;
                 }
 
-                if (_freshdeskTicketFields == null)
+                if (_freshdeskTicketFields == null || _freshdeskTicketFields.Item2 != HttpStatusCode.OK)
                 {
-                    _freshdeskTicketFields = await WebClient.FetchVeltelioFreshdeskTicketFields().ConfigureAwait(false);
+                    _freshdeskTicketFields = await WebClient.FetchVeltelioFreshdeskTicketFields();
                 }
 
                 var existingInfoDict = Activity.GetAppInfoForFreshdeskTicket();
                 var dictFromFreshdeskFields = WebClient.GetValuesFromFreshdeskFields(
                     JsonConvert.DeserializeObject<List<FreshdeskField>>(_freshdeskTicketFields.Item1));
 
-                await TryToSendTicket(email, dictFromFreshdeskFields, existingInfoDict, true).ConfigureAwait(false);
+                await TryToSendTicket(email, dictFromFreshdeskFields, existingInfoDict, true);
             }
             catch (Exception ex)
             {
+                _freshdeskTicketFields = null;
                 Activity.OnError(ex.ToString());
             }
             finally
@@ -206,7 +207,7 @@ namespace EvneRex
                             email,
                             dictFromFreshdeskFields,
                             existingInfoDict,
-                            false).ConfigureAwait(false);
+                            false);
                     }
                     else
                     {
@@ -225,7 +226,7 @@ namespace EvneRex
                     _profilePreferences.SupportTicketsCount++;
                     Activity.DismissProgress();
                     Utils.ShowToast(Activity, Resource.String.support_caption_success);
-                    await Task.Delay(2000).ConfigureAwait(false);
+                    await Task.Delay(2000);
                     OnBackPressed();
                 }
             }
