@@ -201,7 +201,14 @@ namespace EvneRex.Views
                     user.Roles = new List<ProjectUserAccessItem>();
                 }
 
-                await DeleteUserInvitationAsync(user).ConfigureAwait(false);
+                try
+                {
+                    await DeleteUserInvitationAsync(user).ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.ToString());
+                }
             });
             var alertdialog = builder.Create();
             Utils.ShowDialog(context, alertdialog);
@@ -326,10 +333,17 @@ namespace EvneRex.Views
                 // UserId defaults to 0 when it is null. After ConfigureAwait(false) this continues
                 // off the UI thread, so going back is posted to the UI thread. Clearing _user
                 // afterwards shows the caller that the save has completed.
-                await _webClient.UpdateUserProjectRolesAsync(ProjectData.Global.Token, ProjectData.Global.Project.Id, _user.UserId.GetValueOrDefault(), _user.ConvertTo(true)).ConfigureAwait(false);
-                _user = null;
-                var activity = (context as Activity);
-                activity.RunOnUiThread(activity.OnBackPressed);
+                try
+                {
+                    await _webClient.UpdateUserProjectRolesAsync(ProjectData.Global.Token, ProjectData.Global.Project.Id, _user.UserId.GetValueOrDefault(), _user.ConvertTo(true)).ConfigureAwait(false);
+                    _user = null;
+                    var activity = (context as Activity);
+                    activity.RunOnUiThread(activity.OnBackPressed);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.ToString());
+                }
             }
         }
 
