@@ -103,6 +103,9 @@ namespace EvneRex.Views {
         /// still match the list in _items[0].
         /// </summary>
         void DeleteDevice() {
+            if (_currentItem == null || _items.Count == 0 || _currentItemPosition < 0 || _currentItemPosition >= _items[0].Count) {
+                return;
+            }
             if (_currentItem.ItemType == ModalItemType.SectionItem) {
                 // ZoneId is read with .Value, so rows in this list must carry a zone id.
                 Activity.SonosHelper.RemoveDeviceFromMedia(_currentItem.ZoneId.Value);
