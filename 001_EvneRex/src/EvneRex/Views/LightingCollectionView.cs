@@ -206,13 +206,13 @@ namespace EvneRex.Views
         {
             if (sender is Dimmer dimmer)
             {
-                // An index of -1 (not in the list) fails the Count check and falls through to
+                // An index of -1 (not in the list) skips the touch check and falls through to
                 // NotifyItemChanged(0) after integer division.
                 var index = _allLights.FindIndex(obj => obj == dimmer);
 
                 // Updates are ignored while the user drags that dimmer, so incoming values don't
                 // fight the slider.
-                if (_lightTouchAllowance.Count > index && !_lightTouchAllowance[index])
+                if (index >= 0 && _lightTouchAllowance.Count > index && !_lightTouchAllowance[index])
                 {
                     return;
                 }
