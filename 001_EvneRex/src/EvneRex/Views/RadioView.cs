@@ -83,10 +83,10 @@ namespace EvneRex.Views
             this._context = context as Activity;
 
             // Tunes to the first fully visible channel before starting playback.
-            this.PlayButton.Click += (sender, e) =>
+            this.PlayButton.Click += async (sender, e) =>
             {
-                _tuner.TunerChannelAsync(_layoutManager.FindFirstCompletelyVisibleItemPosition()).ConfigureAwait(false);
-                _tuner.StartActionAsync().ConfigureAwait(false);
+                await _tuner.TunerChannelAsync(_layoutManager.FindFirstCompletelyVisibleItemPosition()).ConfigureAwait(false);
+                await _tuner.StartActionAsync().ConfigureAwait(false);
             };
             this.PauseButton.Click += (sender, e) =>
             {
@@ -213,7 +213,7 @@ namespace EvneRex.Views
                     VolumeDownButton.Visibility = ViewStates.Visible;
                     var volumeControlsSize = ScreenHelper.DpToPixels(80, config.Density);
                     var volumeChannelAreaHeight = ScreenHelper.DpToPixels(140, config.Density);
-                    var channelInvitationAreaHeight = ScreenHelper.DpToPixels(config.Height - volumeChannelAreaHeight, config.Density);
+                    var channelInvitationAreaHeight = config.Height - volumeChannelAreaHeight;
                     topBottomPadding = isTablet ? channelInvitationAreaHeight : volumeControlsSize;
                     leftRightPadding = isTablet ? 0 : volumeControlsSize;
                 }
@@ -267,8 +267,8 @@ namespace EvneRex.Views
                     PlayButton.Visibility = ViewStates.Visible;
                     PauseButton.Visibility = ViewStates.Visible;
                     RadioChannelList.Visibility = ViewStates.Visible;
-                    SpeakerLogo.Visibility = ViewStates.Visible;
-                    SoundSlider.Visibility = ViewStates.Visible;
+                    SpeakerLogo.Visibility = _tuner.SetTunerVolumeAction != null ? ViewStates.Visible : ViewStates.Gone;
+                    SoundSlider.Visibility = _tuner.SetTunerVolumeAction != null ? ViewStates.Visible : ViewStates.Gone;
                 }
             });
         }
