@@ -124,7 +124,7 @@ namespace EvneRex.Views {
         /// delay is ignored and the state is still shown.
         /// </summary>
         async Task ShowNextState(RehashingViewState state, int millisecondsDelay) {
-            // Assigned from a pool thread, while ShowState clears it on the UI thread.
+            // Assigned on the UI thread, where ShowState also clears it.
             _cancellationToken = new CancellationTokenSource();
             try {
                 await Task.Delay(millisecondsDelay, _cancellationToken.Token);
@@ -179,13 +179,13 @@ namespace EvneRex.Views {
                     ShowDownloadingChanges();
                     // After 10 000 ms (10 s) without another state, the "still downloading" note
                     // is added.
-                    Task.Run(() => ShowNextState(RehashingViewState.StillDownloadingChanges, 10000));
+                    ShowNextState(RehashingViewState.StillDownloadingChanges, 10000);
                     break;
                 case RehashingViewState.StillDownloadingChanges:
                     ShowStillDownloadingChanges();
                     // After a further 300 000 ms (5 min) with no result, the update is shown as
                     // failed.
-                    Task.Run(() => ShowNextState(RehashingViewState.ProjectUpdateFail, 300000));
+                    ShowNextState(RehashingViewState.ProjectUpdateFail, 300000);
                     break;
                 case RehashingViewState.ProjectUpdateSuccess:
                     ShowProjectUpdateSuccess();
