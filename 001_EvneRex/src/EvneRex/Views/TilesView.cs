@@ -82,9 +82,9 @@ namespace EvneRex.Views
         }
 
         /// <summary>
-        /// Swaps the two entries in the stored list. This assumes the adapter positions equal the
-        /// indexes in favourites, which only holds when LoadData skipped no stored tile, for
-        /// example one whose zone has been removed.
+        /// Swaps the two entries in the stored list. The stored indexes are looked up from the
+        /// tiles themselves, because LoadData may skip a stored tile, for example one whose zone
+        /// has been removed.
         /// </summary>
         private void OnTileMoved(object sender, ListItemMovedEventArgs e)
         {
@@ -96,8 +96,10 @@ namespace EvneRex.Views
                 var tileTo = favoriteTiles.FirstOrDefault(t => (int)t.TileType == e.ToItem.ItemType && t.ZoneId == e.ToItem.ZoneId && t.Id == e.ToItem.Id);
                 if (tileTo != null)
                 {
-                    favoriteTiles[e.ToPosition] = tileFrom;
-                    favoriteTiles[e.FromPosition] = tileTo;
+                    var fromIndex = favoriteTiles.IndexOf(tileFrom);
+                    var toIndex = favoriteTiles.IndexOf(tileTo);
+                    favoriteTiles[toIndex] = tileFrom;
+                    favoriteTiles[fromIndex] = tileTo;
                     _profilePreferences.SaveFavoriteTiles(favoriteTiles, id);
                 }
             }
