@@ -218,7 +218,7 @@ namespace EvneRex
                 var options = RequestOptions.NoAnimation();
                 // Disk caching is turned off so a changed zone image is not served from an old
                 // cache entry.
-                options.SetDiskCacheStrategy(DiskCacheStrategy.None);
+                options = options.SetDiskCacheStrategy(DiskCacheStrategy.None);
                 var listener = new RequestListener(zoneHolder);
                 Glide.With(_context).Load(zoneImage.Image).Apply(options).Listener(listener).Into(zoneHolder.ButtonImage);
             }
