@@ -533,6 +533,21 @@ namespace EvneRex
             _heatingModalContainer?.OnDestroyView();
             _heatingmodusModalContainer?.OnDestroyView();
             _blindsModalContainer?.OnDestroyView();
+            DestroyChartsViewModal();
+            _calendarModalContainer = null;
+            _eventsModalContainer = null;
+            _statusesModalContainer = null;
+            _lightingModalContainer = null;
+            _cameraModalContainer = null;
+            _housemodusModalContainer = null;
+            _heatingModalContainer = null;
+            _heatingmodusModalContainer = null;
+            _heatingModalAddSchedulerContainer = null;
+            _heatingPumpModalContainer = null;
+            _blindsModalContainer = null;
+            _weatherContainer = null;
+            _macroContainer = null;
+            _isModalViewOpened = false;
             base.OnDestroyView();
         }
 
