@@ -65,10 +65,10 @@ namespace Veltelio {
 			{
 				// Index 1 holds the start, index 2 the end; packed as seven hex digits: two for
 				// weekday, three for minutes, one for state, one for mode.
-				var value = Convert.ToString((int)AlarmValidTime.Values[isStart ? 1 : 2], 16);
+				var value = Convert.ToString((int)AlarmValidTime.Values[isStart ? 1 : 2], 16).PadLeft(7, '0');
 				
-				// Values with fewer hex digits, such as a weekday below 0x10, fail this length
-				// test and give null.
+				// Values with fewer hex digits, such as a weekday below 0x10, are padded with
+				// leading zeros; values with more digits fail this length test and give null.
 				if (value.Length == 7)
 				{
 					try
