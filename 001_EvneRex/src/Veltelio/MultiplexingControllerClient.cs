@@ -375,7 +375,20 @@ namespace Veltelio
         {
             // The public IP is used when one is set, otherwise the local IP, always on port 10023
             // with code page 1252. Assigning through the box wires the new client, and the old one
-            // is not unsubscribed.
+            // is unsubscribed and disconnected first.
+            var oldClient = PrimaryControllerClient.Value;
+            if (oldClient != null)
+            {
+                oldClient.ConnectionStateChanged -= PrimaryControllerClientConnectionStateChanged;
+                oldClient.ProfileError -= OnProfileError;
+                oldClient.ConnectionAnnouncement -= OnConnectionAnnouncement;
+                oldClient.DeviceDiscovery -= OnDeviceDiscovery;
+                oldClient.HueResponseAnnouncement -= OnHueResponseAnnouncement;
+                oldClient.LoginResponseAnnouncement -= OnLoginResponseAnnouncement;
+                oldClient.ErrorResponseAnnouncement -= OnErrorResponseAnnouncement;
+                oldClient.AppCommandsAnnouncement -= OnAppCommandsAnnouncement;
+                oldClient.Disconnect();
+            }
             PrimaryControllerClient.Value = new ControllerClient(
             string.IsNullOrWhiteSpace(ProjectData.Global.Project.Controller.PublicIp)
                 ? ProjectData.Global.Project.Controller.LocalIp
@@ -520,7 +533,8 @@ namespace Veltelio
                 // attempts starts again at Connecting.
                 _reconnectToDisconnectCounter = 0;
             }
-            else if ((PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Connecting
+            else if ((PrimaryControllerClient?.Value == null
+                    || PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Connecting
                     || PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Reconnecting)
                     && (TrafficServerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Connecting
                     || TrafficServerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Reconnecting))
@@ -545,7 +559,7 @@ namespace Veltelio
                        : MultiplexingClientConnectionState.ConnectedRemote;
                 _reconnectToDisconnectCounter = 0;
             }
-            else if (PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Disconnected 
+            else if ((PrimaryControllerClient?.Value == null || PrimaryControllerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Disconnected)
                 && TrafficServerClient?.Value?.ConnectionState == ControllerClient.ControllerClientConnectionState.Disconnected)
             {
                 ConnectionLastState = MultiplexingClientConnectionState.NotConnected;
