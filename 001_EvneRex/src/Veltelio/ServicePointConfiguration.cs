@@ -195,7 +195,8 @@ namespace Veltelio
 			// If it's one of our hostnames, and the system doesn't like the certificate, apply certificate pinning.
 			if (true == String.IsNullOrEmpty(Host) ||
 				false == Host.Contains("vendor-cloud.example") &&
-				false == Host.Contains("partner-cloud.example"))
+				false == Host.Contains("partner-cloud.example") &&
+				false == String.Equals(Host, _hostname, StringComparison.OrdinalIgnoreCase))
 			{
 				return false;
 			}
