@@ -363,9 +363,21 @@ namespace EvneRex.Tests
             Assert.Equal(new[] { "Living room", "Kitchen" }, MediaDevices().Select(d => ProjectData.Global.Project.Zones[d.ZoneId].Name));
         }
 
+        private int SonosOffered(DevicesView devices)
+        {
+            devices.AddButtonContainer.PerformClick();
+            HostEnvironment.RunPending();
+            Row(Top<DeviceTypesView>().MediaDeviceTypeList, 0).PerformClick();
+            var sonos = Top<SonosDevicesView>();
+            HostEnvironment.RunUntil(() => sonos.DeviceList.GetAdapter().ItemCount > 0);
+            return sonos.DeviceList.GetAdapter().ItemCount;
+        }
+
         [Fact]
         public void MediaDeviceDeletedFromDevicesLeavesTheSetup()
         {
+            Assert.True(HostEnvironment.RunUntil(() => AppData.Global.Client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedLocal));
+            Assert.Equal(1, SonosOffered(OpenDevices())); // the speaker not in the setup
             var row = Row(OpenDevices().MusicDeviceList, 0);
             Assert.Single(MediaDevices());
             row.Pressed = true; // held for more than half a second
@@ -373,6 +385,7 @@ namespace EvneRex.Tests
             ((AlertDialog)HostEnvironment.Dialogs.Last(d => d.IsShowing)).ClickButton(DialogButtonType.Positive);
 
             Assert.True(HostEnvironment.RunUntil(() => MediaDevices().Length == 0));
+            Assert.Equal(2, SonosOffered(Top<DevicesView>())); // the deleted one is offered again
         }
 
         public void Dispose()

@@ -218,6 +218,7 @@ namespace Veltelio
 			{ // remove the media device of the zone
 				// Only the first device bound to this zone is removed.
 				MediaDevices.RemoveAt(foundMediaIndex);
+				Players.FindAll(p => p.ZoneId == zoneId && FindIndexInMedia(MediaDevices, p.Uuid) < 0).ForEach(p => p.ZoneId = Guid.Empty);
 			}
 			else
 			{
