@@ -733,7 +733,7 @@ namespace Veltelio
                     new AuthenticationHeaderValue("Token", Convert.ToBase64String(Encoding.UTF8.GetBytes(Id + ":" + Secret)));
 
                 // ResponseHeadersRead returns as soon as headers arrive, so the body is streamed
-                // rather than buffered. The returned FileResponse holds the open stream and the
+                // rather than buffered when the caller passed a client. The returned FileResponse holds the open stream and the
                 // response, which the receiver has to dispose.
                 var response = await httpClient.GetAsync($"https://{Hostname}/api/v1/projects/{projectId}/files/{zoneImage}?guiId=null", HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode)
@@ -750,13 +750,17 @@ namespace Veltelio
 
                 // Only success codes reach this point, because failures threw above.
                 var status = (int)response.StatusCode;
+                if (disposeHttpClient)
+                {
+                    await response.Content.LoadIntoBufferAsync().ConfigureAwait(false);
+                }
                 var stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
                 return new FileResponse(status, headers, stream, null, response);
             }
             finally
             {
-                // Disposing a client created here while the stream is still being read may affect
-                // reading it later; a caller that reads the stream after return can pass its own
+                // A client created here is disposed only after the body has been buffered, so the
+                // returned stream stays readable; a caller that wants the body streamed can pass its own
                 // client to keep it alive.
                 if (disposeHttpClient)
                 {
