@@ -601,14 +601,15 @@ namespace Veltelio
             if(_pingTimeout == null)
             {
                 // Created with no due time or period, so it fires only after ResetPingTimer arms
-                // it. The timer and the PingReply subscription are set up once per client.
+                // it. The timer is set up once per client; the PingReply subscription on each Start.
                 _pingTimeout = new Timer(async (state) =>
                 {
                     await OnConnectionProblem(TimeSpan.Zero, new Exception("Ping Timeout!"));
                 });
-
-                PingReply += ResetPingTimer;
             }
+
+            PingReply -= ResetPingTimer;
+            PingReply += ResetPingTimer;
 
             ResetPingTimer(TimeSpan.Zero);
         }
