@@ -35,18 +35,18 @@ namespace Veltelio.UnityWebService.Client
 
         public bool IsHasResidents {
             get {
-                return LastEntry.ResidenceUsers != null && LastEntry.ResidenceUsers.Any();
+                return LastEntry?.ResidenceUsers != null && LastEntry.ResidenceUsers.Any();
             }
         }
 
         public bool IsHasUsers {
             get {
-                return LastEntry.DeviceAssociatedUsers != null && LastEntry.DeviceAssociatedUsers.Any();
+                return LastEntry?.DeviceAssociatedUsers != null && LastEntry.DeviceAssociatedUsers.Any();
             }
         }
 
         public string DefaultUserName(AlarmZones zones) {
-            return LastEntry.DeviceAssociatedUsers?.FirstOrDefault()?.Name ?? (ResidentsInfoNames ?? zones.Zone.Information);
+            return LastEntry?.DeviceAssociatedUsers?.FirstOrDefault()?.Name ?? (ResidentsInfoNames ?? zones.Zone.Information);
         }
         
         public string ResidentsInfoNames {
