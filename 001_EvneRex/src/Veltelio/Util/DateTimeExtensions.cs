@@ -120,8 +120,8 @@ namespace Veltelio.Util
 
         public static string ToSortableString(this DateTime dt)
         {
-            // hh is the 12-hour clock, so 01:00 and 13:00 on the same day give the same string.
-            return dt.ToString("yyyy-MM-dd-hh-mm-ss").Replace("-", "");
+            // HH is the 24-hour clock, so 01:00 and 13:00 on the same day give different strings.
+            return dt.ToString("yyyy-MM-dd-HH-mm-ss").Replace("-", "");
         }
 
         public static string ToESenseTimeStamp(this DateTime utcTimeStamp)
@@ -138,7 +138,7 @@ namespace Veltelio.Util
                 case DateTimeKind.Unspecified:
                     {
                         // Unspecified input is treated as Norway local time before converting.
-                        DateTime result = DateTime.SpecifyKind(norwayLocalDateTime, DateTimeKind.Local);
+                        DateTime result = DateTime.SpecifyKind(norwayLocalDateTime, DateTimeKind.Unspecified);
                         // Any Kind other than Local, Unspecified or Utc takes the default branch
                         // and throws.
                         return DateTime.SpecifyKind(TimeZoneInfo.ConvertTime(result, Norway, TimeZoneInfo.Utc), DateTimeKind.Utc);
