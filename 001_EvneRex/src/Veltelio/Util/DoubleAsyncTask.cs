@@ -107,6 +107,7 @@ namespace Veltelio.Util
                 }
 
 
+                List<TaskCompletionSource<bool>> waiters = null;
                 try
                 {
                     if (_delay != null)
@@ -114,7 +115,6 @@ namespace Veltelio.Util
                         await _delay.Run();
                     }
 
-                    List<TaskCompletionSource<bool>> waiters;
                     // Waiters taken before the task starts are released by this run; later ones
                     // wait for the next.
                     lock (_waiters) //Call in order
@@ -132,7 +132,14 @@ namespace Veltelio.Util
                 }
                 catch (Exception ex)
                 {
-                    // On failure the waiters taken by this run are never completed.
+                    // On failure the waiters taken by this run receive the exception.
+                    if (waiters != null)
+                    {
+                        foreach (var w in waiters)
+                        {
+                            w.TrySetException(ex);
+                        }
+                    }
                     ExceptionHandler?.Invoke(ex);
                 }
                 finally
@@ -145,6 +152,13 @@ namespace Veltelio.Util
                             _stage1 = null;
                     }
                     _stage2.Release();
+                    bool pending;
+                    lock (_waiters)
+                    {
+                        pending = _waiters.Count > 0;
+                    }
+                    if (!clearStage1BeforeRun && pending)
+                        Poke();
                 }
             });
         }
