@@ -116,7 +116,7 @@ namespace EvneRex
                     var requestOptions = RequestOptions.NoAnimation();
                     // Disk caching is off, so images are reloaded rather than served from a cached
                     // copy.
-                    requestOptions.SetDiskCacheStrategy(Bumptech.Glide.Load.Engine.DiskCacheStrategy.None);
+                    requestOptions = requestOptions.SetDiskCacheStrategy(Bumptech.Glide.Load.Engine.DiskCacheStrategy.None);
                     if (imageAsBytes)
                     {
                         Glide.With(_context).Load((byte[])image).Apply(requestOptions).Into(ButtonImage);

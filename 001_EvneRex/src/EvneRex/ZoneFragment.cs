@@ -224,7 +224,7 @@ namespace EvneRex
                 {
                     var options = RequestOptions.NoAnimation();
                     // The image comes from bytes in memory, so disk caching is turned off.
-                    options.SetDiskCacheStrategy(DiskCacheStrategy.None);
+                    options = options.SetDiskCacheStrategy(DiskCacheStrategy.None);
                     Glide.With(Context)
                         .Load(image)
                         .Apply(options)

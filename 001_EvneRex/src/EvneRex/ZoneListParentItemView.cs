@@ -155,7 +155,7 @@ namespace EvneRex
             {
                 ButtonImage.Visibility = ViewStates.Visible;
                 RequestOptions options = RequestOptions.NoAnimation();
-                options.SetDiskCacheStrategy(DiskCacheStrategy.None);
+                options = options.SetDiskCacheStrategy(DiskCacheStrategy.None);
                 var listener = new RequestListener(ButtonTitle);
                                
                 // The image is reloaded only when the zone changes, so rebinding the same zone

@@ -71,9 +71,9 @@ namespace EvneRex.Adapters
 
 
             var options = RequestOptions.NoAnimation();
-            options.Placeholder(Resource.Drawable.camera_img);
+            options = options.Placeholder(Resource.Drawable.camera_img);
             // Disk caching is turned off, so images load from their source on every bind.
-            options.SetDiskCacheStrategy(DiskCacheStrategy.None);
+            options = options.SetDiskCacheStrategy(DiskCacheStrategy.None);
 
             // An unknown image id gives null, so Glide shows the placeholder.
             var item = zoneImageManager.GetById(channel.Image);
