@@ -143,6 +143,7 @@ namespace EvneRex
             var values = DotsViewHelper.ConvertToGroups(_calendarCount, _calendars).ToList();
             _calendarsAdapter = new DotsOuterAdapter<GoogleTimerSlot>(_context, ThemeHelper, values);
             CalendarsList.SetAdapter(_calendarsAdapter);
+            lastVisibleItem = 0;
             DotsLayout.SetParams(values.Count, lastVisibleItem, ThemeHelper);
         }
 

@@ -158,6 +158,7 @@ namespace EvneRex
 
             _eventsAdapter = new(_context, ThemeHelper, groups);
             EventsList.SetAdapter(_eventsAdapter);
+            lastVisibleItem = 0;
             DotsLayout.SetParams(groups.Count, lastVisibleItem, ThemeHelper);
         }
 

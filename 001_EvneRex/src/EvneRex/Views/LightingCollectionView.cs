@@ -139,6 +139,7 @@ namespace EvneRex.Views
 
             SetListsContainerMargin(pagesCount);
 
+            lastVisibleItem = 0;
             DotsLayout.SetParams(pagesCount, lastVisibleItem, ThemeHelper);
 
             if (pagesCount > 1)
