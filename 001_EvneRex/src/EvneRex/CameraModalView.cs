@@ -464,6 +464,7 @@ namespace EvneRex
             media.AddOption(":clock-jitter=0");
             media.AddOption(":clock-synchro=0");
             _mediaPlayer.Media = media;
+            media.Release();
 
             Progress.Visibility = ViewStates.Visible;
             this.CameraVideo.Visibility = ViewStates.Visible;
@@ -569,6 +570,7 @@ namespace EvneRex
                 var vout = _mediaPlayer.VLCVout;
                 vout.RemoveCallback(this);
                 vout.DetachViews();
+                _mediaPlayer.Release();
                 _mediaPlayer = null;
             }
         }
