@@ -264,9 +264,9 @@ namespace EvneRex
                     .ThenBy(p => p.Name)
                     .ToList();
 
-                builder.SetItems(orderedProjects.Select(p => p.Name).ToArray(), async (e, sender) =>
+                builder.SetItems(orderedProjects.Select(p => p.Name).ToArray(), async (sender, e) =>
                 {
-                    await ContinueWithProject(token, orderedProjects[sender.Which]);
+                    await ContinueWithProject(token, orderedProjects[e.Which]);
                 });
 
                 if (!Utils.IsFinishingOrDestroyed(this))
@@ -274,7 +274,7 @@ namespace EvneRex
                     _selectProjectDialog = builder.Create();
                     // Clearing the field on dismiss keeps later Dismiss calls from touching a
                     // dialog that is already closed.
-                    _selectProjectDialog.DismissEvent += (e, sender) => _selectProjectDialog = null;
+                    _selectProjectDialog.DismissEvent += (sender, e) => _selectProjectDialog = null;
                     Utils.ShowDialog(this, _selectProjectDialog);
                 }
 

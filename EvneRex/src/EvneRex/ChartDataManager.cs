@@ -420,8 +420,8 @@ namespace EvneRex
             // still has 0 in slot 1.
             var multiplier = GetWattPerHourMultiplier((ChartPeriodType)((int[])chart.Tag)[1]);
 
-            var keyValuePrepareChart = CreateCenterLabel();
-            keyValuePrepareChart.TextFormatted =
+            var centerLabel = CreateCenterLabel();
+            centerLabel.TextFormatted =
                 AttributedTitleAndSubTitle(
                     ConfigureCharts.InTotalLabel,
                     $"\n{GetTotalKWh(AsSimpleDatasets(itemsSource)) * multiplier} {ConfigureCharts.KWhLabel}",
@@ -429,7 +429,7 @@ namespace EvneRex
                     ConfigureCharts.TextColor,
                     ConfigureCharts.MidFontSize,
                     ConfigureCharts.BigFontSize);
-            donutSeries.CenterView = keyValuePrepareChart;
+            donutSeries.CenterView = centerLabel;
             return donutSeries;
         }
 
@@ -1046,21 +1046,19 @@ namespace EvneRex
         {
             foreach (var an in annotations)
             {
-                // Despite the names, max is the set temperature at the start of the region and min
-                // is the rise from there to the end.
-                var max = setTempBuckets[an.StartIndex].AverageValue ?? 0;
-                var min = (setTempBuckets[an.EndIndex].AverageValue ?? 0) - max;
-                var param = max;
+                var startValue = setTempBuckets[an.StartIndex].AverageValue ?? 0;
+                var rise = (setTempBuckets[an.EndIndex].AverageValue ?? 0) - startValue;
+                var value = startValue;
                 // Only a rise above 0.7 degrees is spread out. For example, 20.0 rising to 21.0
                 // over 5 buckets gives steps of 0.2, so the inner buckets hold 20.2, 20.4, 20.6
                 // and 20.8.
-                if (min > 0.7)
+                if (rise > 0.7)
                 {
-                    var step = min / (an.EndIndex - an.StartIndex);
+                    var step = rise / (an.EndIndex - an.StartIndex);
                     for (int i = an.StartIndex + 1; i < an.EndIndex; i++)
                     {
-                        param += step;
-                        setTempBuckets[i].AverageValue = param;
+                        value += step;
+                        setTempBuckets[i].AverageValue = value;
                     }
                 }
             }

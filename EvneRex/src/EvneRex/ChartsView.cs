@@ -139,9 +139,9 @@ namespace EvneRex
         /// </summary>
         private void SetChartsContainerMargin()
         {
-            var params20DP = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, PagesCount > 1 ? 20 : 0, Context.Resources.DisplayMetrics);
+            var bottomMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, PagesCount > 1 ? 20 : 0, Context.Resources.DisplayMetrics);
             var layoutParams = new RelativeLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
-            layoutParams.BottomMargin = params20DP;
+            layoutParams.BottomMargin = bottomMargin;
             ChartsContainer.LayoutParameters = layoutParams;
         }
 

@@ -816,15 +816,15 @@ namespace EvneRex
                 if (item?.ControllerObject?.Values != null)
                 {
                     var values = item.ControllerObject.Values;
-                    double? intValue = null;
+                    double? numericValue = null;
                     string stringValue = "";
                     // A single double value drives the numeric controls and a single string drives
                     // MemoryString. Any other shape is passed as null. MemoryText and the slider
                     // show that as 0, while groups and string tables ignore it.
                     if (values != null && values.Count() == 1 && values[0] is double)
                     {
-                        intValue = (double)values[0];
-                        Update(intValue, item);
+                        numericValue = (double)values[0];
+                        Update(numericValue, item);
                     }
                     else if (values != null && values.Count() == 1 && values[0] is String)
                     {
@@ -833,8 +833,8 @@ namespace EvneRex
                     }
                     else
                     {
-                        intValue = null;
-                        Update(intValue, item);
+                        numericValue = null;
+                        Update(numericValue, item);
                     }
                 }
             }

@@ -58,8 +58,8 @@ namespace EvneRex
 
             this.DotsLayout.RemoveAllViews();
 
-            int DOT_WIDTH = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 8, this.Resources.DisplayMetrics);
-            int DOT_HEIGHT = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 10, this.Resources.DisplayMetrics);
+            int DOT_MARGIN = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 8, this.Resources.DisplayMetrics);
+            int DOT_SIZE = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 10, this.Resources.DisplayMetrics);
 
             for (int i = 0; i < initDotsCount; i++)
             {
@@ -70,11 +70,10 @@ namespace EvneRex
                 };
                 dots.Add(dot);
 
-                // Each dot is a square DOT_HEIGHT on a side (10 dp); DOT_WIDTH (8 dp) is used only
-                // for the side margins.
-                DotsLayout.AddView(dot, new LayoutParams(DOT_HEIGHT, DOT_HEIGHT));
+                // Each dot is a DOT_SIZE (10 dp) square with DOT_MARGIN (8 dp) on each side.
+                DotsLayout.AddView(dot, new LayoutParams(DOT_SIZE, DOT_SIZE));
 
-                (dot.LayoutParameters as LayoutParams).SetMargins(DOT_WIDTH, 0, DOT_WIDTH, 0);
+                (dot.LayoutParameters as LayoutParams).SetMargins(DOT_MARGIN, 0, DOT_MARGIN, 0);
                 dot.RequestLayout();
             }
 

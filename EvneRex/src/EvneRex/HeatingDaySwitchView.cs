@@ -36,9 +36,9 @@ namespace EvneRex
         {
             // Tablets and phones inflate different layouts, and both must define SwitchTitle and
             // DaySwitch for the bindings.
-            int _id = ScreenHelper.IsTablet ? Resource.Layout.heating_day_switch_view : Resource.Layout.heating_day_switch_view_mobile;
+            int layoutId = ScreenHelper.IsTablet ? Resource.Layout.heating_day_switch_view : Resource.Layout.heating_day_switch_view_mobile;
 
-            Inflate(context, _id, this);
+            Inflate(context, layoutId, this);
             Utils.InitializeBindings(this);
 
             ScreenSizingConfig screenSizingConfig = ScreenHelper.PopulateScreenSizingConfig(context);

@@ -118,18 +118,18 @@ namespace EvneRex
             // match an earlier handler.
             EventHandler<ProgressChangedEventArgs> progress = (sender, e) =>
             {
-                var temp = (SeekBar)(sender as SeekBar);
+                var slider = sender as SeekBar;
                 // Progress plus the minimum gives half degrees; progress 33 with a minimum of 10
                 // gives 43, shown as 21.5 °C.
-                var value = ConvertTemperature(temp.Progress + MIN_SLIDER_VALUE);
+                var value = ConvertTemperature(slider.Progress + MIN_SLIDER_VALUE);
                 holder.Percentage.Text = value.ToString("0.0") + "°C";
             };
 
             EventHandler<StopTrackingTouchEventArgs> stopped = (sender, e) =>
             {
                 var tag = (int)(sender as SeekBar).Tag;
-                var temp = (SeekBar)(sender as SeekBar);
-                var value = ConvertTemperature(temp.Progress + MIN_SLIDER_VALUE);
+                var slider = sender as SeekBar;
+                var value = ConvertTemperature(slider.Progress + MIN_SLIDER_VALUE);
                 parentDelegate?.StopTrackingTouch(tag, value);
             };
 

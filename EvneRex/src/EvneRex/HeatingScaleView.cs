@@ -66,12 +66,12 @@ namespace EvneRex
             RemoveViews();
 
             int size = 24;
-            int WidthInDp = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 1f, Context.Resources.DisplayMetrics);
-            int HeightInDp = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 15f, Context.Resources.DisplayMetrics);
+            int tickWidthPx = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 1f, Context.Resources.DisplayMetrics);
+            int tickHeightPx = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 15f, Context.Resources.DisplayMetrics);
             // Spacing between tick left edges so that the last tick ends at the right edge: 24
             // ticks leave 23 gaps. With a width of 470 px and a 1 dp tick of 2 px, each gap is
             // (470 - 2) / 23 = 20 px.
-            int _marginPixel = (Width - WidthInDp) / (size - 1);
+            int _marginPixel = (Width - tickWidthPx) / (size - 1);
 
             for (int i = 0; i < size; i++)
             {
@@ -83,12 +83,12 @@ namespace EvneRex
                 // down a quarter, so they sit centred on the end ticks.
                 if (i != 0 && i != size - 1)
                 {
-                    layoutParams = new RelativeLayout.LayoutParams(WidthInDp, HeightInDp / 2);
-                    layoutParams.SetMargins(_marginPixel * i, HeightInDp / 4, 0, 0);
+                    layoutParams = new RelativeLayout.LayoutParams(tickWidthPx, tickHeightPx / 2);
+                    layoutParams.SetMargins(_marginPixel * i, tickHeightPx / 4, 0, 0);
                 }
                 else
                 {
-                    layoutParams = new RelativeLayout.LayoutParams(WidthInDp, HeightInDp);
+                    layoutParams = new RelativeLayout.LayoutParams(tickWidthPx, tickHeightPx);
                     layoutParams.SetMargins(_marginPixel * i, 0, 0, 0);
                 }
 

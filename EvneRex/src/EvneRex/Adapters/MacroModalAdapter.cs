@@ -76,11 +76,11 @@ namespace EvneRex.Adapters
             var macroHolder = new MacroHolder(LayoutInflater.From(_context).Inflate(Resource.Layout.adapter_macro_modal, parent, false));
             // Subscribed only at creation so rebinding never adds a second handler to the same
             // button.
-            macroHolder.Button.Button.Click += OnButtonCloseClick;
+            macroHolder.Button.Button.Click += OnMacroButtonClick;
             return macroHolder;
         }
 
-        private void OnButtonCloseClick(object sender, EventArgs e)
+        private void OnMacroButtonClick(object sender, EventArgs e)
         {
             int pos = (int)((sender as VerticalButtonView).Tag);
             // The call is not awaited, so the tap returns at once and any failure in the invoke is
