@@ -230,7 +230,7 @@ namespace EvneRex
             if (_carCharger.ChargeStateStatus == CarChargerType.Charging)
             {
                 PowerText.Visibility = ViewStates.Visible;
-                PowerText.Text = Math.Round((double)_carCharger.ChargePowerValue / 1000.0, 2) + "kW";
+                PowerText.Text = Math.Round(_carCharger.ChargePowerValue / 1000.0, 2) + "kW";
             }
             else
             {

@@ -293,9 +293,7 @@ namespace EvneRex
                 }
             }
 
-            var notification = notificationBuilder.Build();
-
-            return notification;
+            return notificationBuilder.Build();
         }
 
         // Retries up to 30 times, one minute apart. It stops on the first success, or when its

@@ -535,11 +535,11 @@ namespace EvneRex
                     });
                 }
 
-                var comfort = (double)_heatingHouseGroup.ThermostatModusSettings.ComfortTemperature.Value;
+                var comfort = _heatingHouseGroup.ThermostatModusSettings.ComfortTemperature.Value;
                 // Saving and frost keep the same gap below the minimum as they have below comfort.
                 // Example: comfort 21, saving 18, minimum 19 gives 19 - (21 - 18) = 16.
-                var saving = minValue - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.SavingTemperature.Value);
-                var freeze = minValue - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.FrostProtectionTemperature.Value);
+                var saving = minValue - (comfort - _heatingHouseGroup.ThermostatModusSettings.SavingTemperature.Value);
+                var freeze = minValue - (comfort - _heatingHouseGroup.ThermostatModusSettings.FrostProtectionTemperature.Value);
                 // Neither derived value is shown below 3 °C. A minimum of 5 with comfort 21 and
                 // frost 7 gives -9, which is shown as 3.
                 if (saving < 3.0)
@@ -576,9 +576,9 @@ namespace EvneRex
                 // minimum thumb moves, so the hint follows the drag before anything is sent. It
                 // does nothing when any of the comfort, saving and frost settings is missing.
                 if (_heatingHouseGroup.ThermostatModusSettings?.ComfortTemperature == null || _heatingHouseGroup.ThermostatModusSettings?.SavingTemperature == null || _heatingHouseGroup.ThermostatModusSettings?.FrostProtectionTemperature == null) return;
-                var comfort = (double)_heatingHouseGroup.ThermostatModusSettings.ComfortTemperature.Value;
-                var saving = temp - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.SavingTemperature.Value);
-                var freeze = temp - (comfort - (double)_heatingHouseGroup.ThermostatModusSettings.FrostProtectionTemperature.Value);
+                var comfort = _heatingHouseGroup.ThermostatModusSettings.ComfortTemperature.Value;
+                var saving = temp - (comfort - _heatingHouseGroup.ThermostatModusSettings.SavingTemperature.Value);
+                var freeze = temp - (comfort - _heatingHouseGroup.ThermostatModusSettings.FrostProtectionTemperature.Value);
                 if (saving < 3.0)
                     saving = 3.0;
                 if (freeze < 3.0)
@@ -622,7 +622,7 @@ namespace EvneRex
         public void OnTimelineClick(EventHandler onSaveClick, Rule ActiveRule = null, EventHandler onDeleteClick = null, EventHandler onEditClick = null)
         {
             // The schedule is forwarded so the parent can open the timeline editor for this group.
-            parentDelegate?.OnTimelineClick((Scheduler)scheduler, onSaveClick, ActiveRule, onDeleteClick, onEditClick);
+            parentDelegate?.OnTimelineClick(scheduler, onSaveClick, ActiveRule, onDeleteClick, onEditClick);
         }
         #endregion
 

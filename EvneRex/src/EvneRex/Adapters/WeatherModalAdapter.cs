@@ -202,7 +202,7 @@ namespace EvneRex.Adapters
             Android.Graphics.Color strokeColor = textColor;
             // Alpha 150 of 255 gives the card border a faded version of the text colour.
             strokeColor.A = 150;
-            wHolder.Container.Background = (GradientDrawable)ThemeHelper.CreateSquareShape(ThemeHelper.GetModalBackgroundColor(),
+            wHolder.Container.Background = ThemeHelper.CreateSquareShape(ThemeHelper.GetModalBackgroundColor(),
                 EvneRex.RoundCornerType.All, (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 3, this._context.Resources.DisplayMetrics), (int)strokeColor, (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 1, this._context.Resources.DisplayMetrics));
             wHolder.Container.RequestLayout();
 
