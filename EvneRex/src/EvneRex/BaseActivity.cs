@@ -219,7 +219,7 @@ namespace EvneRex
                 // A 401 from either client exception type means the session has expired, so stored
                 // logins are removed before the timeout message is shown.
                 if ((ex is ApiException && (ex as ApiException).StatusCode == 401 ||
-                    ex is HttpResponseException && (int)(ex as HttpResponseException).Response.StatusCode == 401))
+                    ex is HttpResponseException && (ex as HttpResponseException).Response.StatusCode == System.Net.HttpStatusCode.Unauthorized))
                 {
                     _loginManager.DeleteAll();
 
@@ -398,7 +398,7 @@ namespace EvneRex
         /// </summary>
         internal void OnError(Exception ex)
         {
-            if (ex is HttpResponseException && (int)(ex as HttpResponseException).Response.StatusCode == 403)
+            if (ex is HttpResponseException && (ex as HttpResponseException).Response.StatusCode == System.Net.HttpStatusCode.Forbidden)
                 return;
             else
                 OnError(GetString(Resource.String.Error), ex.Message);

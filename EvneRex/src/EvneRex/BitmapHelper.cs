@@ -35,7 +35,7 @@ namespace EvneRex
             Bitmap bitmap;
             // From API 28 ImageDecoder decodes the resource directly; before that the drawable
             // must be a BitmapDrawable, or the cast throws.
-            if ((int)Build.VERSION.SdkInt >= 28)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
                 bitmap = ImageDecoder.DecodeBitmap(ImageDecoder.CreateSource(context.Resources, bitmapResource));
             else
                 bitmap = ((BitmapDrawable)ContextCompat.GetDrawable(context, bitmapResource)).Bitmap;
@@ -46,7 +46,7 @@ namespace EvneRex
         public static Drawable GetDrawable(Context context, int drawableResource)
         {
             Drawable drawable;
-            if ((int)Build.VERSION.SdkInt >= 28)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
                 drawable = ImageDecoder.DecodeDrawable(ImageDecoder.CreateSource(context.Resources, drawableResource));
             else
                 drawable = ContextCompat.GetDrawable(context, drawableResource);

@@ -401,7 +401,7 @@ namespace EvneRex
                 if (_client == null) { StopAutoUpdate(); return; }
                 if (_camera == null) { StopAutoUpdate(); return; }
                 HttpResponseMessage response = await _camera.GetLatestPublicImageAsync(cancellationToken).ConfigureAwait(false);
-                if ((int) response.StatusCode == 204)
+                if (response.StatusCode == System.Net.HttpStatusCode.NoContent)
                 {
                     response = await _camera.GetLatestImageAsync(_token, cancellationToken).ConfigureAwait(false);
                 }
@@ -423,7 +423,7 @@ namespace EvneRex
             {
 
             }
-            catch (HttpResponseException e)when ((int)e.Response.StatusCode==401)
+            catch (HttpResponseException e)when (e.Response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
             {
                 Console.Error.WriteLine($"Could not get latest camera image from camera with device id {_camera.Id} beacuse authorization failed: {e.Message}. Aborting.");
                 StopAutoUpdate();

@@ -418,7 +418,7 @@ namespace EvneRex
 
             localView.AddView(sliderLabel);
             localView.AddView(slider);
-            slider.LayoutParameters = new RelativeLayout.LayoutParams(-1, -2);
+            slider.LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
             int padding = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 18, Resources.DisplayMetrics);
             slider.SetPadding(padding, 0, padding, 0);
@@ -599,9 +599,9 @@ namespace EvneRex
 
             // Layout params are set after the children are added to superv, so a LinearLayout
             // param type replaces whatever default the views received.
-            labelText.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
-            valueTextView.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
-            unitText.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+            labelText.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+            valueTextView.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+            unitText.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
             (labelText.LayoutParameters as LinearLayout.LayoutParams).TopMargin = 7;
             (valueTextView.LayoutParameters as LinearLayout.LayoutParams).TopMargin = 7;

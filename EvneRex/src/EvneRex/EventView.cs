@@ -76,7 +76,7 @@ namespace EvneRex
 
             // RecyclerView.ScrollChange exists only from API 23; older versions use the view tree
             // observer.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 EventsList.ScrollChange += OnScrolled;
             }

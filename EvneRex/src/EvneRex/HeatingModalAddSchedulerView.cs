@@ -234,7 +234,7 @@ namespace EvneRex
                 
                 // Hour and Minute exist from API level 23; older levels use CurrentHour and
                 // CurrentMinute.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     TimePickerView.Hour = hour;
                     TimePickerView.Minute = minute;
@@ -250,27 +250,27 @@ namespace EvneRex
                 // adapter's own selection.
                 if (ManagementType == Views.ManagementType.Lights)
                 {
-                    if (rule.Type == 2)
+                    if (rule.Type == (int)Veltelio.RoomLightModusType.Normal)
                     {
                         _adapter.SetSelectedValue(0);
                     }
-                    else if (rule.Type == 3)
+                    else if (rule.Type == (int)Veltelio.RoomLightModusType.Dimmed)
                     {
                         _adapter.SetSelectedValue(1);
                     }
-                    else if (rule.Type == 4)
+                    else if (rule.Type == (int)Veltelio.RoomLightModusType.Night)
                     {
                         _adapter.SetSelectedValue(2);
                     }
-                    else if (rule.Type == 5)
+                    else if (rule.Type == (int)Veltelio.RoomLightModusType.Away)
                     {
                         _adapter.SetSelectedValue(3);
                     }
-                    else if (rule.Type == 1)
+                    else if (rule.Type == (int)Veltelio.RoomLightModusType.AllOn)
                     {
                         _adapter.SetSelectedValue(4);
                     }
-                    else if (rule.Type == 0)
+                    else if (rule.Type == (int)Veltelio.RoomLightModusType.AllOff)
                     {
                         _adapter.SetSelectedValue(5);
                     }
@@ -310,7 +310,7 @@ namespace EvneRex
                 SaturdaySwitch.SetValue(true);
                 SundaySwitch.SetValue(true);
 
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     TimePickerView.Hour = 10;
                     TimePickerView.Minute = 0;
@@ -351,7 +351,7 @@ namespace EvneRex
         {
             string time;
 
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 int currentMinute = TimePickerView.Minute;
                 // Rounds down to a multiple of five, so 10:07 is saved as "10:05" and 10:59 as

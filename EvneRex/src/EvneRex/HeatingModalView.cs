@@ -320,7 +320,7 @@ namespace EvneRex
 
             // NestedScrollingEnabled exists only from API 21. Turning it off lets the outer
             // NestedScrollView do all the scrolling of the settings list.
-            if ((int)Build.VERSION.SdkInt >= 21) 
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) 
                 SettingsList.NestedScrollingEnabled = false;
             // The first menu entry is opened without scrolling or tooltip handling.
             SelectMenuItem(0, true);
