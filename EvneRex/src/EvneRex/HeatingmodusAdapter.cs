@@ -97,8 +97,8 @@ namespace EvneRex
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            var mmview = LayoutInflater.From(this._context).Inflate(Resource.Layout.component_heating_mode_item, parent, false);
-            var viewHolder = new HeatingmodusHolder(mmview);
+            var itemView = LayoutInflater.From(this._context).Inflate(Resource.Layout.component_heating_mode_item, parent, false);
+            var viewHolder = new HeatingmodusHolder(itemView);
             viewHolder.HeatingButton.Button.Click += OnHeatingButtonClick;
             // Equal share of the width inside the side margins, e.g. 1080 px wide with 30 px
             // margins and three actions gives (1080 - 60) / 3 = 340 px. Zero until the list has

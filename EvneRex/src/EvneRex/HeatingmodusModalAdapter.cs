@@ -88,8 +88,8 @@ namespace EvneRex
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            var mmview = LayoutInflater.From(_context).Inflate(Resource.Layout.modal_heating_item, parent, false);
-            var viewHolder = new HeatingmodusHolder(mmview);
+            var itemView = LayoutInflater.From(_context).Inflate(Resource.Layout.modal_heating_item, parent, false);
+            var viewHolder = new HeatingmodusHolder(itemView);
             viewHolder.Container.Click += (sender, e) => 
             {
                 var position = (int) (sender as View).Tag;

@@ -179,8 +179,8 @@ namespace EvneRex
 
         private void OnContainerClick(object sender, System.EventArgs e)
         {
-            var holder = sender as View;
-            var position = (int)holder.Tag;
+            var container = sender as View;
+            var position = (int)container.Tag;
             // The menu updates its own highlight before telling the parent, so the change shows
             // even when no delegate is set.
             SetSelectedIndex(position);

@@ -29,7 +29,7 @@ namespace EvneRex
         LinearLayoutManager _layoutManager;
         RoomLightModus _roomLightModus;
         bool _isTablet;
-        ModalMenuAdapter _heatingAdapter;
+        ModalMenuAdapter _menuAdapter;
 
         Scheduler scheduler;
 
@@ -248,11 +248,11 @@ namespace EvneRex
             }
 
             List<string> list = new List<string>() { _context.GetString(Resource.String.lights_title), _context.GetString(Resource.String.lbl_scheduler) };
-            _heatingAdapter = new ModalMenuAdapter(_context, ThemeHelper, list, ScreenHelper.GetScreenWidth(_context));
-            _heatingAdapter.parentDelegate = this;
-            _heatingAdapter.AddLongNameFactor();
+            _menuAdapter = new ModalMenuAdapter(_context, ThemeHelper, list, ScreenHelper.GetScreenWidth(_context));
+            _menuAdapter.parentDelegate = this;
+            _menuAdapter.AddLongNameFactor();
             MenuList.SetItemAnimator(null);
-            MenuList.SetAdapter(_heatingAdapter);
+            MenuList.SetAdapter(_menuAdapter);
 
             //manageView
             ManagementView.Visibility = ViewStates.Invisible;
@@ -262,11 +262,11 @@ namespace EvneRex
             // Without a scheduler, the menu offering the schedule view is hidden.
             if (lightScheduler == null)
             {
-                _heatingAdapter.HideScheduler();
+                _menuAdapter.HideScheduler();
                 MenuList.Visibility = ViewStates.Gone;
             }
 
-            _heatingAdapter.NotifyDataSetChanged();
+            _menuAdapter.NotifyDataSetChanged();
         }
 
         public void RoomSelection(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -640,18 +640,18 @@ namespace EvneRex
                 int position = (int)seekBar.Tag;
                 ControllerObject light = _lights[position];
                 parentDelegate?.StopTrackingTouch(light);
-                Dimmer dimmerPosition = light as Dimmer;
+                Dimmer dimmer = light as Dimmer;
                 try
                 {
                     // While a non-current scene is being edited, the value is stored into that
                     // scene instead of being sent to the light.
                     if ((_lightMemState + 1) != currentStatus && !noSaveButton)
                     {
-                        dimmerPosition.SetValueForScene(_lightMemState, seekBar.Progress);
+                        dimmer.SetValueForScene(_lightMemState, seekBar.Progress);
                     }
                     else
                     {
-                        dimmerPosition.SetAsync(seekBar.Progress).ConfigureAwait(false);
+                        dimmer.SetAsync(seekBar.Progress).ConfigureAwait(false);
                     }
                 }
                 catch (System.Exception ex)

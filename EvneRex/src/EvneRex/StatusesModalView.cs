@@ -21,7 +21,7 @@ namespace EvneRex
         Activity _context;
         List<Veltelio.BinaryInput> _statuses = new List<Veltelio.BinaryInput>();
         StatusesAdapter _statusesAdapter;
-        GridLayoutManager _linearManager;
+        GridLayoutManager _gridManager;
 
         [Bind(Resource.Id.modal)]
         public ModalView Modal { get; private set; }
@@ -71,8 +71,8 @@ namespace EvneRex
                 drawableId = Resource.Drawable.ic_power;
             }
 
-            _linearManager = new Helpers.GridLayoutManagerWithSmoothScroller(this._context, numberOfColumns, GridLayoutManager.Vertical, false);
-            StatusesList.SetLayoutManager(_linearManager);
+            _gridManager = new Helpers.GridLayoutManagerWithSmoothScroller(this._context, numberOfColumns, GridLayoutManager.Vertical, false);
+            StatusesList.SetLayoutManager(_gridManager);
 
             Modal.SetParams(ThemeHelper, title, drawableId, onExitClick, null);
             Container.SetBackgroundColor(new Color(ThemeHelper.GetModalBackgroundColor()));

@@ -346,12 +346,12 @@ namespace EvneRex
 			float totalHours = 24;
 			var totalMin = 60;
 			var epsilon = 0.0001;
-			var minuteX = maxWidth / totalHours;
+			var pixelsPerHour = maxWidth / totalHours;
 
 			// Epsilon keeps an x that lies exactly on an hour boundary from flooring to the
 			// previous hour through float error.
-			var hour = (int) Math.Floor((calculatedX + epsilon) / minuteX);
-			var minute = (int) ((calculatedX - minuteX * hour) * totalMin / minuteX);
+			var hour = (int) Math.Floor((calculatedX + epsilon) / pixelsPerHour);
+			var minute = (int) ((calculatedX - pixelsPerHour * hour) * totalMin / pixelsPerHour);
 			minute -= minute % 5;
 			var det = hour.ToString("00") + ":" + minute.ToString("00");
 			timelineView.SetDetails(det);
@@ -370,17 +370,17 @@ namespace EvneRex
 		{
 			// This 34 dp is the marker size set in AddTimeline, so the last position keeps the
 			// marker inside the scale.
-			var maxWidth = (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, 34, Context.Resources.DisplayMetrics);
-			var width = ScaleContainer.Width - maxWidth;
+			var markerSize = (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, 34, Context.Resources.DisplayMetrics);
+			var width = ScaleContainer.Width - markerSize;
 
 			float totalHours = 24;
 			var totalMin = 60;
 			var epsilon = 0.0001f;
-			var minuteX = width / totalHours + epsilon;
+			var pixelsPerHour = width / totalHours + epsilon;
 			var det = details.Split(':');
 			var hour = int.Parse(det[0]);
-			var min = int.Parse(det[1]) * minuteX / totalMin;
-			var x = minuteX * hour + min;
+			var min = int.Parse(det[1]) * pixelsPerHour / totalMin;
+			var x = pixelsPerHour * hour + min;
 			timelineView.SetX(x);
 			return x;
 		}

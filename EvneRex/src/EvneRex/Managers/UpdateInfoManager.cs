@@ -18,9 +18,7 @@ namespace EvneRex.Managers
 
         public bool ShowUpdatedControllersView()
         {
-            // True when at least one stored record exists, in spite of the variable's name.
-            var none = _realm.All<UpdateControllerInfo>().Any();
-            return none;
+            return _realm.All<UpdateControllerInfo>().Any();
         }
 
         public List<UpdateControllerInfo> GetAll()
