@@ -233,7 +233,7 @@ namespace EvneRex
 				var appVersion = PackageManager.GetPackageInfo(PackageName, 0).VersionName;
 				Logger.Debug($"LoginActivity OnLogInButtonClick: appVersion = {appVersion}, deviceId = {deviceId}, clientType = VeltelioHaPanelApp", DebugOptions.App);
 
-				token = await _webClient.AppTokensClient.GetToken(Hostname.Text.Trim(), Username.Text.Trim(), Password.Text.Trim(), Site.Text.Trim(), appVersion, null, deviceId, null, null, "VeltelioHaPanelApp", null, null);
+				token = await _webClient.AppTokensClient.GetToken(Hostname.Text.Trim(), Username.Text.Trim(), Password.Text.Trim(), Site.Text.Trim(), appVersion, null, deviceId, null, null, Utils.ClientType, null, null);
 			}
 			catch (Exception ex)
 			{

@@ -59,7 +59,7 @@ namespace EvneRex
 						return;
 					}
 
-					_token = new Token(_login.Hostname, _login.Username, new Guid(_login.Id), _login.Secret, _login.Location, "VeltelioHaPanelApp");
+					_token = new Token(_login.Hostname, _login.Username, new Guid(_login.Id), _login.Secret, _login.Location, Utils.ClientType);
 
 					_projectSerialization = _login.Serialization;
 					_zonesSerialization = _login.ZonesSerialization;
