@@ -1280,8 +1280,8 @@ namespace EvneRex
             var housemodeBlinds = zone.ControllerObjects.OfType<Veltelio.Blinds>().FirstOrDefault(b => !(b is Veltelio.IndividualBlinds) && b.BlindsType == blindsType);
             // Child lookup here also counts a scheduler or sensor, unlike in Blinds(), which
             // passes only the house-mode flag.
-            var scrollCallback = housemodeBlinds != null || universalScheduler != null || lightSensor != null;
-            var blindsList = Veltelio.Blinds.FindChildBlinds(zone, zone.Id, scrollCallback, 0, blindsType);
+            var useHouseModeGroups = housemodeBlinds != null || universalScheduler != null || lightSensor != null;
+            var blindsList = Veltelio.Blinds.FindChildBlinds(zone, zone.Id, useHouseModeGroups, 0, blindsType);
             if (housemodeBlinds != null && zone.ControllerObjects.Any(o => o is Veltelio.IndividualBlinds && (o as Veltelio.IndividualBlinds).BlindsType == blindsType) && blindsList?.Count == 0)
             {
                 blindsList = zone.ControllerObjects.OfType<Veltelio.IndividualBlinds>().Where(o => o.BlindsType == blindsType).Select(b => (Veltelio.Blinds)b).ToList();

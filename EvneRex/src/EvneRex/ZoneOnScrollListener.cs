@@ -59,11 +59,11 @@ namespace EvneRex
                 lastSelectedLastChildPosition = selectedPositionChildLast;
             }
 
-            var Lixao = LayoutManager.FindViewByPosition(lastSelectedPosition)?.Left;
-            var offsetPositionSelect = Lixao == null ? (float?)null : Lixao;
+            var viewLeft = LayoutManager.FindViewByPosition(lastSelectedPosition)?.Left;
+            var offsetPositionSelect = viewLeft == null ? (float?)null : viewLeft;
 
-            Lixao = LayoutManager.FindViewByPosition(lastSelectedLastChildPosition)?.Left;
-            var offsetPositionLast = Lixao == null ? (float?)null : Lixao;
+            viewLeft = LayoutManager.FindViewByPosition(lastSelectedLastChildPosition)?.Left;
+            var offsetPositionLast = viewLeft == null ? (float?)null : viewLeft;
 
             // Keeps the last known left of the last child when that view has scrolled off and
             // FindViewByPosition returns null.

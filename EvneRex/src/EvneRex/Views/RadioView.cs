@@ -183,9 +183,9 @@ namespace EvneRex.Views
                 int value = config.Width / 4;
                 RadioChannelList.SetPadding(value, 0, value, 0);
                 RadioChannelList.SetAdapter(adapter);
-                double time = _tuner.CurrentTunerChannel;
+                double currentTunerChannel = _tuner.CurrentTunerChannel;
                 // A channel of -1 means none is set, and the list starts at the first item.
-                this.lastPosition = time != -1 ? (int)time : 0;
+                this.lastPosition = currentTunerChannel != -1 ? (int)currentTunerChannel : 0;
                 adapter.SetAutoScrollPosition(lastPosition);
 
                 this.SoundSlider.Progress = (int)_tuner.CurrentTunerVolume;
@@ -213,8 +213,8 @@ namespace EvneRex.Views
                     VolumeDownButton.Visibility = ViewStates.Visible;
                     var volumeControlsSize = ScreenHelper.DpToPixels(80, config.Density);
                     var volumeChannelAreaHeight = ScreenHelper.DpToPixels(140, config.Density);
-                    var channelInvitationAreaHeight = config.Height - volumeChannelAreaHeight;
-                    topBottomPadding = isTablet ? channelInvitationAreaHeight : volumeControlsSize;
+                    var remainingAreaHeight = config.Height - volumeChannelAreaHeight;
+                    topBottomPadding = isTablet ? remainingAreaHeight : volumeControlsSize;
                     leftRightPadding = isTablet ? 0 : volumeControlsSize;
                 }
                 else
@@ -310,12 +310,12 @@ namespace EvneRex.Views
         /// </summary>
         void OnChannelChanged(object sender, Veltelio.UpdateEventArgs e)
         {
-            double time = _tuner.CurrentTunerChannel;
+            double currentTunerChannel = _tuner.CurrentTunerChannel;
             _context.RunOnUiThread(() =>
             {
-                if (time != -1 && this.lastPosition != time)
+                if (currentTunerChannel != -1 && this.lastPosition != currentTunerChannel)
                 {
-                    this.lastPosition = (int)time;
+                    this.lastPosition = (int)currentTunerChannel;
                     CellConfig config = ScreenHelper.PopulateCellConfig(_context);
                     (this.RadioChannelList.GetAdapter() as RadioAdapter).SetAutoScrollPosition(lastPosition);
                     this.RadioChannelList.SmoothScrollToPosition(lastPosition);

@@ -536,8 +536,8 @@ namespace EvneRex.Views
         {
             // Captured before anything is saved. Both the choice of progress screen at the start
             // and the final branch depend on this same value.
-            bool loggingEntitlementChanged = _loggingEnabledChanged || _adaptiveHeatingEnabledChanged;
-            if (loggingEntitlementChanged)
+            bool projectPreferencesChanged = _loggingEnabledChanged || _adaptiveHeatingEnabledChanged;
+            if (projectPreferencesChanged)
             {
                 Activity.ShowRehashingView(RehashingViewState.ProjectUpdating);
             }
@@ -604,7 +604,7 @@ namespace EvneRex.Views
                 }
             }
             
-            if (loggingEntitlementChanged)
+            if (projectPreferencesChanged)
             {
                 // These globals are set before the update starts, so the rest of the app waits for
                 // the new profile.

@@ -55,8 +55,8 @@ namespace EvneRex.Views
 			Precipitation.SetTextColor(textColor);
 			Wind.SetTextColor(textColor);
 
-			int imageName = _context.Resources.GetIdentifier(weather.SymbolCode, "drawable", _context.PackageName);
-			Glide.With(_context).Load(imageName).Into(WeatherIcon);
+			int imageResourceId = _context.Resources.GetIdentifier(weather.SymbolCode, "drawable", _context.PackageName);
+			Glide.With(_context).Load(imageResourceId).Into(WeatherIcon);
 
 			// Minus signs become the typographic minus, e.g. -3 shows as "−3°".
 			Temperature.Text = weather.TemperatureInCelsius.ToString().Replace('-', '−') + "°";
