@@ -73,9 +73,7 @@ namespace EvneRex
             // Incrementing past it wraps to int.MinValue, which is still a usable id.
             do
             {
-                var tempArgsId = Interlocked.Increment(ref _argsId);
-
-                argsId = tempArgsId;
+                argsId = Interlocked.Increment(ref _argsId);
             } while (argsId == int.MaxValue);
 
             _args[argsId] = args;
@@ -116,9 +114,7 @@ namespace EvneRex
 
             do
             {
-                var tempArgsId = Interlocked.Increment(ref _argsId);
-
-                argsId = tempArgsId;
+                argsId = Interlocked.Increment(ref _argsId);
             } while (argsId == int.MaxValue);
 
             _args[argsId] = args;

@@ -68,7 +68,7 @@ namespace EvneRex
             // Keeps the last known left of the last child when that view has scrolled off and
             // FindViewByPosition returns null.
             if(offsetPositionLast != null)
-                lastOffsetChild = (float)offsetPositionLast.Value;
+                lastOffsetChild = offsetPositionLast.Value;
 
             // Header's right edge relative to the last child: e.g. last child at -300 and a 250
             // wide header gives -50, fully off screen.

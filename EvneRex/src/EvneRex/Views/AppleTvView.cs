@@ -142,7 +142,7 @@ namespace EvneRex.Views
 
             // All four round buttons share one size taken from the cell configuration, which keeps
             // them uniform in the row. This assumes the context is an Activity.
-            int size = (int)ScreenHelper.GetNamedButtonSize(ScreenHelper.PopulateCellConfig(_context as Activity), _context);
+            int size = ScreenHelper.GetNamedButtonSize(ScreenHelper.PopulateCellConfig(_context as Activity), _context);
 
             TvOnText.LayoutParameters.Width = size;
             TvOnText.LayoutParameters.Height = size;

@@ -88,8 +88,7 @@ namespace EvneRex.Views
         private async System.Threading.Tasks.Task LoadChannelsAsync(string searchText)
         {
             // An empty search is sent as null, asking for the unfiltered list.
-            var channels = await Activity._webClient.GetChannelsAsync(!string.IsNullOrEmpty(searchText) ? searchText : null).ConfigureAwait(false);
-            _channels = channels;
+            _channels = await Activity._webClient.GetChannelsAsync(!string.IsNullOrEmpty(searchText) ? searchText : null).ConfigureAwait(false);
             int channelCount = _channels.Count;
             // Above 20 results only the last entry is dropped; e.g. 21 results give 20, while 25
             // give 24.

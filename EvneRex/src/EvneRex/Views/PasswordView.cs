@@ -88,7 +88,7 @@ namespace EvneRex.Views
                 OkButtonClicked(); //store password changes if any
                 (context as Android.App.Activity).OnBackPressed();
             };
-            ScreenSizingConfig ssc = ScreenHelper.PopulateScreenSizingConfig(_context as Activity);
+            ScreenSizingConfig ssc = ScreenHelper.PopulateScreenSizingConfig(_context);
             MyProfileText.SetTextSize(ComplexUnitType.Sp, ssc.Title);
             PasswordHeader.SetTextSize(ComplexUnitType.Sp, ssc.SubTitle);
         }

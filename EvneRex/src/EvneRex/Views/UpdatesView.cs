@@ -275,8 +275,7 @@ namespace EvneRex.Views
 						if (e is ApiException && (e as ApiException).StatusCode == 400)
 						{
 							var alertDialogBuilder2 = new AlertDialog.Builder(Context);
-							var res = Resource.String.NewControllerFirmware;
-							alertDialogBuilder2.SetMessage(res);
+							alertDialogBuilder2.SetMessage(Resource.String.NewControllerFirmware);
 							alertDialogBuilder2.SetTitle(Utils.SetTypeFaceForText(Context, Context.GetString(Resource.String.UpdateProjectIsNotUpdate)));
 							alertDialogBuilder2.SetNegativeButton("Ok", (sender, ev) => ExitAction(this, EventArgs.Empty));
 							Activity.RunOnUiThread(() =>
