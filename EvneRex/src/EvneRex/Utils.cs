@@ -53,7 +53,7 @@ namespace EvneRex
             var info = context.PackageManager.GetPackageInfo(context.PackageName, 0);
             // LongVersionCode exists only from API 28. Older devices fall back to the int
             // VersionCode.
-            var code = (int) Build.VERSION.SdkInt >= 28 ? info.LongVersionCode.ToString() : info.VersionCode.ToString();
+            var code = Build.VERSION.SdkInt >= BuildVersionCodes.P ? info.LongVersionCode.ToString() : info.VersionCode.ToString();
 
             return $"{info.VersionName} ({code})";
         }
@@ -492,7 +492,7 @@ namespace EvneRex
             if (activity.IsFinishing)
                 return true;
 
-            if ((int) Build.VERSION.SdkInt >= 17 && activity.IsDestroyed)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1 && activity.IsDestroyed)
                 return true;
 
             return false;

@@ -87,7 +87,7 @@ namespace EvneRex
 
             // View.ScrollChange exists only from API 23. Older devices get the ViewTreeObserver
             // callback instead, and both paths end in OnScrollChanged.
-            if ((int) Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 WeatherList.ScrollChange += OnScrolled;
             }

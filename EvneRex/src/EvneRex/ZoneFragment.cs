@@ -101,7 +101,7 @@ namespace EvneRex
             _cellConfig = ScreenHelper.PopulateCellConfig(Activity);
 
             // ScrollChange needs API level 23, so older devices get no scroll callbacks.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 _scrollLayout!.ScrollChange += (sender, e) =>
                 {

@@ -278,7 +278,7 @@ namespace EvneRex.Views
 
             // NestedScrollingEnabled only exists from API 21, hence the SDK check. Turning it off
             // lets the list scroll together with its enclosing layout.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 AccessesList.NestedScrollingEnabled = false;
             }

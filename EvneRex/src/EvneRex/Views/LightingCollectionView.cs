@@ -94,7 +94,7 @@ namespace EvneRex.Views
 
             // View.ScrollChange exists only from API 23; older devices use the ViewTreeObserver
             // listener.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 LightsList.ScrollChange += OnScrolled;
             }

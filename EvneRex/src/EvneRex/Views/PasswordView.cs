@@ -76,7 +76,7 @@ namespace EvneRex.Views
             LinearLayoutManager layoutManager = new LinearLayoutManager(context);
             PasswordList.SetLayoutManager(layoutManager);
             // NestedScrollingEnabled needs API 21 or later, so older devices skip it.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21) //api 21/lollipop
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) //api 21/lollipop
                 PasswordList.NestedScrollingEnabled = false;
             _passwordNames = new List<string>() { context.GetString(Resource.String.current_password), context.GetString(Resource.String.new_password), context.GetString(Resource.String.confirm_password) };
             prefs = new ProfilePreferences();

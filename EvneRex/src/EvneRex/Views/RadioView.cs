@@ -122,7 +122,7 @@ namespace EvneRex.Views
 
             // ScrollChange on views exists from API 23; older versions use the ViewTreeObserver
             // listener instead.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 RadioChannelList.ScrollChange += OnScrolled;
             else
                 RadioChannelList.ViewTreeObserver.AddOnScrollChangedListener(this);
