@@ -530,12 +530,12 @@ namespace Veltelio
                                                           .ToList();
 
                                 if (tokens.Count >= 4 &&
-                                    tokens[0].TryParseInvariantInt(out var tokensOneToInt) &&
+                                    tokens[0].TryParseInvariantInt(out var guidTypeCode) &&
                                     Guid.TryParse(tokens[1], out var guid) &&
-                                    tokens[2].TryParseInvariantInt(out var tokensThreeToInt) &&
-                                    tokens[3].TryParseInvariantInt(out var tokensFourToInt))
+                                    tokens[2].TryParseInvariantInt(out var alarmTypeCode) &&
+                                    tokens[3].TryParseInvariantInt(out var alarmStateCode))
                                 {
-                                    OnAlarmReceived((GuidType)tokensOneToInt, guid, (AlarmTypeCodes)tokensThreeToInt, (AlarmStateCodes)tokensFourToInt);
+                                    OnAlarmReceived((GuidType)guidTypeCode, guid, (AlarmTypeCodes)alarmTypeCode, (AlarmStateCodes)alarmStateCode);
                                 }
                             }
                             else if (inputUpper.StartsWith("RPC ", StringComparison.InvariantCultureIgnoreCase))

@@ -293,12 +293,12 @@ namespace Veltelio.Util
             if (string.IsNullOrWhiteSpace(str))
                 return null;
 
-            var keepalive = str.OrdStartsWith("u");
-            var keepaliveOffset = 0.0;
-            if (keepalive)
+            var hasUtcPrefix = str.OrdStartsWith("u");
+            var norwayUtcOffsetSeconds = 0.0;
+            if (hasUtcPrefix)
             {
                 str = str.Substring(1);
-                keepaliveOffset = (DateTime.UtcNow.ToNorwayLocalTime() - DateTime.UtcNow).TotalSeconds;
+                norwayUtcOffsetSeconds = (DateTime.UtcNow.ToNorwayLocalTime() - DateTime.UtcNow).TotalSeconds;
             }
 
             if (origin.HasValue && long.TryParse(str, out var seconds) && seconds >= 0)
@@ -306,7 +306,7 @@ namespace Veltelio.Util
                 // The bound keeps AddSeconds from passing DateTime.MaxValue; larger counts fall
                 // through to format parsing, which then returns null.
                 if (seconds < (long) (DateTime.MaxValue - origin.Value).TotalSeconds)
-                    return origin.Value.AddSeconds(keepaliveOffset).AddSeconds(seconds);
+                    return origin.Value.AddSeconds(norwayUtcOffsetSeconds).AddSeconds(seconds);
             }
 
             try
