@@ -596,7 +596,7 @@ namespace Veltelio
                                                                                 origObj.DataState &
                                                                                     ~ControllerObjectDataState
                                                                                         .ReceivedAppTimestamp,
-                                                                                new[] { (object)(int)7 }.Concat(psplits)
+                                                                                new[] { (object)7 }.Concat(psplits)
                                                                                     .ToArray());
                                                                         }
                                                                         else if (origType == ControllerObjectType.Timer &&
@@ -775,7 +775,7 @@ namespace Veltelio
                                                                     if (origType == ControllerObjectType.Timer && (index2 + 2) < value.Length &&
                                                                         value[index2 + 1] == '7' && value[index2 + 2] == ' ')
                                                                     {
-                                                                        psplits.Add((int)7);
+                                                                        psplits.Add(7);
                                                                         psplits.AddRange(value.Substring(index2 + 3)
                                                                             .Split(' ')
                                                                             .Where(s => !string.IsNullOrWhiteSpace(s))

@@ -48,7 +48,7 @@ namespace Veltelio
 			_sslNotTrustedCompletionHandler = sslNotTrustedCompletionHandler;
 			// Only TLS 1.2 is offered for every connection made through ServicePointManager after
 			// this call, not only for the pinned hosts.
-			ServicePointManager.SecurityProtocol = (SecurityProtocolType)(SecurityProtocolType.Tls12);
+			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
 			// Installed process-wide, so this callback decides trust for every HTTPS request made
 			// through ServicePointManager, including hosts outside the pinned list.

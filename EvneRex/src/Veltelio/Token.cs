@@ -671,8 +671,7 @@ namespace Veltelio
                     throw new HttpResponseException(response);
                 }
 
-                var hello = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return JsonConvert.DeserializeObject<VideoSurveillanceDevices>(hello);
+                return JsonConvert.DeserializeObject<VideoSurveillanceDevices>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
             }
             finally
             {

@@ -126,9 +126,7 @@ namespace Veltelio
         /// </summary>
         public async Task<IEnumerable<Event>> GetEventsAsync(CancellationToken cancellationToken)
         {
-            var valuesFromServerTask = ProjectData.WebClient.GetProjectEventsAsync(ProjectData.Global.Token, ProjectData.Global.Project, cancellationToken);
-
-            List<Event> valuesFromServer = await valuesFromServerTask;
+            List<Event> valuesFromServer = await ProjectData.WebClient.GetProjectEventsAsync(ProjectData.Global.Token, ProjectData.Global.Project, cancellationToken);
 
             CachedEvents = valuesFromServer.ToList();
 
@@ -222,8 +220,7 @@ namespace Veltelio
         /// </summary>
         internal static string BuildResponse(string functionContextId, string responseName, object responseObject)
         {
-            var inner = "RPC-response " + functionContextId + " " + responseName + " " + Base64Encode(JsonConvert.SerializeObject(responseObject));
-            return inner;
+            return "RPC-response " + functionContextId + " " + responseName + " " + Base64Encode(JsonConvert.SerializeObject(responseObject));
         }
 
         private static string Base64Encode(string plainText)
@@ -299,9 +296,7 @@ namespace Veltelio
                                             // Redirect. The new host is used on the reconnect,
                                             // which is tried after one second instead of the usual
                                             // minute.
-                                            string host = tokens[2];
-
-                                            Host = host;
+                                            Host = tokens[2];
 
                                             await OnConnectionProblem(TimeSpan.FromSeconds(1));
 

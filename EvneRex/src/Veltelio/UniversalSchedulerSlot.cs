@@ -108,8 +108,7 @@ namespace Veltelio
 					Int32 val = (Int32)Scheduler.Values[indexAdjusted];
 					// Bits 4 to 7 hold the modus type, in the range 0 to 15; for example 0x35
 					// gives 3.
-					Int32 type = (val >> 4) & 0xF;
-					return type;
+					return (val >> 4) & 0xF;
 				}
 				else
 				{

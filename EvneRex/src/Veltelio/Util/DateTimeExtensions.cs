@@ -160,8 +160,7 @@ namespace Veltelio.Util
                     {
                         // Unspecified input is taken as UTC; the result is marked Local to mean
                         // Norway time, whatever zone the device is in.
-                        DateTime result = DateTime.SpecifyKind(TimeZoneInfo.ConvertTime(utcDateTime, TimeZoneInfo.Utc, Norway), DateTimeKind.Local);
-                        return result;
+                        return DateTime.SpecifyKind(TimeZoneInfo.ConvertTime(utcDateTime, TimeZoneInfo.Utc, Norway), DateTimeKind.Local);
 
                     }
 

@@ -23,8 +23,7 @@ namespace Veltelio.Util
             // Next excludes its upper bound, so the top of the range is one short of baseValue
             // plus variance.
             var i = random.Next((int)variance * 2);
-            var newBase = (int)(min + i);
-            return newBase;
+            return (int)(min + i);
         }
     }
 

@@ -217,10 +217,9 @@ namespace Veltelio.Util
         {
             try
             {
-                var fac = ulong.Parse(str);
                 // "X16" zero-pads to 16 hex digits; 255 gives "00000000000000FF". Input that isn't
                 // a ulong, negative numbers included, returns null.
-                return fac.ToString("X16");
+                return ulong.Parse(str).ToString("X16");
             }
             catch (Exception)
             {
@@ -232,8 +231,7 @@ namespace Veltelio.Util
         {
             try
             {
-                var fac = ulong.Parse(str);
-                return fac.ToString("X");
+                return ulong.Parse(str).ToString("X");
             }
             catch (Exception)
             {
