@@ -222,7 +222,7 @@ namespace Veltelio
             // Yield makes sure the parsing below never runs synchronously inside the reader's
             // await chain.
             await Task.Yield();
-            if (message.Type == (byte)1)
+            if (message.Type == ControllerMessage.RecordType.ReceivedValue)
             {
                 var value = message.Value;
 
@@ -1134,7 +1134,7 @@ namespace Veltelio
                 HueResponse.Replace("Ã¥", "å");
                 HueResponse.Replace("Ã†", "Æ");
                 HueResponse.Replace("Ã¦", "æ");
-                OnHueResponseAnnouncement(new ControllerMessage(1, "HueResponse " + HueResponse, string.Empty));
+                OnHueResponseAnnouncement(new ControllerMessage(ControllerMessage.RecordType.ReceivedValue, "HueResponse " + HueResponse, string.Empty));
             }
             else if (message.Value.IndexOf("HueResponseBlock ", StringComparison.OrdinalIgnoreCase) != -1)
             {
@@ -1191,7 +1191,7 @@ namespace Veltelio
         {
             var header = new SingleByteBuilder();
             var message = new SingleByteBuilder();
-            byte messageType = 7;
+            byte messageType = SmuxControlBytes.HeaderBegin;
             var current = header;
 
             var skipToMessageBegin = true;
@@ -1213,7 +1213,7 @@ namespace Veltelio
 
                 // A leading 7 opens the header. Later bytes go into the header builder until
                 // another start byte switches to the body.
-                if (skipToMessageBegin && b == (byte)7)
+                if (skipToMessageBegin && b == SmuxControlBytes.HeaderBegin)
                 {
                     skipToMessageBegin = false;
                     continue;
@@ -1233,7 +1233,7 @@ namespace Veltelio
 
                 // Byte 2 ends the frame. Both parts are decoded with the connection's encoding, so
                 // the header and body must not contain a byte 2.
-                if (b == (byte)2)
+                if (b == SmuxControlBytes.MessageEnd)
                 {
                     return new ControllerMessage(messageType, encoding.GetString(message.ToArray()), encoding.GetString(header.ToArray()));
                 }
@@ -1246,7 +1246,7 @@ namespace Veltelio
         /// These are the bytes that may open a frame. ReadMessageAsync relies on this set both for
         /// resynchronising and for switching from header to body.
         /// </summary>
-        public static byte[] StartReadBytes = new byte[] { 1, 5, 6, 7 };
+        public static byte[] StartReadBytes = new byte[] { SmuxControlBytes.MessageBegin, SmuxControlBytes.ErrorBegin, SmuxControlBytes.DebugBegin, SmuxControlBytes.HeaderBegin };
 
         public void WriteMessages(IEnumerable<string> messages)
         {
@@ -1435,12 +1435,12 @@ namespace Veltelio
             // It is not the id current at send time.
             if (SendHeaders)
             {
-                bytes.AddByte(7);
+                bytes.AddByte(SmuxControlBytes.HeaderBegin);
                 bytes.AddReference(Encoding.GetBytes("oid " + task.OperationId));
             }
-            bytes.AddByte(1);
+            bytes.AddByte(SmuxControlBytes.MessageBegin);
             bytes.AddReference(Encoding.GetBytes(task.Message));
-            bytes.AddByte(2);
+            bytes.AddByte(SmuxControlBytes.MessageEnd);
 
             if (hasLock == false)
             {

@@ -139,7 +139,7 @@ namespace Veltelio.Util
         {
             mac = null;
 
-            var res = new char[17];
+            var res = new char[MacLengthLong];
 
             // The length check before stripping limits input to 12..17 characters; mixed
             // separators pass as long as exactly 12 hex digits remain.
