@@ -101,10 +101,39 @@ namespace EvneRex.Tests
             modal.FindViewById<SeekBar>(Resource.Id.lightSlider).PerformSeek(25);
 
             Assert.True(Reaches(124, "80 40 25 0"));
+            modal.FindViewById<Spinner>(Resource.Id.roomList).SetSelection(0); // discard: the slider moves the light again
+            HostEnvironment.RunPending();
+            modal.FindViewById<SeekBar>(Resource.Id.lightSlider).PerformSeek(35);
+            Assert.True(Reaches(122, "35"));
         }
 
         [Fact]
-        public async Task RoomChartShowsItsDay()
+        public void LightModalSwitchEditsTheChosenSceneWhenARoomLacksASaveAction()
+        {
+            var modus = (RoomLightModus)ProjectData.Global.Project.ControllerObjects[101];
+            modus.CustomLightScenes.Clear(); // without custom scenes the room has the light mode tile
+            modus.SaveDimmedAction = null;
+            OpenZone("Living room");
+            Answered(101, 103);
+            var modal = OpenModal(Tile<LightingView>());
+            Answered(104);
+            var spinner = modal.FindViewById<Spinner>(Resource.Id.roomList);
+            var lamp = Tree(modal).OfType<CompoundButton>().First(s => s.Id == Resource.Id.lightSwitch && Shown(s));
+
+            spinner.SetSelection(3); // "Away": no dimmed entry before it; its stored lamp value 0 shows off while the lamp is on
+            HostEnvironment.RunPending();
+            Assert.False(lamp.Checked);
+            lamp.PerformClick();
+            Assert.True(Reaches(104, "80 40 10 1"));
+
+            spinner.SetSelection(0); // discard: the switch turns the lamp itself
+            HostEnvironment.RunPending();
+            lamp.PerformClick();
+            Assert.True(Reaches(103, "0.0"));
+        }
+
+        [Fact]
+        public async Task RoomChartShowsItsDayAndItsModalTabsFollowTheChosenPeriod()
         {
             // Charts need a licence that runs: once the main screen has read it, the test renews it as the
             // subscription view does, billing set paid by its own call, and the app reads it again.
@@ -121,6 +150,20 @@ namespace EvneRex.Tests
 
             // the day's metrics came and are shown (in the zone's tile as it stands by then)
             Assert.True(HostEnvironment.RunUntil(() => Tree(Tile<ChartsView>()).Single(v => v.Id == Resource.Id.progress).Visibility == ViewStates.Gone, 10000));
+
+            // its modal: a step back on the day, the week's tab, a redraw of the list, the day's tab again
+            Tree(Tile<ChartsView>()).Single(v => v.Id == Resource.Id.card_settings).PerformClick();
+            HostEnvironment.RunPending();
+            var modal = Tree(_activity.Window.DecorView).OfType<ChartsView>().Single(c => c.IsModal && Shown(c));
+            ViewGroup Tab(int i) => (ViewGroup)((ViewGroup)Tree(modal).Single(v => v.Id == Resource.Id.tabs_container)).GetChildAt(i);
+            bool Highlighted(int i) => Tab(i).GetChildAt(0).Visibility == ViewStates.Visible; // its arrows
+            Tab(0).GetChildAt(0).PerformClick();
+            Tab(1).GetChildAt(1).PerformClick();
+            modal.ChartListAdapter.NotifyDataSetChanged();
+            Assert.Equal(3, ((ViewGroup)Tree(modal).Single(v => v.Id == Resource.Id.tabs_container)).ChildCount);
+            Assert.True(Highlighted(1) && !Highlighted(0));
+            Tab(0).GetChildAt(1).PerformClick();
+            Assert.True(Highlighted(0) && !Highlighted(1));
         }
 
         [Fact]
@@ -306,6 +349,21 @@ namespace EvneRex.Tests
                 Assert.True(Reaches(602 + 2 * tab, "1"));
                 Assert.True(Reaches(603 + 2 * tab, "1"));
             }
+        }
+
+        [Fact]
+        public void HouseModusModalShowsNoChangeForAZoneWithoutTheModesLightSetting()
+        {
+            var project = ProjectData.Global.Project;
+            project.Zones.Values.Single(z => z.Name == "Living room").ControllerObjects.Remove(project.ControllerObjects[604]); // no Night light setting
+            Answered(601);
+            var modal = OpenModal(Tile<HousemodusView>());
+            Answered(602);
+
+            Tree(modal).Where(v => v.Id == Resource.Id.mainContainer).ElementAt(1).PerformClick();
+            HostEnvironment.RunPending();
+
+            Assert.Equal(7, modal.FindViewById<Spinner>(Resource.Id.spinner).SelectedItemPosition); // "No change", not Home's status
         }
 
         [Fact]

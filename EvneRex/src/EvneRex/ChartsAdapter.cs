@@ -206,9 +206,9 @@ namespace EvneRex
 
             if (periodIndex != selectedTabPeriodIndex || rangeIndex != 0)
             {
-                // When the tab's own range is not 0, the highlight is left unchanged, but SetRange
-                // below still resets it to 0.
-                if (rangeIndex == 0)
+                // Clicking the active tab while on another range leaves the highlight unchanged,
+                // and SetRange below resets the range to 0.
+                if (periodIndex != selectedTabPeriodIndex)
                 {
                     UnselectLastSelectedPeriod();
 
@@ -339,12 +339,14 @@ namespace EvneRex
         #region Overrides
 
         /// <summary>
-        /// New tab views and a chart are added to the holder's containers on every bind.
+        /// The holder's containers are emptied and get new tab views and a chart on every bind.
         /// </summary>
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
             var chartItemHolder = holder as ChartItemHolder;
             var chart = Items[position];
+            chartItemHolder.TabsContainer.RemoveAllViews();
+            chartItemHolder.ChartContainer.RemoveAllViews();
 
             #region Live Consumption
             // Is Non Modal and Meter Reader first position
@@ -413,8 +415,8 @@ namespace EvneRex
 
                     tab.SetPadding(0, 0, 0, padding1_5);
 
-                    // Tab 0 starts highlighted, matching a chart whose CurrentPeriodIndex is 0.
-                    if (i == 0)
+                    // The tab of the chart's current period is highlighted.
+                    if (i == chart.CurrentPeriodIndex)
                     {
                         tab.SetBackgroundColor(Theme.MainColor);
                     }
@@ -463,7 +465,7 @@ namespace EvneRex
 
                         tvNext.Click += OnNextPeriodClick;
 
-                        if (i == 0)
+                        if (i == chart.CurrentPeriodIndex)
                         {
                             tvPrev.Visibility = tvNext.Visibility = ViewStates.Visible;
                         }
@@ -545,8 +547,8 @@ namespace EvneRex
             // Start new if is first position
             {
                 // Leaving position 0 stops updates; entering 0 from another position starts them.
-                // Reselecting 0 while already on 0 only stops them.
-                if (!_isModal && LiveConsumptionView != null)
+                // Reselecting the same position changes nothing.
+                if (!_isModal && LiveConsumptionView != null && oldPosition != chartIndex)
                 {
                     if (oldPosition == 0)
                     {

@@ -113,7 +113,7 @@ namespace EvneRex
             var holderObject = holder as HousemodusObjectHolder;
             holderObject.Title.Text = currentRoom.Name;
             // Picks the light setting that matches the mode chosen in the menu; if the zone has
-            // none, the spinner keeps whatever selection the recycled view last had.
+            // none, the spinner shows "no change".
             var roomModusSetting = currentHouseModusZoneSettings?.HouseModusLightSettingsList?.FirstOrDefault(o => o.ModusSettingType == _houseModusSettingType);
             // Both lines are hidden first because views are recycled and may still show a previous
             // row's shapes.
@@ -173,7 +173,8 @@ namespace EvneRex
             }
             else
             {
-                lastSelectedValues[position] = holderObject.SettingsSpinner.SelectedItemId;
+                lastSelectedValues[position] = adapter.GetItemId(housemodusHelper.GetStatusItemPosition(LightModusSettingStatus.NoChange));
+                holderObject.SettingsSpinner.SetSelection(housemodusHelper.GetStatusItemPosition(LightModusSettingStatus.NoChange));
             }
             holderObject.Title.SetTextColor(textColor);
             holderObject.HierarchyShape.SetBackgroundResource(lShape);

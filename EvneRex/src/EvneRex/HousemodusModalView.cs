@@ -151,7 +151,7 @@ namespace EvneRex
                 };
             }
 
-            var sizingConfig = ScreenHelper.PopulateScreenSizingConfig(_context);
+            var sizingConfig = ScreenHelper.PopulateScreenSizingConfig(context);
             LightsContainerText.SetTextSize(ComplexUnitType.Sp, sizingConfig.Title);
             HeatingContainerText.SetTextSize(ComplexUnitType.Sp, sizingConfig.Title);
         }

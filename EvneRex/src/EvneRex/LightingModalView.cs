@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -34,6 +35,9 @@ namespace EvneRex
         Scheduler scheduler;
 
         int currentScene;
+
+        // The scene number (0 discard, 1 normal, 2 dimmed, 3 night, 4 away) of each spinner entry.
+        List<int> _spinnerScenes = new List<int>();
 
         internal ILightingModalView parentDelegate;
 
@@ -105,9 +109,9 @@ namespace EvneRex
 
                 // lightMemState is -1 when discard is selected. The button is disabled in that
                 // case, so the check above returns early.
-                int lightMemState = RoomSpinner.SelectedItemPosition - 1;
-                // The spinner's position 0 is the discard entry, so position p means scene index
-                // p-1 (0 normal, 1 dimmed, 2 night, 3 away). Live values are written into the
+                int lightMemState = _spinnerScenes.ElementAtOrDefault(RoomSpinner.SelectedItemPosition) - 1;
+                // The entry's scene number n means scene index n-1 (0 normal, 1 dimmed, 2 night,
+                // 3 away). Live values are written into the
                 // scene's memory only when the chosen scene is the active one. For other scenes
                 // the slider and switch handlers have already written each change through
                 // SetValueForScene.
@@ -174,8 +178,8 @@ namespace EvneRex
             this.ThemeHelper = ThemeHelper;
             _lights = lights;
             _roomLightModus = roomLightModus;
-            // ImmediateStatusValue is taken as 1-based, so currentScene ends up 0-based here. In
-            // the adapter, however, it is compared with _lightMemState + 1.
+            // The modus value 2 (normal) to 5 (away) gives the scene number 1 to 4, which the
+            // adapter compares with _lightMemState + 1.
             currentScene = (int)_roomLightModus.ImmediateStatusValue - 1;
 
             _lightsAdapter = new LightsModalAdapter(_context, _lights, _isTablet, (bool)noSaveButton, ThemeHelper, currentScene);
@@ -273,7 +277,7 @@ namespace EvneRex
         {
             // Position 0 (discard) gives -1. Choosing it calls SelectScene(0), which is a no-op,
             // and disables saving.
-            int _lightMemState = RoomSpinner.SelectedItemPosition - 1;
+            int _lightMemState = _spinnerScenes.ElementAtOrDefault(RoomSpinner.SelectedItemPosition) - 1;
 
             SelectScene(_lightMemState + 1);
 
@@ -302,16 +306,18 @@ namespace EvneRex
         void PopulateSpinner(RoomLightModus roomLightModus)
         {
             // Spinner entries follow this order: discard first, then each scene whose save action
-            // exists. If a save action is missing, later positions shift, while SelectScene and
-            // the adapter still treat positions as fixed scene numbers.
+            // exists. _spinnerScenes keeps each entry's scene number, so a missing save action
+            // shifts no scene.
             List<string> synonyms = new List<string>();
             SaveActions = new Dictionary<string, Action>();
+            _spinnerScenes = new List<int> { 0 };
             synonyms.Add(_context.GetString(Resource.String.lbl_discard));
             SaveActions.Add(_context.GetString(Resource.String.lbl_discard), () => { });
 
             if (roomLightModus.SaveNormalAction != null)
             {
                 synonyms.Add(_context.GetString(Resource.String.lbl_normal));
+                _spinnerScenes.Add(1);
                 SaveActions.Add(_context.GetString(Resource.String.lbl_normal), () =>
                 {
                     roomLightModus.SaveNormalAction?.InvokeAsync();
@@ -321,6 +327,7 @@ namespace EvneRex
             if (roomLightModus.SaveDimmedAction != null)
             {
                 synonyms.Add(_context.GetString(Resource.String.lbl_modus_dimmed));
+                _spinnerScenes.Add(2);
                 SaveActions.Add(_context.GetString(Resource.String.lbl_modus_dimmed), () =>
                 {
                     roomLightModus.SaveDimmedAction?.InvokeAsync();
@@ -330,6 +337,7 @@ namespace EvneRex
             if (roomLightModus.SaveNightAction != null)
             {
                 synonyms.Add(_context.GetString(Resource.String.lbl_modus_night));
+                _spinnerScenes.Add(3);
                 SaveActions.Add(_context.GetString(Resource.String.lbl_modus_night), () =>
                 {
                     roomLightModus.SaveNightAction?.InvokeAsync();
@@ -339,6 +347,7 @@ namespace EvneRex
             if (roomLightModus.SaveAwayAction != null)
             {
                 synonyms.Add(_context.GetString(Resource.String.lbl_away));
+                _spinnerScenes.Add(4);
                 SaveActions.Add(_context.GetString(Resource.String.lbl_away), () =>
                 {
                     roomLightModus.SaveAwayAction?.InvokeAsync();
@@ -355,14 +364,13 @@ namespace EvneRex
             // selection may still be delivered asynchronously.
             RoomSpinner.ItemSelected -= RoomSelection;
 
-            // With ImmediateStatusValue of 1 to 5, the spinner position is value-1. For example,
-            // status 3 (dimmed) selects position 2. Position 0 would then be discard, which matches
-            // the entry order only when every save action exists.
+            // With ImmediateStatusValue of 1 to 5, the scene number is value-1. For example,
+            // status 3 (dimmed) selects the dimmed entry, and status 1 (all on) the discard entry.
             if (roomLightModus.ImmediateStatusValue != -1 && roomLightModus.ImmediateStatusValue < 6)
             {
-                int position = (int)roomLightModus.ImmediateStatusValue - 1;
-                RoomSpinner.SetSelection(position);
-                _lightsAdapter.ChangeValues(true, position - 1);
+                int scene = (int)roomLightModus.ImmediateStatusValue - 1;
+                RoomSpinner.SetSelection(_spinnerScenes.IndexOf(scene));
+                _lightsAdapter.ChangeValues(true, scene - 1);
             }
 
             RoomSpinner.ItemSelected += RoomSelection;
@@ -645,7 +653,7 @@ namespace EvneRex
                 {
                     // While a non-current scene is being edited, the value is stored into that
                     // scene instead of being sent to the light.
-                    if ((_lightMemState + 1) != currentStatus && !noSaveButton)
+                    if (_lightMemState != -1 && (_lightMemState + 1) != currentStatus && !noSaveButton)
                     {
                         dimmer.SetValueForScene(_lightMemState, seekBar.Progress);
                     }
@@ -696,13 +704,13 @@ namespace EvneRex
                 OnOffSwitch light = _lights[position] as OnOffSwitch;
                 try
                 {
-                    // The toggle flips based on the live status even when a scene's stored value
-                    // is being edited.
+                    // The live toggle flips the live status. A scene's stored value being edited
+                    // takes the state the switch shows after the click.
                     if (light.ImmediateStatus != OnOffSwitchStatus.Off)
                     {
-                        if ((_lightMemState + 1) != currentStatus && !noSaveButton)
+                        if (_lightMemState != -1 && (_lightMemState + 1) != currentStatus && !noSaveButton)
                         {
-						    light.SetValueForScene(_lightMemState, OnOffSwitchStatus.Off);
+						    light.SetValueForScene(_lightMemState, lightHolder.LightSwitch.Checked ? OnOffSwitchStatus.On : OnOffSwitchStatus.Off);
                         }
                         else
                         {
@@ -711,9 +719,9 @@ namespace EvneRex
                     }
                     else
                     {
-                        if ((_lightMemState + 1) != currentStatus && !noSaveButton)
+                        if (_lightMemState != -1 && (_lightMemState + 1) != currentStatus && !noSaveButton)
                         {
-						    light.SetValueForScene(_lightMemState, OnOffSwitchStatus.On);
+						    light.SetValueForScene(_lightMemState, lightHolder.LightSwitch.Checked ? OnOffSwitchStatus.On : OnOffSwitchStatus.Off);
                         }
                         else
                         {
