@@ -164,31 +164,27 @@ namespace EvneRex
 
         public void OnReceivedEvent(Veltelio.Event _event)
         {
-            // The first event goes through SetEvents, which sets up the adapter and the empty
-            // state.
-            if (_events is null || _events.Count() == 0)
+            // The list is checked and changed on the UI thread, in the order the events came.
+            _context.RunOnUiThread(() =>
             {
-                _context.RunOnUiThread(() =>
+                // The first event goes through SetEvents, which sets up the adapter and the empty
+                // state.
+                if (_events is null || _events.Count() == 0)
                 {
                     SetEvents(new List<Veltelio.Event> { _event });
-                });
-            }
-            else
-            {
-                // The list is changed from the calling thread, and only the views are updated on
-                // the UI thread.
-                _events?.Insert(0, _event);
-
-                _context.RunOnUiThread(() =>
+                }
+                else
                 {
+                    _events.Insert(0, _event);
+
                     // Only the newest eventCount * 4 events are shown, so at most four pages; the
                     // stored list keeps growing.
                     var groups = DotsViewHelper.ConvertToGroups(eventCount, _events.Take(eventCount * 4).ToList()).ToList();
                     DotsLayout.SetParams(groups.Count, lastVisibleItem, ThemeHelper);
 
                     _eventsAdapter?.SetGroups(groups);
-                });
-            }
+                }
+            });
         }
 
         public void OnExpandClick(object sender, EventArgs e)

@@ -1223,9 +1223,12 @@ namespace EvneRex
             _eventView.OnReceivedEvent(newEvent);
 
             // Newest events go at index 0, which matches the newest-first order the tile and the
-            // expanded list read from.
-            _events.Insert(0, newEvent);
-            zonesDelegate?.OnReceivedEvent(_events);
+            // expanded list read from. The list is changed on the UI thread, which reads it.
+            Activity?.RunOnUiThread(() =>
+            {
+                _events.Insert(0, newEvent);
+                zonesDelegate?.OnReceivedEvent(_events);
+            });
         }
 
         public void OnEventExpandClick()
