@@ -338,6 +338,24 @@ namespace EvneRex.Tests
         }
 
         [Fact]
+        public void ChannelSearchThatFailsLeavesTheChannelList()
+        {
+            Row(OpenDevices().MusicDeviceList, 0).PerformClick();
+            var zones = Top<DeviceZonesView>();
+            HostEnvironment.RunPending();
+            Row(zones.ZoneList, 3).PerformClick();
+            zones.NextButton.PerformClick();
+            var channels = Top<DeviceChannelsView>();
+            Assert.True(HostEnvironment.RunUntil(() => channels.ChannelList.GetAdapter().ItemCount > 0));
+
+            _service.Dispose(); // the network is gone
+            channels.ChannelSearchTextInput.Text = "nrk";
+
+            HostEnvironment.RunUntil(() => false, 2000);
+            Assert.True(channels.ChannelList.GetAdapter().ItemCount > 0);
+        }
+
+        [Fact]
         public void SonosFoundByTheControllerIsAddedToAZone()
         {
             Assert.True(HostEnvironment.RunUntil(() => AppData.Global.Client.ConnectionLastState == MultiplexingClientConnectionState.ConnectedLocal));

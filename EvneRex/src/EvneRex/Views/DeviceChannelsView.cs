@@ -163,15 +163,22 @@ namespace EvneRex.Views
         {
             var text = e.Text?.ToString() ?? string.Empty;
             // Searches start at three characters; clearing the field reloads the full list, and
-            // one or two characters change nothing.
-            if (text.Length >= 3)
+            // one or two characters change nothing. A failed request leaves the list as it was.
+            try
             {
-                var searchText = text.ToLower();
-                await LoadChannelsAsync(searchText).ConfigureAwait(false);
+                if (text.Length >= 3)
+                {
+                    var searchText = text.ToLower();
+                    await LoadChannelsAsync(searchText).ConfigureAwait(false);
+                }
+                else if (text.Length == 0)
+                {
+                    await LoadChannelsAsync(string.Empty).ConfigureAwait(false);
+                }
             }
-            else if (text.Length == 0)
+            catch (Exception ex)
             {
-                await LoadChannelsAsync(string.Empty).ConfigureAwait(false);
+                Console.WriteLine(ex.ToString());
             }
         }
 
