@@ -177,11 +177,11 @@ namespace EvneRex
         public void DeleteSlotFromServer(Rule deleteRule)
         {
             // The first non-blank entry of Days is read as "HH:mm", e.g. "07:30" becomes 7 h 30
-            // min. With no such entry this throws, unlike the change and add paths.
+            // min. A rule with no such entry frees its slot with the time 00:00.
             string[] timeSlot = deleteRule.Days
                 .Where(d => !string.IsNullOrWhiteSpace(d))
                 .FirstOrDefault()
-                .Split(':');
+                ?.Split(':') ?? new[] { "0", "0" };
 
             switch (managementType)
             {

@@ -121,8 +121,8 @@ namespace Veltelio.UnityWebService.Client
             return JsonConvert.SerializeObject(this);
         }
 
-        public static CreateTraceTelemetryRequest FromJson(string data) {
-            return JsonConvert.DeserializeObject<CreateTraceTelemetryRequest>(data);
+        public static AlarmEntryDto FromJson(string data) {
+            return JsonConvert.DeserializeObject<AlarmEntryDto>(data);
         }
 
         public static AlarmEntryDto FromUserEventLogEntry(UserEventLogEntry model, string type)
