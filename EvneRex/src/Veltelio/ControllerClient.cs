@@ -1447,8 +1447,8 @@ namespace Veltelio
                 await _streamSemaphore.WaitAsync();
             }
 
-            // Write errors are logged here and not rethrown. The send loop in WriteMessage
-            // therefore sees the call as a success and dequeues the message.
+            // Write errors are logged and rethrown, so the send loop in WriteMessage keeps the
+            // message and reconnects, and a failed handshake fails the connect.
             try
             {
                 if (_stream.CanWrite)
@@ -1464,6 +1464,7 @@ namespace Veltelio
             catch (Exception e)
             {
                 this.ControllerLogger?.LogError(e.ToString());
+                throw;
             }
             finally
             {
@@ -1487,12 +1488,12 @@ namespace Veltelio
         public string Handshake { private get; set; }
 
         /// <summary>
-        /// These static fields are shared by all instances and written by OnTcpConnected. They pass
-        /// the connect result to TryConnect.
+        /// These fields belong to each client and are written by OnTcpConnected. They pass the
+        /// connect result to TryConnect.
         /// </summary>
-        static bool _isSocketConnected = false;
-        static ManualResetEvent _threadSynchObject = new ManualResetEvent(false);
-        static Exception _socketException;
+        bool _isSocketConnected = false;
+        ManualResetEvent _threadSynchObject = new ManualResetEvent(false);
+        Exception _socketException;
 
         readonly int[] _port;
         private int _portIndex;
@@ -1787,11 +1788,11 @@ namespace Veltelio
 
         /// <summary>
         /// Starts an asynchronous connect and waits up to timeoutMSec for OnTcpConnected. The
-        /// result and the error pass through static fields, so the calls of all client instances
-        /// are made one at a time.
+        /// result and the error pass through this client's fields, so its calls are made one at a
+        /// time.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-        public static TcpClient TryConnect(string serverIp, int port, int timeoutMSec)
+        public TcpClient TryConnect(string serverIp, int port, int timeoutMSec)
         {
             _threadSynchObject.Reset();
 
@@ -1819,7 +1820,7 @@ namespace Veltelio
         /// This is the completion callback for BeginConnect. It always signals the wait handle in
         /// finally, so TryConnect never waits longer than its timeout.
         /// </summary>
-        private static void OnTcpConnected(IAsyncResult asyncresult)
+        private void OnTcpConnected(IAsyncResult asyncresult)
         {
             try
             {
